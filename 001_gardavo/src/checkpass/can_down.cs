@@ -1,0 +1,42 @@
+using System;
+using System.Web;
+using System.Net;
+using System.Text;
+using System.Net.Sockets;
+namespace checkpass
+{
+	public class can_down
+	{
+		public bool checkadmin( string  server, int port  )
+		{
+		
+			Encoding ec = Encoding.ASCII;
+			string toSend;
+			toSend = "GET / HTTP/1.1\r\nHost:"+server+" \r\nConnection:Close\r\n\r\n";
+			Byte[] sendBytes    = ec.GetBytes(toSend);
+			try
+			{
+				IPAddress addr=Dns.Resolve(server).AddressList[0];
+				IPEndPoint rep    = new IPEndPoint(addr, port);
+				Socket clientSock = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+				clientSock.Blocking=true;
+				clientSock.Connect(rep);
+				if(!clientSock.Connected)
+				{
+				
+					clientSock.Close();
+					return false;
+				}
+				clientSock.Close();
+				return true;
+			}
+			catch
+			{
+				return false;
+			}
+
+
+		}
+	}
+
+}

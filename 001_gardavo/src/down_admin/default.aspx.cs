@@ -1,0 +1,152 @@
+using System;
+using System.Data.OleDb; 
+using System.Web;
+using System.Web.Security;
+using System.Configuration;
+using System.IO;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+namespace gardavo.down_admin
+{
+	/// <summary>
+	/// Login 的摘要说明。
+	/// </summary>
+	public class _default : System.Web.UI.Page
+	{
+		protected System.Data.OleDb.OleDbConnection Con=new System.Data.OleDb.OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source="+HttpContext.Current.Server.MapPath("../"+ConfigurationSettings.AppSettings["SqlConn"]));
+		protected System.Data.OleDb.OleDbCommand cmd;
+		protected System.Data.OleDb.OleDbDataReader dr;
+		protected string sql;
+		protected other isadmin=new other();
+		protected System.Web.UI.WebControls.TextBox name;
+		protected System.Web.UI.WebControls.TextBox pwd;
+		protected System.Web.UI.WebControls.RequiredFieldValidator Requiredfieldvalidator2;
+		protected System.Web.UI.WebControls.Button login;
+		protected System.Web.UI.WebControls.ValidationSummary ValidationSummary1;
+		protected System.Web.UI.WebControls.Panel showlogin;
+		protected System.Web.UI.WebControls.Panel Panel1;
+		protected string log=ConfigurationSettings.AppSettings["logfile"];
+		protected int id;
+		protected System.Web.UI.WebControls.RequiredFieldValidator Requiredfieldvalidator1;
+		protected System.Web.UI.WebControls.Panel leftshow;
+	
+		private void Page_Load(object sender, System.EventArgs e)
+		{
+			if (isadmin.check_ip(isadmin.getip()))
+				Response.Write("<script>alert(\"对不起,你的IP已被锁定\");window.location.href='../error.htm';</script>");
+			else
+			{
+				if(isadmin.checkadmin(Session["username"],Session["ispass"]))
+				{
+					Panel1.Visible=true;
+					leftshow.Visible=true;
+				}
+				else
+					showlogin.Visible=true;
+			}
+		}
+
+		#region Web 窗体设计器生成的代码
+		override protected void OnInit(EventArgs e)
+		{
+			//
+			// CODEGEN: 该调用是 ASP.NET Web 窗体设计器所必需的。
+			//
+			InitializeComponent();
+			base.OnInit(e);
+		}
+		
+		/// <summary>
+		/// 设计器支持所需的方法 - 不要使用代码编辑器修改
+		/// 此方法的内容。
+		/// </summary>
+		private void InitializeComponent()
+		{    
+			this.login.Click += new System.EventHandler(this.login_Click);
+			this.Load += new System.EventHandler(this.Page_Load);
+		}
+		#endregion
+
+		private void login_Click(object sender, System.EventArgs e)
+		{
+			string uname=name.Text;
+			string upwd=pwd.Text;
+			string strCloseScript;
+			bool isfind=false;
+			int errorip=0;
+			const int errorcount=5;
+			sql="select errorcount from userdata where admin_name=?";
+			cmd=new System.Data.OleDb.OleDbCommand(sql,Con);
+			cmd.Parameters.Add(new System.Data.OleDb.OleDbParameter("@admin_name",uname));
+			Con.Open();
+			dr=cmd.ExecuteReader();	
+			if(dr.Read())
+			{
+				errorip=(int)dr[0];
+				isfind=true;
+			}	
+			else
+			{
+				StreamWriter sw = new StreamWriter(Server.MapPath(log),true,System.Text.Encoding.Default);
+				sw.WriteLine("ip:"+isadmin.getip()+"在时间:"+System.DateTime.Now.ToString()+"使用非法用户名:"+uname+"登陆失败");
+				sw.Close();
+			}
+			Con.Close();
+			if(errorip>=errorcount)
+			{
+				strCloseScript="<script language=javascript> alert(\"该管理员账号已被锁定\")</script>";
+				Page.RegisterStartupScript("Setfirstfocus",strCloseScript);
+			}
+			else	
+			{
+				upwd=System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(upwd,"MD5");
+				sql="select admin_name from userdata where admin_name=? and admin_pwd=?";
+				cmd=new System.Data.OleDb.OleDbCommand(sql,Con);
+				cmd.Parameters.Add(new System.Data.OleDb.OleDbParameter("@admin_name",uname));
+				cmd.Parameters.Add(new System.Data.OleDb.OleDbParameter("@admin_pwd",upwd));
+				Con.Open();
+				dr=cmd.ExecuteReader();	
+				if(dr.Read())
+				{
+					Session["username"]=dr[0].ToString();
+					Session["ispass"]="true";
+					Con.Close();
+
+					sql="update userdata set errorcount=0 where admin_name=?";
+					cmd=new System.Data.OleDb.OleDbCommand(sql,Con);
+					cmd.Parameters.Add(new System.Data.OleDb.OleDbParameter("@admin_name",uname));
+					Con.Open();
+					cmd.ExecuteNonQuery();
+					Con.Close();
+
+					Panel1.Visible=true;
+					leftshow.Visible=true;
+					showlogin.Visible=false;
+					StreamWriter sw = new StreamWriter(Server.MapPath(log),true,System.Text.Encoding.Default);
+					sw.WriteLine("ip:"+isadmin.getip()+"在时间:"+System.DateTime.Now.ToString()+"使用合法用户名:"+uname+"登陆成功");
+					sw.Close();
+				}
+				else	
+				{
+					Con.Close();
+					if(isfind)
+					{
+						sql="update userdata set errorcount=errorcount+1 where admin_name=?";
+						cmd=new System.Data.OleDb.OleDbCommand(sql,Con);
+						cmd.Parameters.Add(new System.Data.OleDb.OleDbParameter("@admin_name",uname));
+						Con.Open();
+						cmd.ExecuteNonQuery();
+						Con.Close();
+						int ct=errorcount-errorip-1;
+						strCloseScript="<script language=javascript> alert(\"密码错误,你还有"+ct+"次机会\")</script>";
+						Page.RegisterStartupScript("Setfirstfocus",strCloseScript);
+						StreamWriter sw = new StreamWriter(Server.MapPath(log),true,System.Text.Encoding.Default);
+						sw.WriteLine("ip:"+isadmin.getip()+"在时间:"+System.DateTime.Now.ToString()+"使用合法用户名:"+uname+"和错误密码登陆失败");
+						sw.Close();
+					}
+				}
+			}
+		}
+	}
+}
