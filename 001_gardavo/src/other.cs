@@ -1,0 +1,60 @@
+using System;
+using System.Configuration;
+using System.Data.OleDb;
+using System.Text.RegularExpressions;
+using System.Web;
+
+namespace gardavo
+{
+	/// <summary>
+	/// other 的摘要说明：页面共用的 IP、编号检查与 UBB 代码转换。
+	/// </summary>
+	public class other : checkpass.sessionpass
+	{
+		/// IP 是否已被锁定(lockip 表)
+		public bool check_ip(string ip)
+		{
+			OleDbConnection Con=new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source="+HttpContext.Current.Server.MapPath("~/"+ConfigurationSettings.AppSettings["SqlConn"]));
+			OleDbCommand cmd=new OleDbCommand("select id from lockip where ip=?",Con);
+			cmd.Parameters.Add(new OleDbParameter("ip",ip));
+			Con.Open();
+			bool locked=cmd.ExecuteReader().Read();
+			Con.Close();
+			return locked;
+		}
+
+		public string getip()
+		{
+			return HttpContext.Current.Request.UserHostAddress;
+		}
+
+		/// 编号只能是数字,且可以转换为 int
+		public bool checkid(string s)
+		{
+			int id;
+			return s!=null && Regex.IsMatch(s,"^[0-9]+$") && int.TryParse(s,out id);
+		}
+
+		public string HTMLEncode(string s)
+		{
+			return HttpUtility.HtmlEncode(s).Replace("'","&#39;").Replace("\r\n","<br>").Replace("\n","<br>");
+		}
+
+		public string Unhtmlcode(string s)
+		{
+			return HttpUtility.HtmlDecode(s.Replace("<br>","\r\n"));
+		}
+
+		/// UBB 标签转换为 HTML
+		public string Ubbcode(string s)
+		{
+			s=Regex.Replace(s,@"\[(b|i|u)\](.*?)\[/\1\]","<$1>$2</$1>",RegexOptions.IgnoreCase|RegexOptions.Singleline);
+			s=Regex.Replace(s,@"\[url\](.*?)\[/url\]","<a href=\"$1\" target=_blank>$1</a>",RegexOptions.IgnoreCase);
+			s=Regex.Replace(s,@"\[url=([^\]]+)\](.*?)\[/url\]","<a href=\"$1\" target=_blank>$2</a>",RegexOptions.IgnoreCase);
+			s=Regex.Replace(s,@"\[img\](.*?)\[/img\]","<img src=\"$1\" border=0>",RegexOptions.IgnoreCase);
+			s=Regex.Replace(s,@"\[color=([#\w]+)\](.*?)\[/color\]","<font color=\"$1\">$2</font>",RegexOptions.IgnoreCase|RegexOptions.Singleline);
+			s=Regex.Replace(s,@"\[email\](.*?)\[/email\]","<a href=\"mailto:$1\">$1</a>",RegexOptions.IgnoreCase);
+			return s;
+		}
+	}
+}

@@ -1,0 +1,106 @@
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
+
+namespace Gardavo.Tests;
+
+/// Starts one edition with the README's run.sh on a free loopback port, over a throwaway copy of its web root.
+public abstract class Site : IDisposable
+{
+	public static readonly string Repo = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../.."));
+	public readonly string Root;
+	public readonly string Url;
+	readonly Process proc;
+
+	protected Site(string part, string webRoot, string db)
+	{
+		Root = Path.Combine(Path.GetTempPath(), "gardavo-test-" + Guid.NewGuid().ToString("N"));
+		Copy(Path.Combine(Repo, webRoot), Root);
+		if (File.Exists(Path.Combine(Root, db))) File.Delete(Path.Combine(Root, db));
+		Db = Path.Combine(Root, db);
+		var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
+		Url = $"http://127.0.0.1:{port}/";
+		proc = Process.Start(new ProcessStartInfo("bash", $"{Repo}/run.sh {part} {port} {Root}") { RedirectStandardOutput = true, RedirectStandardError = true });
+		using var http = new HttpClient();
+		for (int i = 0; i < 120; i++)
+		{
+			try { if (http.GetAsync(Url + "error.htm").Result.IsSuccessStatusCode) return; } catch { }
+			Thread.Sleep(500);
+		}
+		throw new Exception("site did not start: " + proc.StandardError.ReadToEnd());
+	}
+
+	public readonly string Db;
+
+	/// Runs SQL on the site's database file; returns what sqlite3 prints.
+	public string Sql(string sql)
+	{
+		var p = Process.Start(new ProcessStartInfo("sqlite3", new[] { Db, sql }) { RedirectStandardOutput = true, RedirectStandardError = true });
+		string o = p.StandardOutput.ReadToEnd(); string e = p.StandardError.ReadToEnd(); p.WaitForExit();
+		if (p.ExitCode != 0) throw new Exception(e);
+		return o.Trim();
+	}
+
+	public Browser Browser() => new Browser(Url);
+
+	static void Copy(string from, string to)
+	{
+		Directory.CreateDirectory(to);
+		foreach (var f in Directory.GetFiles(from)) File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
+		foreach (var d in Directory.GetDirectories(from)) if (Path.GetFileName(d) != "obj") Copy(d, Path.Combine(to, Path.GetFileName(d)));
+	}
+
+	public void Dispose()
+	{
+		Process.Start("kill", "-TERM " + proc.Id).WaitForExit();
+		proc.WaitForExit(10000);
+		try { Directory.Delete(Root, true); } catch { }
+	}
+}
+
+public class Site001 : Site { public Site001() : base("001", "001_gardavo/src", "data/gardavo.mdb") { } }
+
+[CollectionDefinition("001")] public class Collection001 : ICollectionFixture<Site001> { }
+
+/// A browser of one visitor: keeps the session cookie and posts forms back with their hidden fields.
+public class Browser
+{
+	readonly HttpClient http;
+	public string Page = "";
+	public HttpResponseMessage Response;
+	string current;
+
+	public Browser(string url)
+	{
+		http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(url) };
+	}
+
+	public string Location => Response.Headers.Location?.ToString();
+
+	public string Get(string path)
+	{
+		current = path;
+		Response = http.GetAsync(path).Result;
+		return Page = Response.Content.ReadAsStringAsync().Result;
+	}
+
+	/// Posts the current page's form back: its hidden fields, the given fields, and __EVENTTARGET if given.
+	public string Post(Dictionary<string, string> fields, string eventTarget = null, string path = null)
+	{
+		var form = new Dictionary<string, string>();
+		foreach (Match m in Regex.Matches(Page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+			form[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
+		if (eventTarget != null) { form["__EVENTTARGET"] = eventTarget; form["__EVENTARGUMENT"] = ""; }
+		foreach (var kv in fields) form[kv.Key] = kv.Value;
+		Response = http.PostAsync(path ?? current, new FormUrlEncodedContent(form)).Result;
+		return Page = Response.Content.ReadAsStringAsync().Result;
+	}
+
+	/// An ImageButton's click: name.x and name.y.
+	public string Click(string image, Dictionary<string, string> fields)
+	{
+		fields[image + ".x"] = "1"; fields[image + ".y"] = "1";
+		return Post(fields);
+	}
+}
