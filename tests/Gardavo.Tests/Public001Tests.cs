@@ -7,20 +7,11 @@ namespace Gardavo.Tests;
 [Collection("001")]
 public class Public001Tests(Site001 site)
 {
-	int Insert(string sql) => int.Parse(site.Sql(sql + "; select last_insert_rowid();"));
-	int Section(string name, int typeid) => Insert($"insert into sorts(sort,typeid,typename,listid,state) values('{name}',{typeid},'x',9,3)");
-	int Type(string name, int sort) => Insert($"insert into type_sort(type_name,from_sortid) values('{name}',{sort})");
-	int Program(string name, int sort, int type, int downs = 0, string day = "date('now','localtime','-1 day')") =>
-		Insert($"insert into soft(soft_names,from_sortid,from_type,typeid,addtime,downcount,softsize,soft_garde,soft_introduce) values('{name}',{sort},'t',{type},{day}||' 00:00:00',{downs},'2MB','3star.gif','[b]介绍[/b]')");
-	int Article(string name, int sort) => Insert($"insert into article(article_name,article_body,from_sortid,addtime,difficulty) values('{name}','正文[i]斜体[/i]',{sort},datetime('now','localtime','-1 day'),'2star.gif')");
-
-	static string PagerTarget(string page, int n) => Regex.Match(page, @"__doPostBack\(&#39;([^&]+)&#39;,&#39;&#39;\)"">\[" + n + @"\]|__doPostBack\('([^']+)',''\)"">\[" + n + @"\]").Groups.Cast<Group>().Skip(1).First(g => g.Success).Value;
-
 	[Fact]
 	public void SectionPageListsTypesHotListAndPagesPrograms()
 	{
-		int s = Section("分页区", 1), t = Type("分页类", s), t2 = Type("兄弟类", s);
-		for (int i = 1; i <= 11; i++) Program("分页程序" + i.ToString("00"), s, t, i, $"date('now','localtime','-{i} day')");
+		int s = site.Section("分页区", 1), t = site.Type("分页类", s), t2 = site.Type("兄弟类", s);
+		for (int i = 1; i <= 11; i++) site.Program("分页程序" + i.ToString("00"), s, t, i, $"date('now','localtime','-{i} day')");
 		var b = site.Browser();
 		string page = b.Get($"softlist.aspx?sortid={s}");
 		Assert.Contains("<h3>分页区</h3>", page);
@@ -30,7 +21,7 @@ public class Public001Tests(Site001 site)
 		Assert.Contains("分页程序01", page);
 		Assert.DoesNotContain("分页程序11</a></td><td>", page);
 		Assert.Contains("共2页", page);
-		b.Post(new(), PagerTarget(page, 2));
+		b.Post(new(), b.Link("[2]"));
 		Assert.Contains("分页程序11</a></td><td>", b.Page);
 		Assert.Contains("第2页", b.Page);
 	}
@@ -38,8 +29,8 @@ public class Public001Tests(Site001 site)
 	[Fact]
 	public void TypePageShowsNamesSiblingsAndPrograms()
 	{
-		int s = Section("类型页区", 1), t = Type("类型页类", s), t2 = Type("类型页兄弟", s), other = Type("别的类", s);
-		int p = Program("类型页程序", s, t), q = Program("兄弟程序", s, t2);
+		int s = site.Section("类型页区", 1), t = site.Type("类型页类", s), t2 = site.Type("类型页兄弟", s), other = site.Type("别的类", s);
+		int p = site.Program("类型页程序", s, t), q = site.Program("兄弟程序", s, t2);
 		string page = site.Browser().Get($"sort_list.aspx?sortid={t}");
 		Assert.Contains($"<a href='softlist.aspx?sortid={s}'>类型页区</a> &gt; 类型页类", page);
 		Assert.Contains($"sort_list.aspx?sortid={t2}", page);
@@ -50,8 +41,8 @@ public class Public001Tests(Site001 site)
 	[Fact]
 	public void ProgramPageShowsFieldsIntroductionAndDownloadLinks()
 	{
-		int s = Section("程序页区", 1), t = Type("程序页类", s), p = Program("程序页程序", s, t);
-		int a = Insert($"insert into down_addr(down_text,dwon_addr,from_softid) values('镜像一','http://127.0.0.1/a.zip',{p})");
+		int s = site.Section("程序页区", 1), t = site.Type("程序页类", s), p = site.Program("程序页程序", s, t);
+		int a = site.Insert($"insert into down_addr(down_text,dwon_addr,from_softid) values('镜像一','http://127.0.0.1/a.zip',{p})");
 		string page = site.Browser().Get($"show.aspx?id={p}");
 		Assert.Contains("<th colspan=2>程序页程序</th>", page);
 		Assert.Contains("2MB", page);
@@ -59,7 +50,7 @@ public class Public001Tests(Site001 site)
 		Assert.Contains($"<a href='down.aspx?id={a}'>镜像一</a>", page);
 		Assert.Contains("show_address", page);
 
-		int none = Program("无地址程序", s, t);
+		int none = site.Program("无地址程序", s, t);
 		Assert.DoesNotContain("id=\"show_address\"", site.Browser().Get($"show.aspx?id={none}"));
 	}
 
@@ -70,7 +61,7 @@ public class Public001Tests(Site001 site)
 		var closed = new TcpListener(IPAddress.Loopback, 0); closed.Start(); int closedPort = ((IPEndPoint)closed.LocalEndpoint).Port; closed.Stop();
 		try
 		{
-			int s = Section("检测区", 1), t = Type("检测类", s), p = Program("检测程序", s, t);
+			int s = site.Section("检测区", 1), t = site.Type("检测类", s), p = site.Program("检测程序", s, t);
 			site.Sql($"insert into down_addr(down_text,dwon_addr,from_softid) values('开着','http://127.0.0.1:{((IPEndPoint)open.LocalEndpoint).Port}/a.zip',{p}),('关着','http://127.0.0.1:{closedPort}/b.zip',{p})");
 			var b = site.Browser();
 			b.Get($"show.aspx?id={p}");
@@ -84,7 +75,7 @@ public class Public001Tests(Site001 site)
 	[Fact]
 	public void ReportingABrokenDownloadAppendsTheReasonOnce()
 	{
-		int s = Section("报错区", 1), t = Type("报错类", s), p = Program("报错程序", s, t);
+		int s = site.Section("报错区", 1), t = site.Type("报错类", s), p = site.Program("报错程序", s, t);
 		var b = site.Browser();
 		b.Get($"show.aspx?id={p}");
 		b.Post(new() { ["RadioButtonList1"] = "0", ["senderror"] = "报告错误" });
@@ -98,8 +89,8 @@ public class Public001Tests(Site001 site)
 	[Fact]
 	public void DownloadFromTheProgramPageCountsAndRedirects()
 	{
-		int s = Section("下载区", 1), t = Type("下载类", s), p = Program("下载程序", s, t);
-		int a = Insert($"insert into down_addr(down_text,dwon_addr,from_softid) values('主站','http://127.0.0.1/get.zip',{p})");
+		int s = site.Section("下载区", 1), t = site.Type("下载类", s), p = site.Program("下载程序", s, t);
+		int a = site.Insert($"insert into down_addr(down_text,dwon_addr,from_softid) values('主站','http://127.0.0.1/get.zip',{p})");
 		var b = site.Browser();
 		Assert.Contains("对不起,您无权限下载", b.Get($"down.aspx?id={a}"));
 		Assert.Equal("0", site.Sql($"select downcount from soft where id={p}"));
@@ -113,8 +104,8 @@ public class Public001Tests(Site001 site)
 	[Fact]
 	public void SearchFindsSoftwareAndArticlesAndChecksItsForm()
 	{
-		int s = Section("搜索区", 1), t = Type("搜索类", s), p = Program("搜索目标程序", s, t);
-		int sa = Section("搜索文章区", 2), a = Article("搜索目标文章", sa);
+		int s = site.Section("搜索区", 1), t = site.Type("搜索类", s), p = site.Program("搜索目标程序", s, t);
+		int sa = site.Section("搜索文章区", 2), a = site.Article("搜索目标文章", sa);
 		var b = site.Browser();
 		b.Get("search.aspx?keyword=" + Uri.EscapeDataString("目标") + "&search_type=1");
 		Assert.Contains($"<a href='show.aspx?id={p}'>搜索<font color='#FF0000'>目标</font>程序</a>", b.Page);
@@ -139,22 +130,22 @@ public class Public001Tests(Site001 site)
 	[Fact]
 	public void ArticleListPagesArticlesWithHotAndRecommendedLists()
 	{
-		int s = Section("文章列表区", 2);
-		for (int i = 1; i <= 11; i++) Article("列表文章" + i.ToString("00"), s);
+		int s = site.Section("文章列表区", 2);
+		for (int i = 1; i <= 11; i++) site.Article("列表文章" + i.ToString("00"), s);
 		site.Sql($"update article set iscmd=1, look_count=100000 where article_name='列表文章05'");
 		var b = site.Browser();
 		string page = b.Get($"article.aspx?typeid={s}");
 		Assert.Contains("<h3>文章列表区</h3>", page);
 		Assert.Contains("共2页", page);
 		Assert.Matches("<b>热门文章</b><br>.*列表文章05.*<b>推荐文章</b><br>.*列表文章05", page);
-		b.Post(new(), PagerTarget(page, 2));
+		b.Post(new(), b.Link("[2]"));
 		Assert.Contains("第2页", b.Page);
 	}
 
 	[Fact]
 	public void ArticlePageCountsViewsTakesRepliesAndHidesTheSidebar()
 	{
-		int s = Section("文章页区", 2), a = Article("文章页文章", s);
+		int s = site.Section("文章页区", 2), a = site.Article("文章页文章", s);
 		var b = site.Browser();
 		string page = b.Get($"article_show.aspx?id={a}");
 		Assert.Contains("<h3>文章页文章</h3>", page);
@@ -171,7 +162,7 @@ public class Public001Tests(Site001 site)
 		b.Post(new() { ["body"] = "再来", ["Button1"] = "回复" });
 		Assert.Contains("系统怀疑你灌水", b.Page);
 
-		int a2 = Article("锁定文章", s);
+		int a2 = site.Article("锁定文章", s);
 		site.Sql("insert into lockip(ip) values('127.0.0.1')");
 		try
 		{

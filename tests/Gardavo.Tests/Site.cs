@@ -44,6 +44,22 @@ public abstract class Site : IDisposable
 
 	public Browser Browser() => new Browser(Url);
 
+	/// A browser signed in on down_admin/default.aspx.
+	public Browser Admin(string name = "admin", string password = "admin")
+	{
+		var b = Browser();
+		b.Get("down_admin/default.aspx");
+		b.Post(new() { ["name"] = name, ["pwd"] = password, ["login"] = "登录" });
+		return b;
+	}
+
+	public int Insert(string sql) => int.Parse(Sql(sql + "; select last_insert_rowid();"));
+	public int Section(string name, int typeid) => Insert($"insert into sorts(sort,typeid,typename,listid,state) values('{name}',{typeid},'x',9,3)");
+	public int Type(string name, int sort) => Insert($"insert into type_sort(type_name,from_sortid) values('{name}',{sort})");
+	public int Program(string name, int sort, int type, int downs = 0, string day = "date('now','localtime','-1 day')") =>
+		Insert($"insert into soft(soft_names,from_sortid,from_type,typeid,addtime,downcount,softsize,soft_garde,soft_introduce) values('{name}',{sort},'t',{type},{day}||' 00:00:00',{downs},'2MB','3star.gif','[b]介绍[/b]')");
+	public int Article(string name, int sort) => Insert($"insert into article(article_name,article_body,from_sortid,addtime,difficulty) values('{name}','正文[i]斜体[/i]',{sort},datetime('now','localtime','-1 day'),'2star.gif')");
+
 	static void Copy(string from, string to)
 	{
 		Directory.CreateDirectory(to);
@@ -95,6 +111,18 @@ public class Browser
 		foreach (var kv in fields) form[kv.Key] = kv.Value;
 		Response = http.PostAsync(path ?? current, new FormUrlEncodedContent(form)).Result;
 		return Page = Response.Content.ReadAsStringAsync().Result;
+	}
+
+	/// The postback target of the link or grid button showing `text`, in the first table row that contains `row`.
+	public string Link(string text, string row = "")
+	{
+		foreach (var tr in Page.Split("<tr"))
+		{
+			if (!tr.Contains(row)) continue;
+			var m = Regex.Match(tr, @"__doPostBack\((?:&#39;|')([^&']+)(?:&#39;|'),(?:&#39;|')(?:&#39;|')\)""[^>]*>" + Regex.Escape(text) + "</a>");
+			if (m.Success) return m.Groups[1].Value;
+		}
+		throw new Exception($"no link {text} in a row with {row}: {Page}");
 	}
 
 	/// An ImageButton's click: name.x and name.y.
