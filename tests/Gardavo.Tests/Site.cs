@@ -125,6 +125,20 @@ public class Browser
 		throw new Exception($"no link {text} in a row with {row}: {Page}");
 	}
 
+	/// Posts the form back as multipart/form-data with one file.
+	public string Upload(Dictionary<string, string> fields, string fileField, string fileName, string contentType, byte[] data)
+	{
+		var form = new MultipartFormDataContent();
+		foreach (Match m in Regex.Matches(Page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+			if (!fields.ContainsKey(m.Groups[1].Value)) fields[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
+		foreach (var kv in fields) form.Add(new StringContent(kv.Value), kv.Key);
+		var file = new ByteArrayContent(data);
+		file.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue(contentType);
+		form.Add(file, fileField, fileName);
+		Response = http.PostAsync(current, form).Result;
+		return Page = Response.Content.ReadAsStringAsync().Result;
+	}
+
 	/// An ImageButton's click: name.x and name.y.
 	public string Click(string image, Dictionary<string, string> fields)
 	{

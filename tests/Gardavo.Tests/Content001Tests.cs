@@ -1,0 +1,204 @@
+using System.Text.RegularExpressions;
+
+namespace Gardavo.Tests;
+
+/// The 001 admin pages of articles, replies, IP locks, settings, static pages, the log and the database.
+[Collection("001")]
+public class Content001Tests(Site001 site)
+{
+	string Read(string path) => File.ReadAllText(Path.Combine(site.Root, path));
+
+	[Fact]
+	public void AddingAnArticleStoresItEncodedAndRefusesBadTitles()
+	{
+		int s = site.Section("新文章区", 2);
+		var b = site.Admin();
+		b.Get("down_admin/add_article.aspx");
+		b.Post(new() { ["article_sort"] = s.ToString(), ["article_name"] = "新文章", ["article_garde"] = "3", ["body"] = "甲&乙\r\n丙", ["add_arti"] = "保存" });
+		Assert.Equal($"{s}|3star.gif|甲&amp;乙<br>丙|0", site.Sql("select from_sortid,difficulty,article_body,look_count from article where article_name='新文章'"));
+		b.Post(new() { ["article_sort"] = s.ToString(), ["article_name"] = "新文章", ["article_garde"] = "3", ["body"] = "x", ["add_arti"] = "保存" });
+		Assert.Contains("此文章名已存在", b.Page);
+		b.Post(new() { ["article_sort"] = s.ToString(), ["article_name"] = "百分之%", ["article_garde"] = "3", ["body"] = "x", ["add_arti"] = "保存" });
+		Assert.Contains("标题中含有非法字符", b.Page);
+		Assert.Equal("1", site.Sql("select count(*) from article where article_name in ('新文章','百分之%')"));
+	}
+
+	[Fact]
+	public void ArticleListSearchesPagesAndDeletesWithReplies()
+	{
+		int s = site.Section("文章管理区", 2);
+		for (int i = 0; i < 11; i++) site.Article("管理文章" + i.ToString("00"), s);
+		site.Sql($"insert into revert(fromid,retime,ip,rebody) select id,datetime('now'),'1.1.1.1','r' from article where from_sortid={s}");
+		var b = site.Admin();
+		b.Get("down_admin/admin_article.aspx");
+		b.Post(new(), b.Link("2"));
+		Assert.Contains("<span>2</span>", b.Page);
+		b.Get("down_admin/admin_article.aspx");
+		b.Post(new() { ["article_sort"] = s.ToString(), ["keyword"] = "管理文章", ["add_article"] = "搜索" });
+		Assert.Contains("<font color='#FF0000'>管理文章</font>00", b.Page);
+		b.Post(new(), b.Link("删除", "</font>00"));
+		Assert.Equal("0|0", site.Sql($"select (select count(*) from article where article_name='管理文章00'),(select count(*) from revert where fromid not in (select id from article))"));
+
+		b.Post(new() { ["article_sort"] = s.ToString(), ["keyword"] = "管理文章", ["add_article"] = "搜索" });
+		b.Post(new() { ["selectall"] = "全选" });
+		var ticks = Regex.Matches(b.Page, "name=\"(allsoft\\$[^\"]+\\$selects)\" checked=\"checked\"|checked=\"checked\" name=\"(allsoft\\$[^\"]+\\$selects)\"|name=\"(allsoft\\$[^\"]+\\$selects)\"[^>]*checked").Select(m => m.Groups.Values.Skip(1).First(g => g.Success).Value).ToList();
+		Assert.True(ticks.Count >= 10);
+		var del = ticks.ToDictionary(k => k, k => "on"); del["deleteall"] = "删除所选";
+		b.Post(del);
+		Assert.Equal("0|0", site.Sql($"select (select count(*) from article where from_sortid={s} and article_name<'管理文章11'),(select count(*) from revert where fromid not in (select id from article))"));
+	}
+
+	[Fact]
+	public void EditingAndRecommendingAnArticle()
+	{
+		int s = site.Section("编辑文章区", 2), a = site.Article("待编辑文章", s);
+		site.Sql($"update article set article_body='一&amp;二<br>三' where id={a}");
+		var b = site.Admin();
+		b.Get($"down_admin/edit_article.aspx?id={a}");
+		Assert.Contains("value=\"待编辑文章\"", b.Page);
+		Assert.Contains("一&amp;二\r\n三</textarea>", b.Page);
+		b.Post(new() { ["article_sort"] = s.ToString(), ["article_name"] = "已编辑文章", ["article_garde"] = "5", ["body"] = "新正文", ["add_arti"] = "保存" });
+		Assert.Contains("文章编辑成功", b.Page);
+		Assert.Equal("已编辑文章|新正文|5star.gif", site.Sql($"select article_name,article_body,difficulty from article where id={a}"));
+
+		b.Get($"down_admin/commend.aspx?id={a}");
+		b.Post(new() { ["RadioButtonList1"] = "1" }, "RadioButtonList1$0");
+		Assert.Equal("1", site.Sql($"select iscmd from article where id={a}"));
+		b.Post(new() { ["RadioButtonList1"] = "0" }, "RadioButtonList1$1");
+		Assert.Equal("0", site.Sql($"select iscmd from article where id={a}"));
+	}
+
+	[Fact]
+	public void RepliesAreSearchedAndDeleted()
+	{
+		int s = site.Section("回复区", 2), a = site.Article("回复文章", s);
+		site.Sql($"insert into revert(fromid,retime,ip,rebody) values({a},datetime('now'),'1.1.1.1','回复甲'),({a},datetime('now'),'1.1.1.1','回复乙'),({a},datetime('now'),'1.1.1.1','回复丙')");
+		var b = site.Admin();
+		b.Get("down_admin/admin_refer.aspx");
+		b.Post(new() { ["keyword"] = "回复", ["add_article"] = "搜索" });
+		Assert.Contains("回复甲", b.Page);
+		b.Post(new(), b.Link("删除", "回复甲"));
+		Assert.Equal("0", site.Sql("select count(*) from revert where rebody='回复甲'"));
+		b.Post(new() { ["keyword"] = "回复", ["add_article"] = "搜索" });
+		b.Post(new() { ["selectall"] = "全选" });
+		var ticks = Regex.Matches(b.Page, "name=\"(allrevert\\$[^\"]+\\$selects)\"").Select(m => m.Groups[1].Value).ToList();
+		var del = ticks.ToDictionary(k => k, k => "on"); del["deleteall"] = "删除所选";
+		b.Post(del);
+		Assert.Equal("0", site.Sql($"select count(*) from revert where fromid={a}"));
+	}
+
+	[Fact]
+	public void IpLocksAreAddedListedAndDeleted()
+	{
+		var b = site.Admin();
+		b.Get("down_admin/lockip.aspx");
+		b.Post(new() { ["ipaddress"] = "10.9.8.7", ["add_ip"] = "锁定" });
+		Assert.Equal("1", site.Sql("select count(*) from lockip where ip='10.9.8.7'"));
+		Assert.Contains("10.9.8.7", b.Page);
+		b.Post(new() { ["ipaddress"] = "10.9.8.7", ["add_ip"] = "锁定" });
+		Assert.Contains("此 IP 已被锁定", b.Page);
+		b.Post(new() { ["ipaddress"] = "10.9.8", ["add_ip"] = "锁定" });
+		Assert.Contains("IP 格式不正确", b.Page);
+		Assert.Equal("1", site.Sql("select count(*) from lockip where ip like '10.9.8%'"));
+		b.Post(new(), b.Link("删除", "10.9.8.7"));
+		Assert.Equal("0", site.Sql("select count(*) from lockip where ip='10.9.8.7'"));
+
+		try
+		{
+			b.Post(new() { ["ipaddress"] = "127.0.0.1", ["add_ip"] = "锁定" });
+			b.Get("down_admin/admin_sort.aspx");
+			Assert.Contains("window.location.href='../error.htm'", b.Page);
+		}
+		finally { site.Sql("delete from lockip where ip='127.0.0.1'"); }
+	}
+
+	[Fact]
+	public void SiteSettingsAreSavedAndWritten()
+	{
+		var b = site.Admin();
+		b.Get("down_admin/admin_basic.aspx");
+		Assert.Contains("value=\"软件下载站\"", b.Page);
+		b.Post(new(), "up_logo");
+		b.Upload(new() { ["upload"] = "上传LOGO" }, "upfile", "logo2.png", "image/png", new byte[] { 137, 80, 78, 71 });
+		Assert.True(File.Exists(Path.Combine(site.Root, "upimg/logo2.png")));
+		Assert.Contains("value=\"logo2.png\"", b.Page);
+		b.Post(new(), "up_logo");
+		b.Upload(new() { ["upload"] = "上传LOGO" }, "upfile", "notes.txt", "text/plain", new byte[] { 65 });
+		Assert.Contains("上传的并非图片", b.Page);
+		Assert.False(File.Exists(Path.Combine(site.Root, "upimg/notes.txt")));
+
+		b.Get("down_admin/admin_basic.aspx");
+		var form = new Dictionary<string, string> { ["webname"] = "http://site.local/", ["email"] = "me@site.local", ["thisname"] = "新站名", ["LOGO"] = "logo2.png", ["BANNER"] = "b.gif",
+			["affiche"] = "新的公告", ["QQ"] = "123", ["tel"] = "456", ["wel_word"] = "你好", ["up_basic"] = "保存" };
+		b.Post(form);
+		Assert.Contains("编辑成功", b.Page);
+		Assert.Contains("<thisname>新站名</thisname>", Read("basic.xml"));
+		Assert.Contains("电话：456 E-mail：me@site.local QQ:123<br> 你好", Read("foot.ascx"));
+		Assert.Contains("upimg/logo2.png", Read("top.ascx"));
+		Assert.Contains("../upimg/logo2.png", Read("down_admin/top.ascx"));
+		string home = site.Browser().Get("index.aspx");
+		Assert.Contains("新的公告", home);
+		Assert.Contains("AddFavorite('http://site.local/',%20'新站名')", home);
+	}
+
+	[Fact]
+	public void StaticPagesAreStoredAndWritten()
+	{
+		var b = site.Admin();
+		foreach (var (page, file, row) in new[] { ("edit_about", "about.htm", 0), ("edit_annou", "announce.htm", 1), ("edit_upload", "upload.htm", 2), ("edit_AD", "AD_about.htm", 3), ("edit_error", "error.htm", 4) })
+		{
+			b.Get($"down_admin/{page}.aspx");
+			b.Post(new() { ["body"] = $"{page}的[b]内容[/b]", ["updates"] = "保存" });
+			Assert.Contains($"{page}的<b>内容</b>", Read(file));
+			b.Get($"down_admin/{page}.aspx");
+			Assert.Contains($"{page}的[b]内容[/b]</textarea>", b.Page);
+		}
+		Assert.Contains("edit_about的[b]内容[/b]", Read("down_admin/foot_data.xml"));
+
+		b.Get("down_admin/edit_searchwd.aspx");
+		b.Post(new() { ["keywords"] = "下载,软件", ["description"] = "描述", ["hidewords"] = "隐藏", ["title_words"] = "标题词", ["updata"] = "保存" });
+		Assert.Contains("<title>标题词</title>", Read("search_word.htm"));
+		Assert.Contains("<!--隐藏-->", Read("search_word.htm"));
+		Assert.Contains("<keywords>下载,软件</keywords>", Read("down_admin/foot_data.xml"));
+	}
+
+	[Fact]
+	public void SignInLogIsShownAndCleared()
+	{
+		var b = site.Admin();
+		b.Get("down_admin/log_look.aspx");
+		Assert.Contains("使用合法用户名:admin登陆成功", b.Page);
+		b.Post(new() { ["clear_log"] = "清空日志" });
+		Assert.DoesNotContain("登陆成功", b.Page);
+		Assert.EndsWith("开始统计:", Read("down_admin/log.txt").Trim());
+	}
+
+	[Fact]
+	public void DatabaseIsBackedUpOfferedAndDeleted()
+	{
+		var b = site.Admin();
+		b.Get("down_admin/database.aspx");
+		Assert.Contains("当前数据库名称:gardavo.mdb", b.Page);
+		b.Post(new() { ["backto"] = "备份数据库" });
+		Assert.Contains("备份成功", b.Page);
+		string backup = Path.Combine(site.Root, "data/backdata/backdata.mdb");
+		Assert.Equal(new FileInfo(site.Db).Length, new FileInfo(backup).Length);
+		b.Get("down_admin/database.aspx");
+		Assert.Contains("<a href=../data/backdata/backdata.mdb>数据库下载</a>", b.Page);
+		Assert.Matches("disabled=\"disabled\"[^>]*backto|backto[^>]*disabled=\"disabled\"", b.Page);
+		Assert.Equal(System.Net.HttpStatusCode.OK, new HttpClient().GetAsync(site.Url + "data/backdata/backdata.mdb").Result.StatusCode);
+		b.Post(new() { ["deldata"] = "删除备份" });
+		Assert.Contains("删除成功", b.Page);
+		Assert.False(File.Exists(backup));
+	}
+
+	[Fact]
+	public void ServerCheckAndAdRotatorOpen()
+	{
+		var b = site.Admin();
+		b.Get("down_admin/server_check.aspx");
+		Assert.Matches("服务器端口:</td><td>[0-9]+</td>", b.Page);
+		b.Get("down_admin/admin_adrotator.aspx");
+		Assert.Equal(System.Net.HttpStatusCode.OK, b.Response.StatusCode);
+	}
+}
