@@ -19,7 +19,7 @@ case "$conn" in
   *'|DataDirectory|'*) db=$root/App_Data/$(echo "$conn" | sed 's/.*|DataDirectory|\([^;]*\).*/\1/') ;;
   *) db=$root/$conn ;;
 esac
-if [ ! -f "$db" ]; then mkdir -p "$(dirname "$db")"; sqlite3 "$db" < "$dir/schema.sql"; fi
+if [ ! -f "$db" ]; then mkdir -p "$(dirname "$db")"; (cd "$here" && sqlite3 "$db" < "$dir/schema.sql"); fi
 
 run=$(mktemp -d /tmp/gardavo-run.XXXXXX)
 cat > "$run/nginx.conf" <<CONF

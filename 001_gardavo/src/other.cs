@@ -1,28 +1,14 @@
 using System;
-using System.Configuration;
-using System.Data.OleDb;
 using System.Text.RegularExpressions;
 using System.Web;
 
 namespace gardavo
 {
 	/// <summary>
-	/// other 的摘要说明：页面共用的 IP、编号检查与 UBB 代码转换。
+	/// other 的摘要说明：页面共用的 IP、编号检查与 UBB 代码转换(两个版本共用,数据库部分各在 other_data.cs)。
 	/// </summary>
-	public class other : checkpass.sessionpass
+	public partial class other : checkpass.sessionpass
 	{
-		/// IP 是否已被锁定(lockip 表)
-		public bool check_ip(string ip)
-		{
-			OleDbConnection Con=new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source="+HttpContext.Current.Server.MapPath("~/"+ConfigurationSettings.AppSettings["SqlConn"]));
-			OleDbCommand cmd=new OleDbCommand("select id from lockip where ip=?",Con);
-			cmd.Parameters.Add(new OleDbParameter("ip",ip));
-			Con.Open();
-			bool locked=cmd.ExecuteReader().Read();
-			Con.Close();
-			return locked;
-		}
-
 		public string getip()
 		{
 			return HttpContext.Current.Request.UserHostAddress;

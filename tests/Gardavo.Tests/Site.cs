@@ -79,6 +79,10 @@ public class Site001 : Site { public Site001() : base("001", "001_gardavo/src", 
 
 [CollectionDefinition("001")] public class Collection001 : ICollectionFixture<Site001> { }
 
+public class Site003 : Site { public Site003() : base("003", "003_gardavo/src/gardavo", "App_Data/gardavo.mdf") { } }
+
+[CollectionDefinition("003")] public class Collection003 : ICollectionFixture<Site003> { }
+
 /// A browser of one visitor: keeps the session cookie and posts forms back with their hidden fields.
 public class Browser
 {

@@ -1,0 +1,5 @@
+<%@ Control Language="c#" AutoEventWireup="false" Inherits="lorravio.search" %>
+<asp:TextBox id="key_word" runat="server" />
+<asp:DropDownList id="search_type" runat="server"><asp:ListItem Value="1">软件</asp:ListItem><asp:ListItem Value="2">文章</asp:ListItem></asp:DropDownList>
+<asp:ImageButton id="search1" runat="server" ImageUrl="images/search.gif" AlternateText="搜索" />
+<asp:CustomValidator id="Cv_id" runat="server" ErrorMessage="关键字不能含有%或," />
