@@ -50,7 +50,7 @@ http {
 }
 CONF
 cd "$root"
-MONO_IOMAP=all fastcgi-mono-server4 /applications=/:"$root" /socket=unix:"$run/fcgi.sock" > "$run/mono.log" 2>&1 &
+TMPDIR="$run" MONO_IOMAP=all fastcgi-mono-server4 /applications=/:"$root" /socket=unix:"$run/fcgi.sock" > "$run/mono.log" 2>&1 &
 mono_pid=$!
 nginx -c "$run/nginx.conf" &
 nginx_pid=$!

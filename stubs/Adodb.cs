@@ -39,9 +39,8 @@ namespace ADODB
 		DataTable rows;
 		public void Open(object source, object activeConnection, CursorTypeEnum cursorType, LockTypeEnum lockType, int options)
 		{
-			var reader = new SqlCommand((string)source, ((Connection)activeConnection).Sql).ExecuteReader();
-			rows = new DataTable();
-			rows.Load(reader);
+			int affected;
+			rows = new SqlCommand((string)source, ((Connection)activeConnection).Sql).Run(0, 0, out affected)[0];
 		}
 
 		public void Save(object destination, PersistFormatEnum format)

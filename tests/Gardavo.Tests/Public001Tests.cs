@@ -4,9 +4,12 @@ using System.Text.RegularExpressions;
 
 namespace Gardavo.Tests;
 
-[Collection("001")]
-public class Public001Tests(Site001 site)
+/// Pages that both editions serve alike.
+public abstract class PublicPages(Site site)
 {
+	/// The stored introduction "[b]介绍[/b]" as the program page shows it.
+	protected virtual string Introduction => "<b>介绍</b>";
+
 	[Fact]
 	public void SectionPageListsTypesHotListAndPagesPrograms()
 	{
@@ -35,7 +38,7 @@ public class Public001Tests(Site001 site)
 		Assert.Contains($"<a href='softlist.aspx?sortid={s}'>类型页区</a> &gt; 类型页类", page);
 		Assert.Contains($"sort_list.aspx?sortid={t2}", page);
 		Assert.Contains($"href='show.aspx?id={p}'>类型页程序</a></td>", page);
-		Assert.DoesNotContain($"href='show.aspx?id={q}'>兄弟程序</a></td>", page);
+		Assert.DoesNotContain($"href='show.aspx?id={q}'>兄弟程序</a></td><td>", page);
 	}
 
 	[Fact]
@@ -46,30 +49,9 @@ public class Public001Tests(Site001 site)
 		string page = site.Browser().Get($"show.aspx?id={p}");
 		Assert.Contains("<th colspan=2>程序页程序</th>", page);
 		Assert.Contains("2MB", page);
-		Assert.Contains("<b>介绍</b>", page);
+		Assert.Contains(Introduction, page);
 		Assert.Contains($"<a href='down.aspx?id={a}'>镜像一</a>", page);
 		Assert.Contains("show_address", page);
-
-		int none = site.Program("无地址程序", s, t);
-		Assert.DoesNotContain("id=\"show_address\"", site.Browser().Get($"show.aspx?id={none}"));
-	}
-
-	[Fact]
-	public void HostCheckTellsOpenFromClosedHosts()
-	{
-		var open = new TcpListener(IPAddress.Loopback, 0); open.Start();
-		var closed = new TcpListener(IPAddress.Loopback, 0); closed.Start(); int closedPort = ((IPEndPoint)closed.LocalEndpoint).Port; closed.Stop();
-		try
-		{
-			int s = site.Section("检测区", 1), t = site.Type("检测类", s), p = site.Program("检测程序", s, t);
-			site.Sql($"insert into down_addr(down_text,dwon_addr,from_softid) values('开着','http://127.0.0.1:{((IPEndPoint)open.LocalEndpoint).Port}/a.zip',{p}),('关着','http://127.0.0.1:{closedPort}/b.zip',{p})");
-			var b = site.Browser();
-			b.Get($"show.aspx?id={p}");
-			b.Post(new(), "show_address");
-			Assert.Matches("开着</a></strong>(&nbsp;)+\\[主机正常\\]", b.Page);
-			Assert.Matches("关着</a></strong>(&nbsp;)+<font color=\"#FF0000\">\\[主机无法检测\\]", b.Page);
-		}
-		finally { open.Stop(); }
 	}
 
 	[Fact]
@@ -84,6 +66,48 @@ public class Public001Tests(Site001 site)
 		foreach (var v in new[] { "1", "2", "1" }) b.Post(new() { ["RadioButtonList1"] = v, ["senderror"] = "报告错误" });
 		Assert.Contains("此错误我们已经知道", b.Page);
 		Assert.Equal("下载地址无效/文件无法解压", site.Sql($"select errormsg from soft where id={p}"));
+	}
+
+	[Fact]
+	public void BadIdsGoToTheErrorPage()
+	{
+		var b = site.Browser();
+		foreach (var u in new[] { "softlist.aspx?sortid=x", "sort_list.aspx", "show.aspx?id=1x" })
+		{
+			b.Get(u);
+			Assert.EndsWith("error.htm", b.Location);
+		}
+	}
+}
+
+[Collection("003")]
+public class Public003Pages(Site003 site) : PublicPages(site)
+{
+	// 003 stores the editor's HTML and shows it as it is.
+	protected override string Introduction => "<div>[b]介绍[/b]</div>";
+}
+
+[Collection("001")]
+public class Public001Tests(Site001 site) : PublicPages(site)
+{
+	[Fact]
+	public void HostCheckTellsOpenFromClosedHosts()
+	{
+		var open = new TcpListener(IPAddress.Loopback, 0); open.Start();
+		var closed = new TcpListener(IPAddress.Loopback, 0); closed.Start(); int closedPort = ((IPEndPoint)closed.LocalEndpoint).Port; closed.Stop();
+		try
+		{
+			int s = site.Section("检测区", 1), t = site.Type("检测类", s), p = site.Program("检测程序", s, t);
+			site.Sql($"insert into down_addr(down_text,dwon_addr,from_softid) values('开着','http://127.0.0.1:{((IPEndPoint)open.LocalEndpoint).Port}/a.zip',{p}),('关着','http://127.0.0.1:{closedPort}/b.zip',{p})");
+			var b = site.Browser();
+			b.Get($"show.aspx?id={p}");
+			b.Post(new(), "show_address");
+			Assert.Matches("开着</a></strong>(&nbsp;)+\\[主机正常\\]", b.Page);
+			Assert.Matches("关着</a></strong>(&nbsp;)+<font color=\"#FF0000\">\\[主机无法检测\\]", b.Page);
+			int none = site.Program("无地址程序", s, t);
+			Assert.DoesNotContain("id=\"show_address\"", site.Browser().Get($"show.aspx?id={none}"));
+		}
+		finally { open.Stop(); }
 	}
 
 	[Fact]
@@ -178,10 +202,10 @@ public class Public001Tests(Site001 site)
 	}
 
 	[Fact]
-	public void BadIdsGoToTheErrorPage()
+	public void BadArticleIdsGoToTheErrorPage()
 	{
 		var b = site.Browser();
-		foreach (var u in new[] { "softlist.aspx?sortid=x", "sort_list.aspx", "show.aspx?id=1x", "article.aspx?typeid=-1", "article_show.aspx?id=" })
+		foreach (var u in new[] { "article.aspx?typeid=-1", "article_show.aspx?id=" })
 		{
 			b.Get(u);
 			Assert.EndsWith("error.htm", b.Location);

@@ -25,7 +25,7 @@ public abstract class Site : IDisposable
 		using var http = new HttpClient();
 		for (int i = 0; i < 120; i++)
 		{
-			try { if (http.GetAsync(Url + "error.htm").Result.IsSuccessStatusCode) return; } catch { }
+			try { if (http.GetAsync(Url + "index.aspx").Result.IsSuccessStatusCode) return; } catch { }
 			Thread.Sleep(500);
 		}
 		throw new Exception("site did not start: " + proc.StandardError.ReadToEnd());

@@ -1,0 +1,1 @@
+<%@ Page Language="c#" AutoEventWireup="false" Inherits="lorravio.writexml" ContentType="text/xml" %>
