@@ -1,9 +1,11 @@
 namespace Gardavo.Tests;
 
-/// The 001 admin pages of sign-in, sections, types and software.
-[Collection("001")]
-public class Admin001Tests(Site001 site)
+/// The admin pages of sign-in, sections, types and software, alike in both editions.
+public abstract class AdminPages(Site site)
 {
+	/// 001 deletes a type's programs with it; 003 deletes the type alone.
+	protected virtual bool TypeDeleteTakesItsPrograms => true;
+
 	string Log => File.ReadAllText(Path.Combine(site.Root, "down_admin/log.txt"));
 
 	[Fact]
@@ -147,7 +149,7 @@ public class Admin001Tests(Site001 site)
 		int t = int.Parse(site.Sql($"select id from type_sort where from_sortid={s} and type_name='改名分类'"));
 		site.Program("随分类删除", s, t);
 		b.Post(new(), b.Link("删除", "改名分类"));
-		Assert.Equal("0|0", site.Sql($"select (select count(*) from type_sort where id={t}),(select count(*) from soft where typeid={t})"));
+		Assert.Equal(TypeDeleteTakesItsPrograms ? "0|0" : "0|1", site.Sql($"select (select count(*) from type_sort where id={t}),(select count(*) from soft where typeid={t})"));
 
 		for (int i = 0; i < 20; i++) site.Type("满" + i, s);
 		b.Get($"down_admin/frame_type.aspx?id={s}");
@@ -159,6 +161,60 @@ public class Admin001Tests(Site001 site)
 		Assert.Contains("文章类栏目暂不开放分类", b.Get($"down_admin/admin_type.aspx?id={a}"));
 	}
 
+	[Fact]
+	public void DownloadAddressesAreAddedEditedAndDeleted()
+	{
+		int s = site.Section("地址区", 1), t = site.Type("地址类", s), p = site.Program("地址软件", s, t);
+		var b = site.Admin();
+		b.Get($"down_admin/add_downaddr.aspx?id={p}");
+		b.Post(new() { ["text1"] = "电信下载", ["down_head"] = "ftp://", ["web_address"] = "files.local/a.zip", ["add_address"] = "添加地址" });
+		Assert.Equal("电信下载|ftp://files.local/a.zip", site.Sql($"select down_text,dwon_addr from down_addr where from_softid={p}"));
+
+		b.Post(new(), b.Link("编辑", "电信下载"));
+		b.Post(new(), b.Link("取消"));
+		Assert.DoesNotContain("Textbox2", b.Page);
+		b.Post(new(), b.Link("编辑", "电信下载"));
+		string box = System.Text.RegularExpressions.Regex.Match(b.Page, "name=\"(addrlist\\$[^\"]+\\$)Textbox2\"").Groups[1].Value;
+		b.Post(new() { [box + "Textbox2"] = "网通下载", [box + "Textbox1"] = "http://files.local/b.zip" }, b.Link("更新"));
+		Assert.Equal("网通下载|http://files.local/b.zip", site.Sql($"select down_text,dwon_addr from down_addr where from_softid={p}"));
+		b.Post(new(), b.Link("删除", "网通下载"));
+		Assert.Equal("0", site.Sql($"select count(*) from down_addr where from_softid={p}"));
+	}
+
+	[Fact]
+	public void RecommendingAProgramSetsAndClearsIt()
+	{
+		int s = site.Section("推荐区", 1), t = site.Type("推荐类", s), p = site.Program("推荐软件", s, t);
+		var b = site.Admin();
+		b.Get($"down_admin/cmdsoft.aspx?id={p}");
+		b.Post(new() { ["RadioButtonList1"] = "1" }, "RadioButtonList1$0");
+		Assert.Equal("1", site.Sql($"select iscmd from soft where id={p}"));
+		Assert.Contains("推荐软件</a>", site.Browser().Get("index.aspx").Split("推荐下载")[1]);
+		b.Post(new() { ["RadioButtonList1"] = "0" }, "RadioButtonList1$1");
+		Assert.Equal("0", site.Sql($"select iscmd from soft where id={p}"));
+	}
+
+	[Fact]
+	public void BrokenDownloadReportsAreFixedOrDeleted()
+	{
+		int s = site.Section("报错管理区", 1), t = site.Type("报错管理类", s);
+		int fixd = site.Program("待修复软件", s, t), gone = site.Program("待删除软件", s, t), ok = site.Program("正常软件", s, t);
+		site.Sql($"update soft set errormsg='下载地址无效' where id in ({fixd},{gone}); insert into down_addr(down_text,dwon_addr,from_softid) values('a','b',{gone})");
+		var b = site.Admin();
+		b.Get("down_admin/error_soft.aspx");
+		Assert.Contains("待修复软件", b.Page);
+		Assert.DoesNotContain("正常软件", b.Page);
+		b.Post(new(), b.Link("已修复", "待修复软件"));
+		Assert.Equal("", site.Sql($"select errormsg from soft where id={fixd}"));
+		Assert.DoesNotContain("待修复软件", b.Page);
+		b.Post(new(), b.Link("删除", "待删除软件"));
+		Assert.Equal("0|0", site.Sql($"select (select count(*) from soft where id={gone}),(select count(*) from down_addr where from_softid={gone})"));
+	}
+}
+
+[Collection("001")]
+public class Admin001Tests(Site001 site) : AdminPages(site)
+{
 	[Fact]
 	public void AddingAProgramStoresItsFields()
 	{
@@ -182,26 +238,6 @@ public class Admin001Tests(Site001 site)
 
 		int empty = site.Section("无分类区", 1);
 		Assert.Contains($"window.location.href='admin_type.aspx?id={empty}'", b.Get($"down_admin/add_soft.aspx?id={empty}"));
-	}
-
-	[Fact]
-	public void DownloadAddressesAreAddedEditedAndDeleted()
-	{
-		int s = site.Section("地址区", 1), t = site.Type("地址类", s), p = site.Program("地址软件", s, t);
-		var b = site.Admin();
-		b.Get($"down_admin/add_downaddr.aspx?id={p}");
-		b.Post(new() { ["text1"] = "电信下载", ["down_head"] = "ftp://", ["web_address"] = "files.local/a.zip", ["add_address"] = "添加地址" });
-		Assert.Equal("电信下载|ftp://files.local/a.zip", site.Sql($"select down_text,dwon_addr from down_addr where from_softid={p}"));
-
-		b.Post(new(), b.Link("编辑", "电信下载"));
-		b.Post(new(), b.Link("取消"));
-		Assert.DoesNotContain("Textbox2", b.Page);
-		b.Post(new(), b.Link("编辑", "电信下载"));
-		string box = System.Text.RegularExpressions.Regex.Match(b.Page, "name=\"(addrlist\\$[^\"]+\\$)Textbox2\"").Groups[1].Value;
-		b.Post(new() { [box + "Textbox2"] = "网通下载", [box + "Textbox1"] = "http://files.local/b.zip" }, b.Link("更新"));
-		Assert.Equal("网通下载|http://files.local/b.zip", site.Sql($"select down_text,dwon_addr from down_addr where from_softid={p}"));
-		b.Post(new(), b.Link("删除", "网通下载"));
-		Assert.Equal("0", site.Sql($"select count(*) from down_addr where from_softid={p}"));
 	}
 
 	[Fact]
@@ -258,34 +294,114 @@ public class Admin001Tests(Site001 site)
 		Assert.Contains("window.location.href=\"admin_soft.aspx\"", b.Page);
 		Assert.Equal($"已编辑软件|{s2}|编辑类二|{t2}|9MB|2026-11-30 00:00:00", site.Sql($"select soft_names,from_sortid,from_type,typeid,softsize,addtime from soft where id={p}"));
 	}
+}
+
+[Collection("003")]
+public class Admin003Tests(Site003 site) : AdminPages(site)
+{
+	protected override bool TypeDeleteTakesItsPrograms => false;
 
 	[Fact]
-	public void RecommendingAProgramSetsAndClearsIt()
+	public void TheFirstSectionOfAKindCanBeAdded()
 	{
-		int s = site.Section("推荐区", 1), t = site.Type("推荐类", s), p = site.Program("推荐软件", s, t);
+		site.Sql("delete from sorts where typeid=2");
 		var b = site.Admin();
-		b.Get($"down_admin/cmdsoft.aspx?id={p}");
-		b.Post(new() { ["RadioButtonList1"] = "1" }, "RadioButtonList1$0");
-		Assert.Equal("1", site.Sql($"select iscmd from soft where id={p}"));
-		Assert.Contains("推荐软件</a>", site.Browser().Get("index.aspx").Split("推荐下载")[1]);
-		b.Post(new() { ["RadioButtonList1"] = "0" }, "RadioButtonList1$1");
-		Assert.Equal("0", site.Sql($"select iscmd from soft where id={p}"));
+		b.Get("down_admin/admin_sort.aspx");
+		b.Post(new() { ["sort_name"] = "首个文章栏目", ["type1"] = "2", ["add_sort"] = "添加栏目" });
+		Assert.Equal("2|1", site.Sql("select typeid,listid from sorts where sort='首个文章栏目'"));
 	}
 
 	[Fact]
-	public void BrokenDownloadReportsAreFixedOrDeleted()
+	public void TypesAreServedAsXml()
 	{
-		int s = site.Section("报错管理区", 1), t = site.Type("报错管理类", s);
-		int fixd = site.Program("待修复软件", s, t), gone = site.Program("待删除软件", s, t), ok = site.Program("正常软件", s, t);
-		site.Sql($"update soft set errormsg='下载地址无效' where id in ({fixd},{gone}); insert into down_addr(down_text,dwon_addr,from_softid) values('a','b',{gone})");
+		int s = site.Section("XML类型区", 1), t = site.Type("XML类型", s);
+		string xml = site.Admin().Get($"down_admin/write_xml.aspx?id={s}");
+		Assert.Matches($"<row>\\s*<id>{t}</id>\\s*<type_name>XML类型</type_name>\\s*</row>", xml);
+	}
+
+	[Fact]
+	public void AddingAProgramStoresItsFieldsAndUpload()
+	{
+		int s = site.Section("三号添加区", 1), t = site.Type("三号添加类", s);
 		var b = site.Admin();
-		b.Get("down_admin/error_soft.aspx");
-		Assert.Contains("待修复软件", b.Page);
-		Assert.DoesNotContain("正常软件", b.Page);
-		b.Post(new(), b.Link("已修复", "待修复软件"));
-		Assert.Equal("", site.Sql($"select errormsg from soft where id={fixd}"));
-		Assert.DoesNotContain("待修复软件", b.Page);
-		b.Post(new(), b.Link("删除", "待删除软件"));
-		Assert.Equal("0|0", site.Sql($"select (select count(*) from soft where id={gone}),(select count(*) from down_addr where from_softid={gone})"));
+		b.Get("down_admin/add_soft.aspx");
+		var form = new Dictionary<string, string>
+		{
+			["soft_sort"] = s.ToString(), ["sortvalue"] = t.ToString(), ["sorttext"] = "三号添加类", ["softname"] = "三号软件", ["softsize"] = "5MB", ["add_time"] = "12/02/2026",
+			["soft_garde"] = "2", ["system_set$0"] = "Win9x", ["show_addr"] = "demo.local", ["language"] = "英文", ["frame"] = "乙", ["soft_mode"] = "免费", ["password"] = "",
+			["test_out"] = "国产软件", ["Body1"] = "<p>简介</p>", ["addsoft"] = "保存",
+		};
+		b.Upload(new(form), "upload", "setup.zip", "application/zip", new byte[] { 80, 75, 3, 4 });
+		int id = int.Parse(site.Sql("select id from soft where soft_names='三号软件'"));
+		Assert.Contains($"window.location.href='add_downaddr.aspx?id={id}'", b.Page);
+		Assert.Equal($"{s}|三号添加类|{t}|2026-12-02 00:00:00|5MB|2star.gif|Win9x|http://demo.local|<p>简介</p>",
+			site.Sql($"select from_sortid,from_type,typeid,addtime,softsize,soft_garde,system_set,show_addr,soft_introduce from soft where id={id}"));
+		Assert.Equal("1", site.Sql($"select soft_count from type_sort where id={t}"));
+		Assert.Equal("本地下载|down/setup.zip", site.Sql($"select down_text,dwon_addr from down_addr where from_softid={id}"));
+		Assert.True(File.Exists(Path.Combine(site.Root, "down/setup.zip")));
+
+		b.Get("down_admin/add_soft.aspx");
+		b.Upload(new(form), "upload", "again.zip", "application/zip", new byte[] { 1 });
+		Assert.Contains("此程序名已经存在", b.Page);
+		Assert.Equal("1", site.Sql("select count(*) from soft where soft_names='三号软件'"));
+	}
+
+	[Fact]
+	public void ProgramListSearchesPagesAndDeletes()
+	{
+		int s = site.Section("三号列表区", 1), t = site.Type("三号列表类", s), t2 = site.Type("三号列表类二", s);
+		for (int i = 0; i < 11; i++) site.Program("三号列表" + i.ToString("00"), s, t);
+		int other = site.Program("三号另类", s, t2);
+		var b = site.Admin();
+		b.Get("down_admin/admin_soft.aspx");
+		b.Post(new(), b.Link("[2]"));
+		Assert.Contains("第2页", b.Page);
+		b.Get("down_admin/admin_soft.aspx");
+		b.Post(new() { ["keyword"] = "三号", ["sort_list"] = s.ToString(), ["type_list"] = "0", ["sortvalue"] = t.ToString(), ["soft_list"] = "搜索" });
+		string first = System.Text.RegularExpressions.Regex.Match(b.Page, "三号</font>列表[0-9]{2}").Value;
+		Assert.NotEqual("", first);
+		Assert.DoesNotContain("另类", b.Page);
+		b.Post(new(), b.Link("编辑", first));
+		Assert.Matches("edit_soft.aspx\\?id=[0-9]+$", b.Location);
+
+		b.Get("down_admin/admin_soft.aspx");
+		b.Post(new() { ["keyword"] = "三号列表", ["sort_list"] = "0", ["type_list"] = "0", ["sortvalue"] = "0", ["soft_list"] = "搜索" });
+		first = System.Text.RegularExpressions.Regex.Match(b.Page, "三号列表</font>[0-9]{2}").Value;
+		b.Post(new(), b.Link("删除", first));
+		Assert.Equal("0", site.Sql($"select count(*) from soft where soft_names='{first.Replace("</font>", "")}'"));
+		var ticks = System.Text.RegularExpressions.Regex.Matches(b.Page, "name=\"(allsoft\\$[^\"]+\\$selects)\"").Select(m => m.Groups[1].Value).ToList();
+		var del = ticks.ToDictionary(k => k, k => "on"); del["delall"] = "删除所选";
+		b.Post(del);
+		Assert.Equal("0|1", site.Sql($"select (select count(*) from soft where soft_names like '三号列表%'),(select count(*) from soft where id={other})"));
+	}
+
+	[Fact]
+	public void EditingAProgramShowsAndSavesItsValues()
+	{
+		int s = site.Section("三号编辑区", 1), t = site.Type("三号编辑类", s), p = site.Program("三号待编辑", s, t);
+		site.Sql($"update soft set soft_introduce='<p>旧简介</p>' where id={p}");
+		var b = site.Admin();
+		b.Get($"down_admin/edit_soft.aspx?id={p}");
+		Assert.Contains("value=\"三号待编辑\"", b.Page);
+		Assert.Contains("&lt;p&gt;旧简介&lt;/p&gt;</textarea>", b.Page);
+		b.Post(new() { ["softname"] = "三号已编辑", ["soft_sort1"] = s.ToString(), ["softtype"] = t.ToString(), ["softsize"] = "7MB", ["add_time"] = "11/29/2026", ["Body1"] = "<p>新简介</p>", ["addsoft"] = "保存" });
+		Assert.Equal("三号已编辑|7MB|2026-11-29 00:00:00|<p>新简介</p>", site.Sql($"select soft_names,softsize,addtime,soft_introduce from soft where id={p}"));
+	}
+
+	[Fact]
+	public void BuildingTheHomePageListsNewestProgramsAndArticles()
+	{
+		int s = site.Section("首页构建区", 1), t = site.Type("首页构建类", s), p = site.Program("构建软件", s, t);
+		int a = site.Section("首页文章构建区", 2), art = site.Article("构建文章", a);
+		site.Sql($"update article set look_count=999999, iscmd=1 where id={art}");
+		var b = site.Admin();
+		b.Get("down_admin/Buildindex.aspx");
+		Assert.Contains("更新成功", b.Page);
+		string home = site.Browser().Get("index.aspx");
+		Assert.Contains("首页构建区</Th>", home);
+		Assert.Contains($"show.aspx?id={p}", home);
+		Assert.Contains($"article.aspx?typeid={a}", home);
+		string side = File.ReadAllText(Path.Combine(site.Root, "leftarticle.ascx"));
+		Assert.Matches($"热门文章.*article_show.aspx\\?id={art}.*推荐文章.*article_show.aspx\\?id={art}", side);
 	}
 }

@@ -121,6 +121,7 @@ namespace gardavo.down_admin
             if (sortvalue.Value.ToString() != "0")
                 sql += " and a.typeid=" + int.Parse(sortvalue.Value);
             sql += " order by a.addtime desc";
+            ds = new DataSet();
             Cmd = new SqlDataAdapter(sql, Con);
             if (keyword.Text.Trim() != "")
                 Cmd.SelectCommand.Parameters.AddWithValue("@keyword", "%" + keyword.Text.Trim() + "%");

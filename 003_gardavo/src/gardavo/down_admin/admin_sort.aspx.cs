@@ -296,7 +296,7 @@ namespace gardavo.down_admin
 				Con.Open();
 				dr=cmd.ExecuteReader();
 				dr.Read();
-				int lis=System.Convert.ToInt32(dr[0])+1;
+				int lis=(dr.IsDBNull(0)?0:System.Convert.ToInt32(dr[0]))+1;
 				dr.Close();
 				sql="insert into sorts(sort,typeid,typename,listid,state) values(@sort,"+typeid+",@typename,"+lis+",3)";
 				cmd=new SqlCommand(sql,Con);

@@ -1,0 +1,4 @@
+<%@ Page Language="c#" AutoEventWireup="false" Inherits="gardavo.down_admin.exit" %>
+<html><head><meta http-equiv="Content-Type" content="text/html; charset=utf-8"><title>管理</title></head>
+<body><form runat="server">
+</form></body></html>
