@@ -28,7 +28,8 @@ public abstract class Site : IDisposable
 			try { if (http.GetAsync(Url + "index.aspx").Result.IsSuccessStatusCode) return; } catch { }
 			Thread.Sleep(500);
 		}
-		throw new Exception("site did not start: " + proc.StandardError.ReadToEnd());
+		Dispose();
+		throw new Exception("site did not start");
 	}
 
 	public readonly string Db;
