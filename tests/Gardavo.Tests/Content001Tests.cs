@@ -2,10 +2,15 @@ using System.Text.RegularExpressions;
 
 namespace Gardavo.Tests;
 
-/// The 001 admin pages of articles, replies, IP locks, settings, static pages, the log and the database.
-[Collection("001")]
-public class Content001Tests(Site001 site)
+/// The admin pages of articles, replies, IP locks, settings, static pages, the log and the database.
+public abstract class ContentPages(Site site)
 {
+	/// The article body box: a TextBox in 001, the FreeTextBox in 003.
+	protected virtual string BodyField => "body";
+	/// How the edit page shows the stored body "一&amp;二<br>三": 001 decodes it, 003 shows it as stored.
+	protected virtual string StoredBodyInTheEditBox => "一&amp;二\r\n三</textarea>";
+	protected virtual bool ArticleListHasSelectAll => true;
+
 	string Read(string path) => File.ReadAllText(Path.Combine(site.Root, path));
 
 	[Fact]
@@ -14,11 +19,11 @@ public class Content001Tests(Site001 site)
 		int s = site.Section("新文章区", 2);
 		var b = site.Admin();
 		b.Get("down_admin/add_article.aspx");
-		b.Post(new() { ["article_sort"] = s.ToString(), ["article_name"] = "新文章", ["article_garde"] = "3", ["body"] = "甲&乙\r\n丙", ["add_arti"] = "保存" });
+		b.Post(new() { ["article_sort"] = s.ToString(), ["article_name"] = "新文章", ["article_garde"] = "3", [BodyField] = "甲&乙\r\n丙", ["add_arti"] = "保存" });
 		Assert.Equal($"{s}|3star.gif|甲&amp;乙<br>丙|0", site.Sql("select from_sortid,difficulty,article_body,look_count from article where article_name='新文章'"));
-		b.Post(new() { ["article_sort"] = s.ToString(), ["article_name"] = "新文章", ["article_garde"] = "3", ["body"] = "x", ["add_arti"] = "保存" });
+		b.Post(new() { ["article_sort"] = s.ToString(), ["article_name"] = "新文章", ["article_garde"] = "3", [BodyField] = "x", ["add_arti"] = "保存" });
 		Assert.Contains("此文章名已存在", b.Page);
-		b.Post(new() { ["article_sort"] = s.ToString(), ["article_name"] = "百分之%", ["article_garde"] = "3", ["body"] = "x", ["add_arti"] = "保存" });
+		b.Post(new() { ["article_sort"] = s.ToString(), ["article_name"] = "百分之%", ["article_garde"] = "3", [BodyField] = "x", ["add_arti"] = "保存" });
 		Assert.Contains("标题中含有非法字符", b.Page);
 		Assert.Equal("1", site.Sql("select count(*) from article where article_name in ('新文章','百分之%')"));
 	}
@@ -40,8 +45,8 @@ public class Content001Tests(Site001 site)
 		Assert.Equal("0|0", site.Sql($"select (select count(*) from article where article_name='管理文章00'),(select count(*) from revert where fromid not in (select id from article))"));
 
 		b.Post(new() { ["article_sort"] = s.ToString(), ["keyword"] = "管理文章", ["add_article"] = "搜索" });
-		b.Post(new() { ["selectall"] = "全选" });
-		var ticks = Regex.Matches(b.Page, "name=\"(allsoft\\$[^\"]+\\$selects)\" checked=\"checked\"|checked=\"checked\" name=\"(allsoft\\$[^\"]+\\$selects)\"|name=\"(allsoft\\$[^\"]+\\$selects)\"[^>]*checked").Select(m => m.Groups.Values.Skip(1).First(g => g.Success).Value).ToList();
+		if (ArticleListHasSelectAll) b.Post(new() { ["selectall"] = "全选" });
+		var ticks = Regex.Matches(b.Page, "name=\"(allsoft\\$[^\"]+\\$selects)\"" + (ArticleListHasSelectAll ? "[^>]*checked" : "")).Select(m => m.Groups[1].Value).ToList();
 		Assert.True(ticks.Count >= 10);
 		var del = ticks.ToDictionary(k => k, k => "on"); del["deleteall"] = "删除所选";
 		b.Post(del);
@@ -56,8 +61,8 @@ public class Content001Tests(Site001 site)
 		var b = site.Admin();
 		b.Get($"down_admin/edit_article.aspx?id={a}");
 		Assert.Contains("value=\"待编辑文章\"", b.Page);
-		Assert.Contains("一&amp;二\r\n三</textarea>", b.Page);
-		b.Post(new() { ["article_sort"] = s.ToString(), ["article_name"] = "已编辑文章", ["article_garde"] = "5", ["body"] = "新正文", ["add_arti"] = "保存" });
+		Assert.Contains(StoredBodyInTheEditBox, b.Page);
+		b.Post(new() { ["article_sort"] = s.ToString(), ["article_name"] = "已编辑文章", ["article_garde"] = "5", [BodyField] = "新正文", ["add_arti"] = "保存" });
 		Assert.Contains("文章编辑成功", b.Page);
 		Assert.Equal("已编辑文章|新正文|5star.gif", site.Sql($"select article_name,article_body,difficulty from article where id={a}"));
 
@@ -174,6 +179,20 @@ public class Content001Tests(Site001 site)
 	}
 
 	[Fact]
+	public void ServerCheckAndAdRotatorOpen()
+	{
+		var b = site.Admin();
+		b.Get("down_admin/server_check.aspx");
+		Assert.Matches("服务器端口:</td><td>[0-9]+</td>", b.Page);
+		b.Get("down_admin/admin_adrotator.aspx");
+		Assert.Equal(System.Net.HttpStatusCode.OK, b.Response.StatusCode);
+	}
+}
+
+[Collection("001")]
+public class Content001Tests(Site001 site) : ContentPages(site)
+{
+	[Fact]
 	public void DatabaseIsBackedUpOfferedAndDeleted()
 	{
 		var b = site.Admin();
@@ -191,14 +210,48 @@ public class Content001Tests(Site001 site)
 		Assert.Contains("删除成功", b.Page);
 		Assert.False(File.Exists(backup));
 	}
+}
+
+[Collection("003")]
+public class Content003Tests(Site003 site) : ContentPages(site)
+{
+	protected override string BodyField => "Body1";
+	protected override string StoredBodyInTheEditBox => "一&amp;amp;二&lt;br&gt;三</textarea>";
+	protected override bool ArticleListHasSelectAll => false;
 
 	[Fact]
-	public void ServerCheckAndAdRotatorOpen()
+	public void AnArticleBodyWithServerTagsIsRefused()
 	{
+		int s = site.Section("标签文章区", 2);
 		var b = site.Admin();
-		b.Get("down_admin/server_check.aspx");
-		Assert.Matches("服务器端口:</td><td>[0-9]+</td>", b.Page);
-		b.Get("down_admin/admin_adrotator.aspx");
-		Assert.Equal(System.Net.HttpStatusCode.OK, b.Response.StatusCode);
+		b.Get("down_admin/add_article.aspx");
+		b.Post(new() { ["article_sort"] = s.ToString(), ["article_name"] = "带标签文章", ["article_garde"] = "1", ["Body1"] = "<% x %>", ["add_arti"] = "保存" });
+		Assert.Contains("正文中含有非法字符", b.Page);
+		Assert.Equal("0", site.Sql("select count(*) from article where article_name='带标签文章'"));
+	}
+
+	[Fact]
+	public void DatabaseIsBackedUpRestoredAndDeleted()
+	{
+		string backup = Path.Combine(site.Root, "down_admin/backdata/backdata.bak");
+		var b = site.Admin();
+		b.Get("down_admin/database.aspx");
+		b.Post(new() { ["backto"] = "备份数据库" });
+		Assert.Contains("备份成功", b.Page);
+		Assert.True(File.Exists(backup));
+		b.Get("down_admin/database.aspx");
+		Assert.Contains("当前数据库名称:backdata.bak", b.Page);
+		Assert.Contains("<a href='backdata/backdata.bak'>数据库下载</a>", b.Page);
+		Assert.Equal(System.Net.HttpStatusCode.OK, new HttpClient().GetAsync(site.Url + "down_admin/backdata/backdata.bak").Result.StatusCode);
+
+		int s = site.Section("还原后消失区", 1), t = site.Type("还原后消失类", s), p = site.Program("还原后消失", s, t);
+		b.Post(new() { ["Button1"] = "还原数据库" });
+		Assert.Contains("还原成功", b.Page);
+		Assert.Equal("0", site.Sql($"select count(*) from soft where id={p}"));
+
+		b.Get("down_admin/database.aspx");
+		b.Post(new() { ["deldata"] = "删除备份" });
+		Assert.Contains("删除成功", b.Page);
+		Assert.False(File.Exists(backup));
 	}
 }

@@ -8,6 +8,6 @@
 <asp:CustomValidator id="Cv_id" runat="server" ErrorMessage="标题有误" /><br>
 难度: <asp:DropDownList id="article_garde" runat="server"><asp:ListItem Value="1">一星</asp:ListItem><asp:ListItem Value="2">二星</asp:ListItem><asp:ListItem Value="3">三星</asp:ListItem><asp:ListItem Value="4">四星</asp:ListItem><asp:ListItem Value="5">五星</asp:ListItem></asp:DropDownList><br>
 正文: <FTB:FreeTextBox id="Body1" runat="server" /><br>
-<asp:CustomValidator id="Customvalidator1" runat="server" ErrorMessage="正文不能含有&lt;%" /><br>
+<asp:CustomValidator id="Customvalidator1" runat="server" ErrorMessage="正文中含有非法字符" /><br>
 <asp:Button id="add_arti" runat="server" Text="保存" />
 </form></body></html>
