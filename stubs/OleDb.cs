@@ -60,7 +60,7 @@ namespace System.Data.OleDb
 
 		SqliteCommand Make()
 		{
-			if (Connection == null || Connection.Lite == null) throw new InvalidOperationException("ExecuteReader 要求已打开且可用的连接。");
+			if (Connection == null || Connection.Lite == null) throw new InvalidOperationException("ExecuteReader requires an open and available Connection.");
 			var cmd = Connection.Lite.CreateCommand();
 			cmd.CommandText = Stubs.Lite.Translate(CommandText, true);
 			Parameters.Bind(cmd);

@@ -91,6 +91,7 @@ public abstract class AdminPages(Site site)
 		Assert.Contains("有非法字符", b.Page);
 		Assert.Equal("0", site.Sql("select count(*) from sorts where sort='管理 栏目'"));
 
+		Assert.Contains("onclick=\"return confirm(&#39;您确认要删除此栏目?&#39;);\"", b.Page);
 		b.Post(new(), b.Link("编辑", "管理栏目"));
 		Assert.Contains("name=\"sortlist$", b.Page);
 		b.Post(new(), b.Link("取消"));
@@ -104,7 +105,7 @@ public abstract class AdminPages(Site site)
 		int id = int.Parse(site.Sql("select id from sorts where sort='改名栏目'"));
 		Assert.Contains($"href='softlist.aspx?sortid={id}'>改名栏目</A>", File.ReadAllText(Path.Combine(site.Root, "top.ascx")));
 		Assert.Contains($"href='../softlist.aspx?sortid={id}'>改名栏目</A>", File.ReadAllText(Path.Combine(site.Root, "down_admin/top.ascx")));
-		Assert.Contains("改名栏目</A>", site.Browser().Get("index.aspx"));
+		Assert.Contains("改名栏目</A>", site.Browser().GetUntil("index.aspx", "改名栏目</A>"));
 
 		site.Type("留下的类", id);
 		b.Get("down_admin/admin_sort.aspx");
@@ -397,7 +398,7 @@ public class Admin003Tests(Site003 site) : AdminPages(site)
 		var b = site.Admin();
 		b.Get("down_admin/Buildindex.aspx");
 		Assert.Contains("更新成功", b.Page);
-		string home = site.Browser().Get("index.aspx");
+		string home = site.Browser().GetUntil("index.aspx", "首页构建区</Th>");
 		Assert.Contains("首页构建区</Th>", home);
 		Assert.Contains($"show.aspx?id={p}", home);
 		Assert.Contains($"article.aspx?typeid={a}", home);

@@ -141,7 +141,7 @@ public abstract class ContentPages(Site site)
 		Assert.Contains("电话：456 E-mail：me@site.local QQ:123<br> 你好", Read("foot.ascx"));
 		Assert.Contains("upimg/logo2.png", Read("top.ascx"));
 		Assert.Contains("../upimg/logo2.png", Read("down_admin/top.ascx"));
-		string home = site.Browser().Get("index.aspx");
+		string home = site.Browser().GetUntil("index.aspx", "新站名");
 		Assert.Contains("新的公告", home);
 		Assert.Contains("AddFavorite('http://site.local/',%20'新站名')", home);
 	}

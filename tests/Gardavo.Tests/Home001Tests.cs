@@ -35,3 +35,21 @@ public class Home001Tests(Site001 site)
 		Assert.Contains("关键字不能含有%或,", b.Page);
 	}
 }
+
+[Collection("001")]
+public class Update001Tests(Site001 site)
+{
+	[Fact]
+	public void UpdateCreatesTheMoneyTableOnceThroughTheDsnDatabase()
+	{
+		var b = site.Browser();
+		b.Get("update.aspx");
+		b.Post(new() { ["Button1"] = "建表" });
+		Assert.DoesNotContain("Exception", b.Page);
+		string money = Path.Combine(site.Root, "App_Data/money.mdf");
+		var p = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("sqlite3", new[] { money, "insert into money(student_id,all_money,pay_money,derate_money) values(1,100,30,20); select owe_money from money;" }) { RedirectStandardOutput = true });
+		Assert.Equal("50", p.StandardOutput.ReadToEnd().Trim());
+		b.Post(new() { ["Button1"] = "建表" });
+		Assert.Contains("table money already exists", b.Page);
+	}
+}

@@ -106,6 +106,13 @@ public class Browser
 		return Page = Response.Content.ReadAsStringAsync().Result;
 	}
 
+	/// Gets the page until it contains the text (a control rewritten on disk is recompiled a moment later).
+	public string GetUntil(string path, string text)
+	{
+		for (int i = 0; i < 40 && !Get(path).Contains(text); i++) Thread.Sleep(250);
+		return Page;
+	}
+
 	/// Posts the current page's form back: its hidden fields, the given fields, and __EVENTTARGET if given.
 	public string Post(Dictionary<string, string> fields, string eventTarget = null, string path = null)
 	{
