@@ -145,6 +145,24 @@ namespace Stubs
 		}
 	}
 
+	/// The connection both stand-ins share: SQLite on the database file, open between Open and Close.
+	public class LiteConnection
+	{
+		internal string File;
+		internal SqliteConnection Lite;
+		public void Open() { Close(); Lite = Stubs.Lite.Open(File); }
+		public void Close() { if (Lite != null) Lite.Dispose(); Lite = null; }
+
+		/// Runs the work on this connection, opening and closing it around the work when it is closed, as Fill does.
+		internal T Opened<T>(Func<T> work)
+		{
+			bool opened = Lite == null;
+			if (opened) Open();
+			try { return work(); }
+			finally { if (opened) Close(); }
+		}
+	}
+
 	/// A forward-only reader over result sets already read, so a page may leave it open.
 	public class RowReader : DbDataReader
 	{

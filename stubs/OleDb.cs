@@ -12,18 +12,14 @@ namespace System.Data.OleDb
 {
 	public enum OleDbType { Integer = 3, Date = 7, VarChar = 129, VarWChar = 202 }
 
-	public class OleDbConnection
+	public class OleDbConnection : LiteConnection
 	{
-		readonly string file;
-		internal SqliteConnection Lite;
 		public OleDbConnection(string connectionString)
 		{
 			foreach (string part in connectionString.Split(';'))
 				if (part.Trim().StartsWith("Data Source=", StringComparison.OrdinalIgnoreCase))
-					file = part.Substring(part.IndexOf('=') + 1).Trim();
+					File = part.Substring(part.IndexOf('=') + 1).Trim();
 		}
-		public void Open() { Close(); Lite = Stubs.Lite.Open(file); }
-		public void Close() { if (Lite != null) Lite.Dispose(); Lite = null; }
 	}
 
 	public class OleDbParameter
@@ -88,18 +84,14 @@ namespace System.Data.OleDb
 		public int Fill(DataSet ds, string table) { return Fill(ds, 0, 0, table); }
 		public int Fill(DataSet ds, int start, int max, string table)
 		{
-			var con = SelectCommand.Connection;
-			bool opened = con.Lite == null;
-			if (opened) con.Open();
-			try
+			return SelectCommand.Connection.Opened(() =>
 			{
 				DataTable t = ds.Tables[table];
 				int before = t == null ? 0 : t.Rows.Count;
 				t = SelectCommand.Load(start, max, t);
 				if (t.TableName != table) { t.TableName = table; ds.Tables.Add(t); }
 				return t.Rows.Count - before;
-			}
-			finally { if (opened) con.Close(); }
+			});
 		}
 	}
 }

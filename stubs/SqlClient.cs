@@ -13,10 +13,8 @@ using Stubs;
 
 namespace System.Data.SqlClient
 {
-	public class SqlConnection
+	public class SqlConnection : LiteConnection
 	{
-		internal readonly string File;
-		internal SqliteConnection Lite;
 		public readonly string Database;
 		public SqlConnection(string connectionString)
 		{
@@ -33,8 +31,6 @@ namespace System.Data.SqlClient
 				}
 			}
 		}
-		public void Open() { Close(); Lite = Stubs.Lite.Open(File); }
-		public void Close() { if (Lite != null) Lite.Dispose(); Lite = null; }
 	}
 
 	public class SqlParameter
@@ -183,10 +179,7 @@ namespace System.Data.SqlClient
 		public int Fill(DataSet ds, string table) { return Fill(ds, 0, 0, table); }
 		public int Fill(DataSet ds, int start, int max, string table)
 		{
-			var con = SelectCommand.Connection;
-			bool opened = con.Lite == null;
-			if (opened) con.Open();
-			try
+			return SelectCommand.Connection.Opened(() =>
 			{
 				int n, rows = 0;
 				var sets = SelectCommand.Run(start, max, out n);
@@ -194,12 +187,12 @@ namespace System.Data.SqlClient
 				{
 					string name = i == 0 ? table : table + i;
 					DataTable t = ds.Tables[name];
-					if (t == null) { sets[i].TableName = name; ds.Tables.Add(sets[i]); rows += sets[i].Rows.Count; }
-					else { foreach (DataRow r in sets[i].Rows) t.ImportRow(r); rows += sets[i].Rows.Count; }
+					if (t == null) { sets[i].TableName = name; ds.Tables.Add(sets[i]); }
+					else foreach (DataRow r in sets[i].Rows) t.ImportRow(r);
+					rows += sets[i].Rows.Count;
 				}
 				return rows;
-			}
-			finally { if (opened) con.Close(); }
+			});
 		}
 	}
 }

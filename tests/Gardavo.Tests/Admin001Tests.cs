@@ -268,9 +268,9 @@ public class Admin001Tests(Site001 site) : AdminPages(site)
 
 		b.Post(new() { ["keyword"] = "列表软件", ["sort_list"] = s.ToString(), ["type_list"] = "0", ["soft_list"] = "搜索" });
 		b.Post(new() { ["select_all"] = "全选" });
-		var ticks = System.Text.RegularExpressions.Regex.Matches(b.Page, "name=\"(allsoft\\$[^\"]+\\$selects)\"").Select(m => m.Groups[1].Value).ToList();
-		Assert.True(ticks.Count >= 2);
-		var del = ticks.ToDictionary(k => k, k => "on"); del["delall"] = "删除所选";
+		var del = b.Ticks("allsoft");
+		Assert.True(del.Count >= 2);
+		del["delall"] = "删除所选";
 		b.Post(del);
 		Assert.Equal("0|0|1", site.Sql($"select (select count(*) from soft where soft_names like '列表软件%'),(select count(*) from down_addr where dwon_addr='y'),(select count(*) from soft where id={other})"));
 	}
@@ -370,8 +370,7 @@ public class Admin003Tests(Site003 site) : AdminPages(site)
 		first = System.Text.RegularExpressions.Regex.Match(b.Page, "三号列表</font>[0-9]{2}").Value;
 		b.Post(new(), b.Link("删除", first));
 		Assert.Equal("0", site.Sql($"select count(*) from soft where soft_names='{first.Replace("</font>", "")}'"));
-		var ticks = System.Text.RegularExpressions.Regex.Matches(b.Page, "name=\"(allsoft\\$[^\"]+\\$selects)\"").Select(m => m.Groups[1].Value).ToList();
-		var del = ticks.ToDictionary(k => k, k => "on"); del["delall"] = "删除所选";
+		var del = b.Ticks("allsoft"); del["delall"] = "删除所选";
 		b.Post(del);
 		Assert.Equal("0|1", site.Sql($"select (select count(*) from soft where soft_names like '三号列表%'),(select count(*) from soft where id={other})"));
 	}

@@ -1,5 +1,3 @@
-using System.Text.RegularExpressions;
-
 namespace Gardavo.Tests;
 
 /// The admin pages of articles, replies, IP locks, settings, static pages, the log and the database.
@@ -46,9 +44,9 @@ public abstract class ContentPages(Site site)
 
 		b.Post(new() { ["article_sort"] = s.ToString(), ["keyword"] = "管理文章", ["add_article"] = "搜索" });
 		if (ArticleListHasSelectAll) b.Post(new() { ["selectall"] = "全选" });
-		var ticks = Regex.Matches(b.Page, "name=\"(allsoft\\$[^\"]+\\$selects)\"" + (ArticleListHasSelectAll ? "[^>]*checked" : "")).Select(m => m.Groups[1].Value).ToList();
-		Assert.True(ticks.Count >= 10);
-		var del = ticks.ToDictionary(k => k, k => "on"); del["deleteall"] = "删除所选";
+		var del = b.Ticks("allsoft", ArticleListHasSelectAll);
+		Assert.True(del.Count >= 10);
+		del["deleteall"] = "删除所选";
 		b.Post(del);
 		Assert.Equal("0|0", site.Sql($"select (select count(*) from article where from_sortid={s} and article_name<'管理文章11'),(select count(*) from revert where fromid not in (select id from article))"));
 	}
@@ -86,8 +84,7 @@ public abstract class ContentPages(Site site)
 		Assert.Equal("0", site.Sql("select count(*) from revert where rebody='回复甲'"));
 		b.Post(new() { ["keyword"] = "回复", ["add_article"] = "搜索" });
 		b.Post(new() { ["selectall"] = "全选" });
-		var ticks = Regex.Matches(b.Page, "name=\"(allrevert\\$[^\"]+\\$selects)\"").Select(m => m.Groups[1].Value).ToList();
-		var del = ticks.ToDictionary(k => k, k => "on"); del["deleteall"] = "删除所选";
+		var del = b.Ticks("allrevert"); del["deleteall"] = "删除所选";
 		b.Post(del);
 		Assert.Equal("0", site.Sql($"select count(*) from revert where fromid={a}"));
 	}

@@ -106,6 +106,10 @@ public class Browser
 		return Page = Response.Content.ReadAsStringAsync().Result;
 	}
 
+	/// The form fields that tick each row's "selects" box in a grid; only the boxes already ticked when checkedOnly.
+	public Dictionary<string, string> Ticks(string grid, bool checkedOnly = false) =>
+		Regex.Matches(Page, "name=\"(" + grid + "\\$[^\"]+\\$selects)\"" + (checkedOnly ? "[^>]*checked" : "")).ToDictionary(m => m.Groups[1].Value, m => "on");
+
 	/// Gets the page until it contains the text (a control rewritten on disk is recompiled a moment later).
 	public string GetUntil(string path, string text)
 	{
