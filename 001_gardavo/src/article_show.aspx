@@ -9,7 +9,9 @@
 <asp:Label id="article_body" runat="server" />
 <table width="100%"><%=retext%></table>
 <asp:TextBox id="body" runat="server" TextMode="MultiLine" Rows="5" Columns="60" />
+<asp:RequiredFieldValidator id="RequiredFieldValidator1" runat="server" ControlToValidate="body" ErrorMessage="回复内容不能为空" />
 <asp:Button id="Button1" runat="server" Text="回复" />
+<asp:ValidationSummary id="ValidationSummary1" runat="server" ShowMessageBox="True" ShowSummary="False" />
 </td><asp:Label id="Label1" runat="server" /></tr></table>
-<asp:LinkButton id="close2" runat="server">隐藏</asp:LinkButton>
+<asp:LinkButton id="close2" runat="server" CausesValidation="False">隐藏</asp:LinkButton>
 <uc:foot runat="server" /></form></body></html>

@@ -7,8 +7,10 @@
 <asp:TextBox id="key_word" runat="server" />
 <asp:DropDownList id="search_type" runat="server" AutoPostBack="True"><asp:ListItem Value="0">-请选择-</asp:ListItem><asp:ListItem Value="1">软件</asp:ListItem><asp:ListItem Value="2">文章</asp:ListItem></asp:DropDownList>
 <asp:DropDownList id="d_sort" runat="server"><asp:ListItem Value="0">-请选择-</asp:ListItem></asp:DropDownList>
-<asp:ImageButton id="search" runat="server" ImageUrl="images/search.gif" AlternateText="搜索" />
+<asp:ImageButton id="search" runat="server" ImageUrl="images/search.gif" AlternateText="搜索" OnClientClick="return Page_ClientValidate();" />
+<asp:RequiredFieldValidator id="checkwd" runat="server" ControlToValidate="key_word" ErrorMessage="请输入关键字" />
 <asp:CustomValidator id="Cv_id" runat="server" ErrorMessage="关键字不能含有空格、,或%" />
+<asp:ValidationSummary id="show_error" runat="server" ShowMessageBox="True" ShowSummary="False" />
 <asp:CustomValidator id="Customvalidator1" runat="server" ErrorMessage="请选择搜索类型" />
 <asp:DataGrid id="softlist" runat="server" AutoGenerateColumns="False" Width="100%" Visible="False"><Columns>
 <asp:TemplateColumn HeaderText="软件名称"><ItemTemplate><a href='show.aspx?id=<%# DataBinder.Eval(Container.DataItem,"id") %>'><%# DataBinder.Eval(Container.DataItem,"soft_names") %></a></ItemTemplate></asp:TemplateColumn>

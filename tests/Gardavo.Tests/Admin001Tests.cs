@@ -228,6 +228,9 @@ public class Admin001Tests(Site001 site) : AdminPages(site)
 			["system_set$1"] = "WinXP", ["system_set$3"] = "Linux", ["show_addr"] = "demo.example", ["language"] = "简体中文", ["frame"] = "作者甲",
 			["soft_mode"] = "共享", ["password"] = "pw", ["test_out"] = "国外软件", ["body"] = "第一行\r\n[b]第二行[/b]", ["addsoft"] = "保存",
 		};
+		b.Post(new(form) { ["softsize"] = "" });
+		Assert.Contains("软件大小不能为空", b.Page);
+		Assert.Equal("0", site.Sql("select count(*) from soft where soft_names='新软件'"));
 		b.Post(form);
 		int id = int.Parse(site.Sql("select id from soft where soft_names='新软件'"));
 		Assert.Contains($"window.location.href='add_downaddr.aspx?id={id}'", b.Page);
@@ -291,6 +294,10 @@ public class Admin001Tests(Site001 site) : AdminPages(site)
 
 		b.Post(new() { ["soft_sort1"] = s2.ToString() }, "soft_sort1");
 		Assert.Contains($"<option value=\"{t2}\">编辑类二</option>", b.Page);
+		site.Program("已有软件", s, t);
+		b.Post(new() { ["softname"] = "已有软件", ["addsoft"] = "保存" });
+		Assert.Contains("此软件已存在", b.Page);
+		Assert.Equal("待编辑软件", site.Sql($"select soft_names from soft where id={p}"));
 		b.Post(new() { ["softname"] = "已编辑软件", ["soft_sort1"] = s2.ToString(), ["softtype"] = t2.ToString(), ["softsize"] = "9MB", ["add_time"] = "11/30/2026", ["addsoft"] = "保存" });
 		Assert.Contains("window.location.href=\"admin_soft.aspx\"", b.Page);
 		Assert.Equal($"已编辑软件|{s2}|编辑类二|{t2}|9MB|2026-11-30 00:00:00", site.Sql($"select soft_names,from_sortid,from_type,typeid,softsize,addtime from soft where id={p}"));
@@ -384,6 +391,10 @@ public class Admin003Tests(Site003 site) : AdminPages(site)
 		b.Get($"down_admin/edit_soft.aspx?id={p}");
 		Assert.Contains("value=\"三号待编辑\"", b.Page);
 		Assert.Contains("&lt;p&gt;旧简介&lt;/p&gt;</textarea>", b.Page);
+		site.Program("三号已有", s, t);
+		b.Post(new() { ["softname"] = "三号已有", ["addsoft"] = "保存" });
+		Assert.Contains("此软件已存在", b.Page);
+		Assert.Equal("三号待编辑", site.Sql($"select soft_names from soft where id={p}"));
 		b.Post(new() { ["softname"] = "三号已编辑", ["soft_sort1"] = s.ToString(), ["softtype"] = t.ToString(), ["softsize"] = "7MB", ["add_time"] = "11/29/2026", ["Body1"] = "<p>新简介</p>", ["addsoft"] = "保存" });
 		Assert.Equal("三号已编辑|7MB|2026-11-29 00:00:00|<p>新简介</p>", site.Sql($"select soft_names,softsize,addtime,soft_introduce from soft where id={p}"));
 	}
@@ -395,6 +406,7 @@ public class Admin003Tests(Site003 site) : AdminPages(site)
 		int a = site.Section("首页文章构建区", 2), art = site.Article("构建文章", a);
 		site.Sql($"update article set look_count=999999, iscmd=1 where id={art}");
 		var b = site.Admin();
+		Assert.Contains("<a href=\"Buildindex.aspx\" target=\"main\">", b.Page);
 		b.Get("down_admin/Buildindex.aspx");
 		Assert.Contains("更新成功", b.Page);
 		string home = site.Browser().GetUntil("index.aspx", "首页构建区</Th>");

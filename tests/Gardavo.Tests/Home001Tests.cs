@@ -22,7 +22,7 @@ public class Home001Tests(Site001 site)
 	}
 
 	[Fact]
-	public void HomeSearchRedirectsAndRefusesPercentOrComma()
+	public void HomeSearchRedirectsAndRefusesEmptyPercentOrComma()
 	{
 		var b = site.Browser();
 		b.Get("index.aspx");
@@ -33,6 +33,9 @@ public class Home001Tests(Site001 site)
 		b.Click("search", new() { ["key_word"] = "a,b", ["search_type"] = "1" });
 		Assert.Equal(200, (int)b.Response.StatusCode);
 		Assert.Contains("关键字不能含有%或,", b.Page);
+		b.Click("search", new() { ["key_word"] = "", ["search_type"] = "1" });
+		Assert.Null(b.Location);
+		Assert.Contains("请输入关键字", b.Page);
 	}
 }
 

@@ -27,7 +27,7 @@ public class Home003Tests(Site003 site)
 	}
 
 	[Fact]
-	public void SearchBoxRedirectsAndRefusesPercentOrComma()
+	public void SearchBoxRedirectsAndRefusesEmptyPercentOrComma()
 	{
 		var b = site.Browser();
 		b.Get("index.aspx");
@@ -37,5 +37,8 @@ public class Home003Tests(Site003 site)
 		b.Click("search$search1", new() { ["search$key_word"] = "a%b", ["search$search_type"] = "1" });
 		Assert.Null(b.Location);
 		Assert.Contains("关键字不能含有%或,", b.Page);
+		b.Click("search$search1", new() { ["search$key_word"] = "", ["search$search_type"] = "1" });
+		Assert.Null(b.Location);
+		Assert.Contains("请输入关键字", b.Page);
 	}
 }

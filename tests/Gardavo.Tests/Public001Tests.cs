@@ -142,6 +142,9 @@ public class Public001Tests(Site001 site) : PublicPages(site)
 
 		b.Click("search", new() { ["key_word"] = "目 标", ["search_type"] = "2", ["d_sort"] = sa.ToString() });
 		Assert.Contains("关键字不能含有空格", b.Page);
+		b.Click("search", new() { ["key_word"] = "", ["search_type"] = "2", ["d_sort"] = sa.ToString() });
+		Assert.Contains("请输入关键字", b.Page);
+		Assert.Null(b.Location);
 		b.Click("search", new() { ["key_word"] = "目标", ["search_type"] = "2", ["d_sort"] = sa.ToString() });
 		Assert.Equal($"/search.aspx?keyword=%e7%9b%ae%e6%a0%87&search_type=2&sortid={sa}", new Uri(new Uri(site.Url), b.Location).PathAndQuery, ignoreCase: true);
 

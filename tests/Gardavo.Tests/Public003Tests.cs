@@ -25,10 +25,12 @@ public class Public003Tests(Site003 site)
 		b.Get("search.aspx");
 		b.Click("search", new() { ["key_word"] = "目 标", ["search_type"] = "1", ["sortvalue"] = "0" });
 		Assert.Contains("关键字不能含有空格", b.Page);
+		b.Click("search", new() { ["key_word"] = "", ["search_type"] = "1", ["sortvalue"] = "0" });
+		Assert.Contains("请输入关键字", b.Page);
 		b.Click("search", new() { ["key_word"] = "目标", ["search_type"] = "0", ["sortvalue"] = "0" });
 		Assert.Contains("请选择搜索类型", b.Page);
 		Assert.Null(b.Location);
-		b.Click("search", new() { ["key_word"] = "abc", ["search_type"] = "1", ["sortvalue"] = s2.ToString() });
+		b.Click("search", new() { ["key_word"] = "abc", ["search_type"] = "1", ["d_sort"] = s2.ToString(), ["sortvalue"] = s2.ToString() });
 		Assert.Equal($"/search.aspx?keyword=abc&search_type=1&sortid={s2}", new Uri(new Uri(site.Url), b.Location).PathAndQuery);
 	}
 

@@ -12,7 +12,8 @@
 </Columns></asp:DataGrid>
 下载标记: <asp:TextBox id="text1" runat="server" />
 <asp:DropDownList id="down_head" runat="server"><asp:ListItem>http://</asp:ListItem><asp:ListItem>ftp://</asp:ListItem></asp:DropDownList><asp:TextBox id="web_address" runat="server" />
-<asp:Button id="add_address" runat="server" Text="添加地址" />
-<asp:RequiredFieldValidator id="checkname" runat="server" ControlToValidate="text1" ErrorMessage="下载标记不能为空" />
-<asp:RequiredFieldValidator id="rgaddr" runat="server" ControlToValidate="web_address" ErrorMessage="下载地址不能为空" />
+<asp:Button id="add_address" runat="server" Text="添加地址" ValidationGroup="add" />
+<asp:RequiredFieldValidator id="checkname" runat="server" ValidationGroup="add" ControlToValidate="text1" ErrorMessage="下载标记不能为空" />
+<asp:RequiredFieldValidator id="rgaddr" runat="server" ValidationGroup="add" ControlToValidate="web_address" ErrorMessage="下载地址不能为空" />
+<asp:ValidationSummary id="show_error" runat="server" ShowMessageBox="True" />
 </form></body></html>

@@ -1,7 +1,8 @@
 <%@ Page Language="c#" AutoEventWireup="false" Inherits="gardavo.down_admin.admin_basic" %>
 <html><head><meta http-equiv="Content-Type" content="text/html; charset=utf-8"><title>管理</title></head>
 <body><form runat="server" enctype="multipart/form-data">
-网站地址: <asp:TextBox id="webname" runat="server" /><br>
+网站地址: <asp:TextBox id="webname" runat="server" />
+<asp:RequiredFieldValidator id="checkname" runat="server" ControlToValidate="webname" ErrorMessage="网站地址不能为空" /><br>
 E-mail: <asp:TextBox id="email" runat="server" /><br>
 网站名称: <asp:TextBox id="thisname" runat="server" /><br>
 LOGO: <asp:TextBox id="LOGO" runat="server" /> <asp:LinkButton id="up_logo" runat="server" CausesValidation="False">上传LOGO</asp:LinkButton><br>
@@ -12,4 +13,5 @@ QQ: <asp:TextBox id="QQ" runat="server" /><br>
 电话: <asp:TextBox id="tel" runat="server" /><br>
 欢迎词: <asp:TextBox id="wel_word" runat="server" /><br>
 <asp:Button id="up_basic" runat="server" Text="保存" />
+<asp:ValidationSummary id="show_error" runat="server" ShowMessageBox="True" ShowSummary="False" />
 </form></body></html>

@@ -5,6 +5,7 @@
 分类: <asp:DropDownList id="type_list" runat="server"><asp:ListItem Value="0">不限条件</asp:ListItem></asp:DropDownList>
 关键字: <asp:TextBox id="keyword" runat="server" />
 <asp:Button id="soft_list" runat="server" Text="搜索" />
+<asp:ValidationSummary id="show_error" runat="server" ShowMessageBox="True" ShowSummary="False" />
 <asp:DataGrid id="allsoft" runat="server" AutoGenerateColumns="False" DataKeyField="id" AllowPaging="True" AllowCustomPaging="True" PageSize="10" PagerStyle-Mode="NumericPages" OnEditCommand="soft_edit" OnDeleteCommand="soft_delete" OnPageIndexChanged="change_page" OnItemCreated="pageset">
 <Columns>
 <asp:TemplateColumn HeaderText="选择"><ItemTemplate><asp:CheckBox id="selects" runat="server" /><asp:Label id="seleid" runat="server" Visible="False" Text='<%# DataBinder.Eval(Container.DataItem,"id") %>' /></ItemTemplate></asp:TemplateColumn>

@@ -16,8 +16,9 @@
 </Columns></asp:DataGrid>
 栏目名称: <asp:TextBox id="sort_name" runat="server" />
 <asp:DropDownList id="type1" runat="server"><asp:ListItem Value="1">软件</asp:ListItem><asp:ListItem Value="2">文章</asp:ListItem></asp:DropDownList>
-<asp:Button id="add_sort" runat="server" Text="添加栏目" />
-<asp:RequiredFieldValidator id="checkname" runat="server" ControlToValidate="sort_name" ErrorMessage="栏目名称不能为空" />
-<asp:CustomValidator id="Cv_id" runat="server" ErrorMessage="栏目名称有误" /><br>
+<asp:Button id="add_sort" runat="server" Text="添加栏目" ValidationGroup="add" />
+<asp:RequiredFieldValidator id="checkname" runat="server" ValidationGroup="add" ControlToValidate="sort_name" ErrorMessage="栏目名称不能为空" />
+<asp:CustomValidator id="Cv_id" runat="server" ValidationGroup="add" ErrorMessage="栏目名称有误" />
+<asp:ValidationSummary id="show_error" runat="server" ValidationGroup="add" ShowMessageBox="True" ShowSummary="False" /><br>
 <asp:Button id="updatop" runat="server" Text="更新导航条" CausesValidation="False" />
 </form></body></html>

@@ -7,6 +7,8 @@
 管理员: <asp:TextBox id="name" runat="server" /> 密码: <asp:TextBox id="pwd" runat="server" TextMode="Password" />
 <asp:Button id="login" runat="server" Text="登录" />
 <asp:RequiredFieldValidator id="Requiredfieldvalidator1" runat="server" ControlToValidate="name" ErrorMessage="请输入用户名" />
+<asp:RequiredFieldValidator id="Requiredfieldvalidator2" runat="server" ControlToValidate="pwd" ErrorMessage="请输入密码" />
+<asp:ValidationSummary id="ValidationSummary1" runat="server" ShowMessageBox="True" ShowSummary="False" />
 </asp:Panel>
 <table width="100%"><tr><td valign=top width=160>
 <asp:Panel id="leftshow" runat="server" Visible="False"><uc:left runat="server" /></asp:Panel>

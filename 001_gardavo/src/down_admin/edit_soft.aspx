@@ -3,18 +3,26 @@
 <body><form runat="server">
 栏目: <asp:DropDownList id="soft_sort1" runat="server" AutoPostBack="True" /><br>
 软件名称: <asp:TextBox id="softname" runat="server" />
+<asp:RequiredFieldValidator id="checkname" runat="server" ControlToValidate="softname" ErrorMessage="软件名称不能为空" />
 <asp:CustomValidator id="Cv_id" runat="server" ErrorMessage="软件名称已存在或有非法字符" /><br>
 分类: <asp:DropDownList id="softtype" runat="server" /><br>
-大小: <asp:TextBox id="softsize" runat="server" /><br>
-更新日期: <asp:TextBox id="add_time" runat="server" /><br>
+大小: <asp:TextBox id="softsize" runat="server" />
+<asp:RequiredFieldValidator id="softsizes" runat="server" ControlToValidate="softsize" ErrorMessage="软件大小不能为空" />
+<asp:RegularExpressionValidator id="size1" runat="server" ControlToValidate="softsize" ValidationExpression="^\d+(\.\d+)?\s*([KkMmGg][Bb]?|[Bb])?$" ErrorMessage="软件大小格式不正确,如 2MB" /><br>
+更新日期: <asp:TextBox id="add_time" runat="server" />
+<asp:RequiredFieldValidator id="addtime3" runat="server" ControlToValidate="add_time" ErrorMessage="更新日期不能为空" /> <asp:RequiredFieldValidator id="rgtime" runat="server" Text="*" Display="Dynamic" ControlToValidate="add_time" />
+<asp:RegularExpressionValidator id="regaddtime" runat="server" ControlToValidate="add_time" ValidationExpression="^(\d{1,2}/\d{1,2}/\d{4}|\d{4}[-/]\d{1,2}[-/]\d{1,2})$" ErrorMessage="更新日期格式不正确" /><br>
 等级: <asp:DropDownList id="soft_garde" runat="server"><asp:ListItem Value="1">一星</asp:ListItem><asp:ListItem Value="2">二星</asp:ListItem><asp:ListItem Value="3">三星</asp:ListItem><asp:ListItem Value="4">四星</asp:ListItem><asp:ListItem Value="5">五星</asp:ListItem></asp:DropDownList><br>
 运行环境: <asp:CheckBoxList id="system_set" runat="server" RepeatDirection="Horizontal"><asp:ListItem>Win9x</asp:ListItem><asp:ListItem>WinXP</asp:ListItem><asp:ListItem>Win2003</asp:ListItem><asp:ListItem>Linux</asp:ListItem></asp:CheckBoxList>
-演示地址: <asp:TextBox id="show_addr" runat="server" /><br>
+演示地址: <asp:TextBox id="show_addr" runat="server" />
+<asp:RegularExpressionValidator id="rgemail" runat="server" ControlToValidate="show_addr" ValidationExpression="^(http://)?([\w-]+(\.[\w-]+)+(:\d+)?(/\S*)?)?$" ErrorMessage="演示地址格式不正确" /><br>
 语言: <asp:TextBox id="language" runat="server" /><br>
 作者: <asp:TextBox id="frame" runat="server" /><br>
 授权: <asp:DropDownList id="soft_mode" runat="server"><asp:ListItem Value="免费">免费</asp:ListItem><asp:ListItem Value="共享">共享</asp:ListItem><asp:ListItem Value="商业">商业</asp:ListItem></asp:DropDownList><br>
 解压密码: <asp:TextBox id="password" runat="server" /><br>
 开发商: <asp:DropDownList id="test_out" runat="server"><asp:ListItem Value="国产软件">国产软件</asp:ListItem><asp:ListItem Value="国外软件">国外软件</asp:ListItem><asp:ListItem Value="汉化补丁">汉化补丁</asp:ListItem></asp:DropDownList><br>
-介绍: <asp:TextBox id="body" runat="server" TextMode="MultiLine" Rows="8" Columns="60" /><br>
+介绍: <asp:TextBox id="body" runat="server" TextMode="MultiLine" Rows="8" Columns="60" />
+<asp:RequiredFieldValidator id="rebody" runat="server" ControlToValidate="body" ErrorMessage="软件介绍不能为空" /><br>
 <asp:Button id="addsoft" runat="server" Text="保存" />
+<asp:ValidationSummary id="show_error" runat="server" ShowMessageBox="True" ShowSummary="False" />
 </form></body></html>

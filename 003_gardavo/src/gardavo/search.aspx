@@ -1,4 +1,4 @@
-<%@ Page Language="c#" AutoEventWireup="false" Inherits="gardavo.search1" %>
+<%@ Page Language="c#" AutoEventWireup="false" EnableEventValidation="false" Inherits="gardavo.search1" %>
 <%@ Register TagPrefix="uc" TagName="top" Src="top.ascx" %>
 <%@ Register TagPrefix="uc" TagName="foot" Src="foot.ascx" %>
 <html><head><meta http-equiv="Content-Type" content="text/html; charset=utf-8"><title>软件下载</title></head>
@@ -12,8 +12,10 @@
 function loadsorts(type){ var x=new XMLHttpRequest(); x.open("GET","writexml.aspx?id="+type,false); x.send(); var d=document.getElementById("d_sort"); d.options.length=0; d.options.add(new Option("-请选择-","0"));
  var rows=x.responseXML?x.responseXML.getElementsByTagName("row"):[]; for(var i=0;i<rows.length;i++) d.options.add(new Option(rows[i].getElementsByTagName("sort")[0].textContent,rows[i].getElementsByTagName("id")[0].textContent)); document.getElementById("sortvalue").value="0"; }
 </script>
-<asp:ImageButton id="search" runat="server" ImageUrl="images/search.gif" AlternateText="搜索" />
+<asp:ImageButton id="search" runat="server" ImageUrl="images/search.gif" AlternateText="搜索" OnClientClick="return Page_ClientValidate();" />
+<asp:RequiredFieldValidator id="checkwd" runat="server" ControlToValidate="key_word" ErrorMessage="请输入关键字" />
 <asp:CustomValidator id="Cv_id" runat="server" ErrorMessage="关键字不能含有空格、,或%" />
+<asp:ValidationSummary id="show_error" runat="server" ShowMessageBox="True" ShowSummary="False" />
 <asp:CustomValidator id="Customvalidator1" runat="server" ErrorMessage="请选择搜索类型" />
 <asp:DataGrid id="softlist" runat="server" AutoGenerateColumns="False" Width="100%" Visible="False"><Columns>
 <asp:TemplateColumn HeaderText="软件名称"><ItemTemplate><a href='show.aspx?id=<%# DataBinder.Eval(Container.DataItem,"id") %>'><%# DataBinder.Eval(Container.DataItem,"soft_names") %></a></ItemTemplate></asp:TemplateColumn>

@@ -8,4 +8,5 @@
 涨跌: <asp:TextBox id="T_change" runat="server" /> <asp:RequiredFieldValidator id="ckchange" runat="server" ControlToValidate="T_change" ErrorMessage="涨跌不能为空" /><br>
 成交量: <asp:TextBox id="T_volume" runat="server" /> <asp:RequiredFieldValidator id="ck_volume" runat="server" ControlToValidate="T_volume" ErrorMessage="成交量不能为空" /><br>
 <asp:Button id="Button1" runat="server" Text="添加" /> <asp:Button id="look" runat="server" Text="查看" CausesValidation="False" />
+<asp:ValidationSummary id="ValidationSummary1" runat="server" ShowMessageBox="True" ShowSummary="False" />
 </asp:Panel><asp:Label id="Label1" runat="server" /></form></body></html>

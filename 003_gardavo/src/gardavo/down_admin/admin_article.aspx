@@ -3,6 +3,7 @@
 <body><form runat="server">
 栏目: <asp:DropDownList id="article_sort" runat="server" /> 关键字: <asp:TextBox id="keyword" runat="server" />
 <asp:Button id="add_article" runat="server" Text="搜索" /> <asp:CustomValidator id="Cv_id" runat="server" ErrorMessage="关键字有非法字符" />
+<asp:ValidationSummary id="show_error" runat="server" ShowMessageBox="True" ShowSummary="False" />
 <asp:DataGrid id="allsoft" runat="server" AutoGenerateColumns="False" DataKeyField="id" AllowPaging="True" AllowCustomPaging="True" PageSize="10" PagerStyle-Mode="NumericPages" OnDeleteCommand="soft_delete" OnPageIndexChanged="change_page">
 <Columns>
 <asp:TemplateColumn HeaderText="选择"><ItemTemplate><asp:CheckBox id="selects" runat="server" /><asp:Label id="seleid" runat="server" Visible="False" Text='<%# DataBinder.Eval(Container.DataItem,"id") %>' /></ItemTemplate></asp:TemplateColumn>

@@ -265,6 +265,7 @@ namespace gardavo.down_admin
 		}
 		private void addsoft_Click(object sender, System.EventArgs e)
 		{
+			if(!this.Page.IsValid) return;
 			sql="update soft set soft_names=@soft_names,from_sortid=@from_sortid,from_type=@from_type,typeid=@typeid,addtime=@addtime,softsize=@softsize,soft_garde=@soft_garde,system_set=@system_set,show_addr=@show_addr,languages=@languages,framer=@framer,soft_mode=@soft_mode,pwd_word=@pwd_word,outcome=@outcome,soft_introduce=@soft_introduce where id="+id;
 			cmd=new System.Data.SqlClient.SqlCommand(sql,Con);
 			cmd.Parameters.Add(new System.Data.SqlClient.SqlParameter("@soft_names",System.Data.SqlDbType.VarChar));

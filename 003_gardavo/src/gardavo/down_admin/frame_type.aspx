@@ -10,7 +10,8 @@
 <asp:ButtonColumn Text="删除" CommandName="Delete" HeaderText="删除" />
 </Columns></asp:DataGrid>
 分类名称: <asp:TextBox id="typename" runat="server" />
-<asp:Button id="add_type" runat="server" Text="添加分类" />
-<asp:RequiredFieldValidator id="checkname" runat="server" ControlToValidate="typename" ErrorMessage="分类名称不能为空" />
-<asp:CustomValidator id="Cv_id" runat="server" ErrorMessage="分类名称有误" />
+<asp:Button id="add_type" runat="server" Text="添加分类" ValidationGroup="add" />
+<asp:RequiredFieldValidator id="checkname" runat="server" ValidationGroup="add" ControlToValidate="typename" ErrorMessage="分类名称不能为空" />
+<asp:CustomValidator id="Cv_id" runat="server" ValidationGroup="add" ErrorMessage="分类名称有误" />
+<asp:ValidationSummary id="show_error" runat="server" ValidationGroup="add" ShowMessageBox="True" ShowSummary="False" />
 </form></body></html>

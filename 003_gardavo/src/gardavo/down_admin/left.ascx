@@ -19,6 +19,7 @@
 <tr><td><a href="edit_error.aspx" target="main">错误页面</a></td></tr>
 <tr><td><a href="edit_searchwd.aspx" target="main">搜索关键字</a></td></tr>
 <tr><td><a href="admin_adrotator.aspx" target="main">广告管理</a></td></tr>
+<tr><td><a href="Buildindex.aspx" target="main">生成首页</a></td></tr>
 <tr><th>系统管理</th></tr>
 <tr><td><a href="lockip.aspx" target="main">IP 锁定</a></td></tr>
 <tr><td><a href="log_look.aspx" target="main">登录日志</a></td></tr>
