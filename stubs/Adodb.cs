@@ -24,6 +24,7 @@ namespace ADODB
 			Sql = new SqlConnection(connectionString);
 			Sql.Open();
 		}
+		public void Close() { Sql.Close(); }
 	}
 
 	public class ConnectionClass : Connection { }
@@ -32,11 +33,13 @@ namespace ADODB
 	{
 		void Open(object source, object activeConnection, CursorTypeEnum cursorType, LockTypeEnum lockType, int options);
 		void Save(object destination, PersistFormatEnum format);
+		void Close();
 	}
 
 	public class Recordset : _Recordset
 	{
 		DataTable rows;
+		public void Close() { rows = null; }
 		public void Open(object source, object activeConnection, CursorTypeEnum cursorType, LockTypeEnum lockType, int options)
 		{
 			int affected;

@@ -43,7 +43,8 @@ namespace System.Data.OleDb
 		internal void Bind(SqliteCommand cmd)
 		{
 			foreach (var p in list)
-				cmd.Parameters.Add(new SqliteParameter { Value = Stubs.Lite.Store(p.Value, p.OleDbType == OleDbType.Date) });
+				if (p.Value == null) throw new InvalidOperationException("No value given for one or more required parameters.");
+				else cmd.Parameters.Add(new SqliteParameter { Value = Stubs.Lite.Store(p.Value, p.OleDbType == OleDbType.Date) });
 		}
 	}
 

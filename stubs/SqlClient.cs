@@ -85,12 +85,16 @@ namespace System.Data.SqlClient
 			if (b.Success)
 			{
 				string path = Convert.ToString(Parameters[b.Groups[4].Value].Value).Trim().Replace('\\', '/');
+				if (b.Groups[2].Value.ToLower() == "restore" && Regex.IsMatch(b.Groups[1].Value, @"^use\s+" + Connection.Database + @"\s*;$", RegexOptions.IgnoreCase))
+					throw new InvalidOperationException("Exclusive access could not be obtained because the database is in use.");
 				if (b.Groups[2].Value.ToLower() == "backup") Statement("vacuum into @path", new Dictionary<string, object> { { "@path", path } }, sets, 0, 0, ref affected);
 				else { Connection.Close(); System.IO.File.Copy(path, Connection.File, true); Connection.Open(); }
 				return sets;
 			}
 			var values = new Dictionary<string, object>();
-			foreach (var p in Parameters.All) values[p.ParameterName] = Stubs.Lite.Store(p.Value, p.SqlDbType == SqlDbType.DateTime);
+			foreach (var p in Parameters.All)
+				if (p.Value == null && p.Direction == ParameterDirection.Input) throw new InvalidOperationException("The parameterized query expects the parameter '" + p.ParameterName + "', which was not supplied.");
+				else values[p.ParameterName] = Stubs.Lite.Store(p.Value, p.SqlDbType == SqlDbType.DateTime);
 			string sql = CommandText;
 			if (CommandType == CommandType.StoredProcedure)
 			{

@@ -59,7 +59,7 @@ namespace gardavo
 				name=dr[1].ToString();
 				if(name.Length>15)
 					name=name.Remove(15,name.Length-15)+"...";
-				text2+="&nbsp;&nbsp;<a title='文章标题:"+dr[1].ToString()+"<br>所属栏目:"+dr[3].ToString()+"<br>查看次数:"+dr[2].ToString()+"' href='article_show.aspx?id="+dr[0].ToString()+"'>"+name+"</a><br>";
+				text2+="&nbsp;&nbsp;<a title='文章标题:"+Server.HtmlEncode(dr[1].ToString())+"<br>所属栏目:"+Server.HtmlEncode(dr[3].ToString())+"<br>查看次数:"+dr[2].ToString()+"' href='article_show.aspx?id="+dr[0].ToString()+"'>"+Server.HtmlEncode(name)+"</a><br>";
 		
 			}
 			Con.Close();
@@ -74,7 +74,7 @@ namespace gardavo
 				name=dr[1].ToString();
 				if(name.Length>15)
 					name=name.Remove(15,name.Length-15)+"...";
-				text3+="&nbsp;&nbsp;<a title='文章标题:"+dr[1].ToString()+"<br>所属栏目:"+dr[3].ToString()+"<br>查看次数:"+dr[2].ToString()+"' href='article_show.aspx?id="+dr[0].ToString()+"'>"+name+"</a><br>";
+				text3+="&nbsp;&nbsp;<a title='文章标题:"+Server.HtmlEncode(dr[1].ToString())+"<br>所属栏目:"+Server.HtmlEncode(dr[3].ToString())+"<br>查看次数:"+dr[2].ToString()+"' href='article_show.aspx?id="+dr[0].ToString()+"'>"+Server.HtmlEncode(name)+"</a><br>";
 		
 			}
 			Con.Close();

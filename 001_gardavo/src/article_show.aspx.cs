@@ -62,7 +62,7 @@ namespace gardavo
 				outgarde=dr[5].ToString();
 				if(article_name.Length>25)
 					article_name=article_name.Remove(25,article_name.Length-25)+"...";
-				text1="&nbsp;<img src='images/ico1.gif' width=8 height=8 border=0>&nbsp;<a href='article.aspx?typeid="+dr[0].ToString()+"'>"+dr[1].ToString()+"</a>&nbsp;<img src='images/ico1.gif' width=8 height=8 border=0>&nbsp;"+article_name;
+				text1="&nbsp;<img src='images/ico1.gif' width=8 height=8 border=0>&nbsp;<a href='article.aspx?typeid="+dr[0].ToString()+"'>"+Server.HtmlEncode(dr[1].ToString())+"</a>&nbsp;<img src='images/ico1.gif' width=8 height=8 border=0>&nbsp;"+Server.HtmlEncode(article_name);
 				article_body.Text="&nbsp;&nbsp;"+idcheck.Ubbcode(dr[3].ToString());
 			}
 			dr.Close();
@@ -105,7 +105,7 @@ namespace gardavo
 				article_name=dr[1].ToString();
 				if(article_name.Length>15)
 					article_name=article_name.Remove(15,article_name.Length-15)+"...";
-				text2+="&nbsp;&nbsp;<a title='文章名称:"+dr[1].ToString()+"<br>所属类别:"+dr[3].ToString()+"<br>查看次数:"+dr[2].ToString()+"' href='article_show.aspx?id="+dr[0].ToString()+"'>"+article_name+"</a><br>";
+				text2+="&nbsp;&nbsp;<a title='文章名称:"+Server.HtmlEncode(dr[1].ToString())+"<br>所属类别:"+Server.HtmlEncode(dr[3].ToString())+"<br>查看次数:"+dr[2].ToString()+"' href='article_show.aspx?id="+dr[0].ToString()+"'>"+Server.HtmlEncode(article_name)+"</a><br>";
 		
 			}
 			dr.Close();
@@ -117,7 +117,7 @@ namespace gardavo
 				article_name=dr[1].ToString();
 				if(article_name.Length>15)
 					article_name=article_name.Remove(15,article_name.Length-15)+"...";
-				text3+="&nbsp;&nbsp;<a title='文章名称:"+dr[1].ToString()+"<br>所属栏目:"+dr[3].ToString()+"<br>查看次数:"+dr[2].ToString()+"' href='article_show.aspx?id="+dr[0].ToString()+"'>"+article_name+"</a><br>";
+				text3+="&nbsp;&nbsp;<a title='文章名称:"+Server.HtmlEncode(dr[1].ToString())+"<br>所属栏目:"+Server.HtmlEncode(dr[3].ToString())+"<br>查看次数:"+dr[2].ToString()+"' href='article_show.aspx?id="+dr[0].ToString()+"'>"+Server.HtmlEncode(article_name)+"</a><br>";
 		
 			}
 			dr.Close();
@@ -211,8 +211,8 @@ namespace gardavo
 				if(dr.Read())
 				{
 					DateTime	retime=(DateTime)dr[1];
-					double DBasins=(double)retime.Month*monthint+(double)retime.Day*dayint+(double)retime.Hour*hourint+(double)retime.Minute;
-					double Nowint	=(double)thetime.Month*monthint+(double)thetime.Day*dayint+(double)thetime.Hour*hourint+(double)thetime.Minute;
+					double DBasins=(double)retime.Ticks/TimeSpan.TicksPerMinute;
+					double Nowint	=(double)thetime.Ticks/TimeSpan.TicksPerMinute;
 					if((dr[0].ToString().Trim()==idcheck.getip())&&((Nowint-DBasins)<5))
 						checks="系统怀疑你灌水,请稍后再回复!";
 				}

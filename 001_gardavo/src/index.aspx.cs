@@ -51,7 +51,7 @@ namespace gardavo
 			while(dr.Read())
 			{
 				list[0,j]=dr[0].ToString();
-				list[1,j]=dr[1].ToString();
+				list[1,j]=Server.HtmlEncode(dr[1].ToString());
 				j++;
 			}
 			Con.Close();
@@ -64,7 +64,7 @@ namespace gardavo
 					select+=@"<td width=1 background='images/xt1.jpg'></td>";
 				select+=@"<td valign='top' width='50%' bgcolor=#ffffff><!--"+list1[1,i]+"--><TABLE width='100%' border=0 align=center cellPadding=0 cellSpacing=1 class='tablebody3'>";
 				select+=@"<TBODY><TR><Th align=left width='75%'>&nbsp;&nbsp;&nbsp;"+list[1,i]+@"</Th><Th width='25%'><A ";
-				select+=@" href=softlist.aspx?sortid="+list[0,i].ToString()+@"><IMG alt=更多"+list[1,i]+@" src='images/new_more.gif' width=37 height=16 border=0></A></Th></TR></TBODY></TABLE>";
+				select+=@" href=softlist.aspx?sortid="+list[0,i].ToString()+@"><IMG alt='更多"+list[1,i]+@"' src='images/new_more.gif' width=37 height=16 border=0></A></Th></TR></TBODY></TABLE>";
 
 
 				select+=@"<TABLE cellSpacing=0 cellPadding=3 width='100%' align=center border=0><TBODY>";
@@ -108,7 +108,7 @@ namespace gardavo
 						str=dr[1].ToString();
 						if(str.Length>15)
 							str=str.Remove(15,str.Length-15);
-							select+=@"<TR><TD style='FONT-SIZE: 9pt; LINE-HEIGHT: 100%'>&nbsp;[<A href=sort_list.aspx?sortid="+dr[3].ToString()+">"+dr[2].ToString()+@"</A>] <A class=TableLink title="+dr[1]+@" href='show.aspx?id="+dr[0]+@"' target=_blank>"+str+"</A>&nbsp;&nbsp;<FONT color="+color+">";
+							select+=@"<TR><TD style='FONT-SIZE: 9pt; LINE-HEIGHT: 100%'>&nbsp;[<A href=sort_list.aspx?sortid="+dr[3].ToString()+">"+Server.HtmlEncode(dr[2].ToString())+@"</A>] <A class=TableLink title='"+Server.HtmlEncode(dr[1].ToString())+@"' href='show.aspx?id="+dr[0]+@"' target=_blank>"+Server.HtmlEncode(str)+"</A>&nbsp;&nbsp;<FONT color="+color+">";
 						
 					                      		select+="&nbsp;["+dr_addtime.Month+"-"+dr_addtime.Day+"]</FONT>";
 
@@ -131,7 +131,7 @@ namespace gardavo
 			while(dr.Read())
 			{
 				list1[0,j]=dr[0].ToString();
-				list1[1,j]=dr[1].ToString();
+				list1[1,j]=Server.HtmlEncode(dr[1].ToString());
 				j++;
 			}
 			Con.Close();
@@ -142,7 +142,7 @@ namespace gardavo
 				else
 					select+="<td width=1 background='images/xt1.jpg'></td>";
 				select+=@"<td valign='top' width='50%' bgcolor=#ffffff><!--"+list1[1,i]+"--><TABLE width='100%' border=0 align=center cellPadding=0 cellSpacing=1 class='tablebody3'>";
-				select+=@"<TBODY><TR><Th align=left width='75%'>&nbsp;&nbsp;&nbsp;"+list1[1,i]+@"</Th><Th width='25%'><A title=更多"+list1[1,i]+@" href="+@"article.aspx?typeid="+list1[0,i].ToString()+@"><IMG  src='images/new_more.gif' width=37 height=16 border=0></A></Th></TR></TBODY></TABLE>";
+				select+=@"<TBODY><TR><Th align=left width='75%'>&nbsp;&nbsp;&nbsp;"+list1[1,i]+@"</Th><Th width='25%'><A title='更多"+list1[1,i]+@"' href="+@"article.aspx?typeid="+list1[0,i].ToString()+@"><IMG  src='images/new_more.gif' width=37 height=16 border=0></A></Th></TR></TBODY></TABLE>";
 
 				select+=@"<TABLE cellSpacing=1 cellPadding=3 width='100%' align=center border=0 class='Tablebody'><TBODY>";
 				
@@ -186,7 +186,7 @@ namespace gardavo
 						str=dr[1].ToString();
 						if(str.Length>15)
 							str=str.Remove(15,str.Length-15)+@"...";
-						select+=@"<TR><TD style='FONT-SIZE: 9pt; LINE-HEIGHT: 100%' bgcolor=#FFFFFF>&nbsp;<img src='images/arrow.gif' width=8 height=7 border=0>&nbsp;<A class=TableLink title="+dr[1]+@" href='article_show.aspx?id="+dr[0]+@"' target=_blank>"+str+"</A>&nbsp;&nbsp;<FONT color="+color+">";
+						select+=@"<TR><TD style='FONT-SIZE: 9pt; LINE-HEIGHT: 100%' bgcolor=#FFFFFF>&nbsp;<img src='images/arrow.gif' width=8 height=7 border=0>&nbsp;<A class=TableLink title='"+Server.HtmlEncode(dr[1].ToString())+@"' href='article_show.aspx?id="+dr[0]+@"' target=_blank>"+Server.HtmlEncode(str)+"</A>&nbsp;&nbsp;<FONT color="+color+">";
 						
 						select+="&nbsp;["+dr_addtime.Month+"-"+dr_addtime.Day+"]</FONT>";
 
@@ -233,7 +233,7 @@ namespace gardavo
 		private void search_Click(object sender, System.Web.UI.ImageClickEventArgs e)
 		{
 			if(Page.IsValid)
-				Response.Redirect("search.aspx?keyword="+key_word.Text.Trim()+"&search_type="+search_type.SelectedItem.Value);
+				Response.Redirect("search.aspx?keyword="+Server.UrlEncode(key_word.Text.Trim())+"&search_type="+search_type.SelectedItem.Value);
 			
 		}
 

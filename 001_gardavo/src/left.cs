@@ -113,7 +113,7 @@ namespace gardavo
 				short_name = dr1[1].ToString();
 				if (short_name.Length > 16)
 					short_name = short_name.Remove(16, short_name.Length - 16) + "...";
-				hotdown=hotdown+"<tr><td height=20>&nbsp;&nbsp;<a title='程序名:"+dr1[1].ToString()+"<br>所属类别:["+dr1[3].ToString()+"]<br>下载次数:"+dr1[2].ToString()+"' href='show.aspx?id="+dr1[0].ToString()+"'>"+short_name+"</a></td></tr>";
+				hotdown=hotdown+"<tr><td height=20>&nbsp;&nbsp;<a title='程序名:"+Server.HtmlEncode(dr1[1].ToString())+"<br>所属类别:["+Server.HtmlEncode(dr1[3].ToString())+"]<br>下载次数:"+dr1[2].ToString()+"' href='show.aspx?id="+dr1[0].ToString()+"'>"+Server.HtmlEncode(short_name)+"</a></td></tr>";
 			}
 			Con.Close();
 			sql1="select TOP 20 id,soft_names,downcount,from_type from soft where iscmd=true order by downcount desc";
@@ -127,7 +127,7 @@ namespace gardavo
 				short_name = dr1[1].ToString();
 				if (short_name.Length > 16)
 					short_name = short_name.Remove(16, short_name.Length - 16) + "...";
-				cmddown=cmddown+"<tr><td height=20>&nbsp;&nbsp;<a title='"+dr1[1].ToString()+"<br>所属类别:["+dr1[3].ToString()+"]<br>下载次数:"+dr1[2].ToString()+"' href='show.aspx?id="+dr1[0].ToString()+"'>"+short_name+"</a></td></tr>";
+				cmddown=cmddown+"<tr><td height=20>&nbsp;&nbsp;<a title='"+Server.HtmlEncode(dr1[1].ToString())+"<br>所属类别:["+Server.HtmlEncode(dr1[3].ToString())+"]<br>下载次数:"+dr1[2].ToString()+"' href='show.aspx?id="+dr1[0].ToString()+"'>"+Server.HtmlEncode(short_name)+"</a></td></tr>";
 			}
 			Con.Close();
 		}

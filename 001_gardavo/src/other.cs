@@ -26,6 +26,13 @@ namespace gardavo
 			return HttpUtility.HtmlEncode(s).Replace("'","&#39;").Replace("\r\n","<br>").Replace("\n","<br>");
 		}
 
+		/// basic.xml 的网站资料写进页面前先编码;1 网址和 3 网站名称写在脚本字符串里
+		public void basicencode(System.Data.DataRow row)
+		{
+			foreach(System.Data.DataColumn c in row.Table.Columns)
+				row[c]=HttpUtility.HtmlEncode(c.Ordinal==1||c.Ordinal==3?HttpUtility.JavaScriptStringEncode(row[c].ToString()):row[c].ToString());
+		}
+
 		public string Unhtmlcode(string s)
 		{
 			return HttpUtility.HtmlDecode(s.Replace("<br>","\r\n"));

@@ -44,7 +44,11 @@ namespace gardavo
 			Con.Open();
 			cmd=new OleDbCommand(sql,Con);
 			dr=cmd.ExecuteReader();
-			dr.Read();
+			if(!dr.Read())
+			{
+				Con.Close();
+				Response.Redirect("error.htm");
+			}
 			id1=Convert.ToInt16(dr[0]);
 			Con.Close();
 			
@@ -201,13 +205,18 @@ namespace gardavo
 					check_addr=check_addr.Replace("ftp://","");
 					port=21;
 				}
+				if(check_addr.IndexOf("https://")>=0)
+				{
+					check_addr=check_addr.Replace("https://","");
+					port=443;
+				}
 				removeindex=check_addr.IndexOf("/");
 				if(removeindex>0)
 					check_addr=check_addr.Remove(removeindex,check_addr.Length-removeindex);
 				if(check_addr.IndexOf(":")>0)
 				{
 					int portlength=check_addr.Length-check_addr.IndexOf(":")-1;
-					port=Convert.ToInt32(check_addr.Substring(check_addr.IndexOf(":")+1,portlength));
+					int.TryParse(check_addr.Substring(check_addr.IndexOf(":")+1,portlength),out port);
 					check_addr=check_addr.Substring(0,check_addr.IndexOf(":"));
 				}
 				if(checkhost.checkadmin(check_addr,port)==true)

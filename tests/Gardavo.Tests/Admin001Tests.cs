@@ -42,19 +42,41 @@ public abstract class AdminPages(Site site)
 	[Fact]
 	public void TheGateSendsStrangersToSignInAndLockedIpsAway()
 	{
+		int s = site.Section("门禁区", 1), t = site.Type("门禁类", s), p = site.Program("门禁软件", s, t), a = site.Article("门禁文章", site.Section("门禁文章区", 2));
 		var b = site.Browser();
 		b.Get("down_admin/admin_soft.aspx");
 		Assert.Contains("alert(\"请先登陆\");window.location.href='default.aspx'", b.Page);
 		Assert.DoesNotContain("allsoft", b.Page);
+		foreach (var page in new[] { "server_check.aspx", "database.aspx", $"commend.aspx?id={a}" })
+		{
+			b.Get("down_admin/" + page);
+			Assert.Contains("请先登陆", b.Page);
+			Assert.DoesNotContain("<form", b.Page);
+		}
 		var admin = site.Admin();
+		admin.Get($"down_admin/add_downaddr.aspx?id={p}");
+		b.Page = admin.Page;
+		b.Post(new() { ["text1"] = "门外", ["down_head"] = "http://", ["web_address"] = "x.local/a.zip", ["add_address"] = "添加地址" }, path: $"down_admin/add_downaddr.aspx?id={p}");
+		Assert.Equal("0", site.Sql($"select count(*) from down_addr where from_softid={p}"));
+
+		var signIn = site.Browser();
+		signIn.Get("down_admin/default.aspx");
 		site.Sql("insert into lockip(ip) values('127.0.0.1')");
 		try
 		{
 			admin.Get("down_admin/admin_sort.aspx");
 			Assert.Contains("window.location.href='../error.htm'", admin.Page);
 			Assert.DoesNotContain("sortlist", admin.Page);
+			foreach (var page in new[] { $"add_soft.aspx?id={s}", $"admin_type.aspx?id={s}", "admin_soft.aspx", "add_article.aspx", $"cmdsoft.aspx?id={p}", $"commend.aspx?id={a}", "database.aspx", "server_check.aspx", "updatepwd.aspx", "default.aspx" })
+			{
+				b.Get("down_admin/" + page);
+				Assert.Contains("你的IP已被锁定", b.Page);
+				Assert.DoesNotContain("<form", b.Page);
+			}
+			signIn.Post(new() { ["name"] = "admin", ["pwd"] = "admin", ["login"] = "登录" });
 		}
 		finally { site.Sql("delete from lockip where ip='127.0.0.1'"); }
+		Assert.Contains("请先登陆", signIn.Get("down_admin/admin_soft.aspx"));
 	}
 
 	[Fact]
@@ -67,6 +89,9 @@ public abstract class AdminPages(Site site)
 		Assert.Contains("发生错误,密码修改失败", b.Page);
 		b = site.Admin("changer", "admin");
 		b.Get("down_admin/updatepwd.aspx");
+		b.Post(new() { ["oldpwd"] = "admin", ["pwd1"] = "newpass", ["pwd2"] = "newpasss", ["login"] = "修改" });
+		Assert.Contains("两次输入的新密码不一致", b.Page);
+		Assert.Contains("name=\"main\"", site.Admin("changer", "admin").Page);
 		b.Post(new() { ["oldpwd"] = "admin", ["pwd1"] = "newpass", ["pwd2"] = "newpass", ["login"] = "修改" });
 		Assert.Contains("密码修改成功,请用新密码登陆", b.Page);
 		Assert.Contains("name=\"main\"", site.Admin("changer", "newpass").Page);
@@ -98,18 +123,18 @@ public abstract class AdminPages(Site site)
 		Assert.DoesNotContain("sortname", b.Page);
 		b.Post(new(), b.Link("编辑", "管理栏目"));
 		string box = System.Text.RegularExpressions.Regex.Match(b.Page, "name=\"(sortlist\\$[^\"]+\\$sortname)\"").Groups[1].Value;
-		b.Post(new() { [box] = "改名栏目", [box.Replace("sortname", "Textbox2")] = "5", [box.Replace("sortname", "type2")] = "1", [box.Replace("sortname", "Dropdownlist1")] = "1" }, b.Link("更新"));
-		Assert.Equal("5|1", site.Sql("select listid,state from sorts where sort='改名栏目'"));
+		b.Post(new() { [box] = "改名&栏目", [box.Replace("sortname", "Textbox2")] = "5", [box.Replace("sortname", "type2")] = "1", [box.Replace("sortname", "Dropdownlist1")] = "1" }, b.Link("更新"));
+		Assert.Equal("5|1", site.Sql("select listid,state from sorts where sort='改名&栏目'"));
 
 		b.Post(new() { ["updatop"] = "更新导航条" });
-		int id = int.Parse(site.Sql("select id from sorts where sort='改名栏目'"));
-		Assert.Contains($"href='softlist.aspx?sortid={id}'>改名栏目</A>", File.ReadAllText(Path.Combine(site.Root, "top.ascx")));
-		Assert.Contains($"href='../softlist.aspx?sortid={id}'>改名栏目</A>", File.ReadAllText(Path.Combine(site.Root, "down_admin/top.ascx")));
-		Assert.Contains("改名栏目</A>", site.Browser().GetUntil("index.aspx", "改名栏目</A>"));
+		int id = int.Parse(site.Sql("select id from sorts where sort='改名&栏目'"));
+		Assert.Contains($"href='softlist.aspx?sortid={id}'>改名&amp;栏目</A>", File.ReadAllText(Path.Combine(site.Root, "top.ascx")));
+		Assert.Contains($"href='../softlist.aspx?sortid={id}'>改名&amp;栏目</A>", File.ReadAllText(Path.Combine(site.Root, "down_admin/top.ascx")));
+		Assert.Contains("改名&amp;栏目</A>", site.Browser().GetUntil("index.aspx", "改名&amp;栏目</A>"));
 
 		site.Type("留下的类", id);
 		b.Get("down_admin/admin_sort.aspx");
-		b.Post(new(), b.Link("删除", "改名栏目"));
+		b.Post(new(), b.Link("删除", "改名&"));
 		Assert.Contains($"window.location.href=\"admin_type.aspx?id={id}\"", b.Page);
 		Assert.Equal("1", site.Sql($"select count(*) from sorts where id={id}"));
 
@@ -117,6 +142,7 @@ public abstract class AdminPages(Site site)
 		site.Article("随栏目删除", art);
 		b.Get("down_admin/admin_sort.aspx");
 		b.Post(new(), b.Link("删除", "删除文章区"));
+		Assert.DoesNotContain("删除文章区", b.Page);
 		Assert.Equal("0|0", site.Sql($"select (select count(*) from sorts where id={art}),(select count(*) from article where from_sortid={art})"));
 	}
 
@@ -276,6 +302,16 @@ public class Admin001Tests(Site001 site) : AdminPages(site)
 		del["delall"] = "删除所选";
 		b.Post(del);
 		Assert.Equal("0|0|1", site.Sql($"select (select count(*) from soft where soft_names like '列表软件%'),(select count(*) from down_addr where dwon_addr='y'),(select count(*) from soft where id={other})"));
+
+		for (int i = 0; i < 11; i++) site.Program("翻页软件" + i, s, t);
+		b.Post(new() { ["keyword"] = "翻页软件", ["sort_list"] = "0", ["type_list"] = "0", ["soft_list"] = "搜索" });
+		b.Post(new(), b.Link("[2]"));
+		b.Post(new() { ["keyword"] = "翻页软件", ["sort_list"] = "0", ["type_list"] = "0", ["soft_list"] = "搜索" });
+		Assert.Contains("第1页", b.Page);
+		b.Post(new(), b.Link("[2]"));
+		b.Post(new(), b.Link("删除", "翻页软件"));
+		Assert.Contains("第1页", b.Page);
+		Assert.Equal(10, System.Text.RegularExpressions.Regex.Matches(b.Page, "翻页软件</font>").Count);
 	}
 
 	[Fact]
@@ -301,6 +337,12 @@ public class Admin001Tests(Site001 site) : AdminPages(site)
 		b.Post(new() { ["softname"] = "已编辑软件", ["soft_sort1"] = s2.ToString(), ["softtype"] = t2.ToString(), ["softsize"] = "9MB", ["add_time"] = "11/30/2026", ["addsoft"] = "保存" });
 		Assert.Contains("window.location.href=\"admin_soft.aspx\"", b.Page);
 		Assert.Equal($"已编辑软件|{s2}|编辑类二|{t2}|9MB|2026-11-30 00:00:00", site.Sql($"select soft_names,from_sortid,from_type,typeid,softsize,addtime from soft where id={p}"));
+		int empty = site.Section("无分类编辑区", 1);
+		b.Get($"down_admin/edit_soft.aspx?id={p}");
+		b.Post(new() { ["soft_sort1"] = empty.ToString() }, "soft_sort1");
+		b.Post(new() { ["addsoft"] = "保存" });
+		Assert.Contains("该栏目下还没有分类", b.Page);
+		Assert.Equal(s2.ToString(), site.Sql($"select from_sortid from soft where id={p}"));
 	}
 }
 
@@ -339,6 +381,10 @@ public class Admin003Tests(Site003 site) : AdminPages(site)
 			["soft_garde"] = "2", ["system_set$0"] = "Win9x", ["show_addr"] = "demo.local", ["language"] = "英文", ["frame"] = "乙", ["soft_mode"] = "免费", ["password"] = "",
 			["test_out"] = "国产软件", ["Body1"] = "<p>简介</p>", ["addsoft"] = "保存",
 		};
+		b.Upload(new(form) { ["softsize"] = "" }, "upload", "setup.zip", "application/zip", new byte[] { 80, 75, 3, 4 });
+		Assert.Contains("软件大小不能为空", b.Page);
+		Assert.Equal("0", site.Sql("select count(*) from soft where soft_names='三号软件'"));
+		b.Get("down_admin/add_soft.aspx");
 		b.Upload(new(form), "upload", "setup.zip", "application/zip", new byte[] { 80, 75, 3, 4 });
 		int id = int.Parse(site.Sql("select id from soft where soft_names='三号软件'"));
 		Assert.Contains($"window.location.href='add_downaddr.aspx?id={id}'", b.Page);
@@ -380,6 +426,17 @@ public class Admin003Tests(Site003 site) : AdminPages(site)
 		var del = b.Ticks("allsoft"); del["delall"] = "删除所选";
 		b.Post(del);
 		Assert.Equal("0|1", site.Sql($"select (select count(*) from soft where soft_names like '三号列表%'),(select count(*) from soft where id={other})"));
+
+		for (int i = 0; i < 11; i++) site.Program("三号翻页" + i, s, t);
+		site.Program("三号最新", s, t2, 0, "date('now','localtime','+1 day')");
+		b.Post(new() { ["keyword"] = "三号翻页", ["sort_list"] = "0", ["type_list"] = "0", ["sortvalue"] = "0", ["soft_list"] = "搜索" });
+		b.Post(new(), b.Link("[2]"));
+		b.Post(new(), b.Link("删除", "三号翻页"));
+		Assert.Contains("第1页", b.Page);
+		Assert.Equal(10, System.Text.RegularExpressions.Regex.Matches(b.Page, "三号翻页</font>").Count);
+		b.Post(new() { ["keyword"] = "", ["sort_list"] = "0", ["type_list"] = "0", ["sortvalue"] = t.ToString(), ["soft_list"] = "搜索" });
+		b.Post(new(), b.Link("删除", "三号翻页"));
+		Assert.DoesNotContain("三号最新", b.Page);
 	}
 
 	[Fact]
@@ -397,12 +454,18 @@ public class Admin003Tests(Site003 site) : AdminPages(site)
 		Assert.Equal("三号待编辑", site.Sql($"select soft_names from soft where id={p}"));
 		b.Post(new() { ["softname"] = "三号已编辑", ["soft_sort1"] = s.ToString(), ["softtype"] = t.ToString(), ["softsize"] = "7MB", ["add_time"] = "11/29/2026", ["Body1"] = "<p>新简介</p>", ["addsoft"] = "保存" });
 		Assert.Equal("三号已编辑|7MB|2026-11-29 00:00:00|<p>新简介</p>", site.Sql($"select soft_names,softsize,addtime,soft_introduce from soft where id={p}"));
+		int empty = site.Section("三号无分类区", 1);
+		b.Get($"down_admin/edit_soft.aspx?id={p}");
+		b.Post(new() { ["soft_sort1"] = empty.ToString() }, "soft_sort1");
+		b.Post(new() { ["addsoft"] = "保存" });
+		Assert.Contains("该栏目下还没有分类", b.Page);
+		Assert.Equal(s.ToString(), site.Sql($"select from_sortid from soft where id={p}"));
 	}
 
 	[Fact]
 	public void BuildingTheHomePageListsNewestProgramsAndArticles()
 	{
-		int s = site.Section("首页构建区", 1), t = site.Type("首页构建类", s), p = site.Program("构建软件", s, t);
+		int s = site.Section("首页构建区", 1), t = site.Type("首页构建类", s), p = site.Program("构建&软件", s, t);
 		int a = site.Section("首页文章构建区", 2), art = site.Article("构建文章", a);
 		site.Sql($"update article set look_count=999999, iscmd=1 where id={art}");
 		var b = site.Admin();
@@ -411,7 +474,7 @@ public class Admin003Tests(Site003 site) : AdminPages(site)
 		Assert.Contains("更新成功", b.Page);
 		string home = site.Browser().GetUntil("index.aspx", "首页构建区</Th>");
 		Assert.Contains("首页构建区</Th>", home);
-		Assert.Contains($"show.aspx?id={p}", home);
+		Assert.Contains($"show.aspx?id={p}' target=_blank>构建&amp;软件</A>", home);
 		Assert.Contains($"article.aspx?typeid={a}", home);
 		string side = File.ReadAllText(Path.Combine(site.Root, "leftarticle.ascx"));
 		Assert.Matches($"热门文章.*article_show.aspx\\?id={art}.*推荐文章.*article_show.aspx\\?id={art}", side);

@@ -49,6 +49,17 @@ public abstract class ContentPages(Site site)
 		del["deleteall"] = "删除所选";
 		b.Post(del);
 		Assert.Equal("0|0", site.Sql($"select (select count(*) from article where from_sortid={s} and article_name<'管理文章11'),(select count(*) from revert where fromid not in (select id from article))"));
+
+		for (int i = 0; i < 11; i++) site.Article("翻页文章" + i, s);
+		var search = new Dictionary<string, string> { ["article_sort"] = "0", ["keyword"] = "翻页文章", ["add_article"] = "搜索" };
+		b.Post(search);
+		b.Post(new(), b.Link("2"));
+		b.Post(search);
+		Assert.Contains("<span>1</span>", b.Page);
+		b.Post(new(), b.Link("2"));
+		b.Post(new(), b.Link("删除", "翻页文章"));
+		Assert.Contains("<span>1</span>", b.Page);
+		Assert.Equal(10, System.Text.RegularExpressions.Regex.Matches(b.Page, "翻页文章</font>").Count);
 	}
 
 	[Fact]
@@ -87,6 +98,16 @@ public abstract class ContentPages(Site site)
 		var del = b.Ticks("allrevert"); del["deleteall"] = "删除所选";
 		b.Post(del);
 		Assert.Equal("0", site.Sql($"select count(*) from revert where fromid={a}"));
+
+		for (int i = 0; i < 11; i++) site.Sql($"insert into revert(fromid,retime,ip,rebody) values({a},datetime('now'),'1.1.1.1','翻页回复{i}')");
+		b.Post(new() { ["keyword"] = "翻页回复", ["add_article"] = "搜索" });
+		b.Post(new(), b.Link("2"));
+		b.Post(new() { ["keyword"] = "翻页回复", ["add_article"] = "搜索" });
+		Assert.Contains("<span>1</span>", b.Page);
+		b.Post(new(), b.Link("2"));
+		b.Post(new(), b.Link("删除", "翻页回复"));
+		Assert.Contains("<span>1</span>", b.Page);
+		Assert.Equal(10, System.Text.RegularExpressions.Regex.Matches(b.Page, ">翻页回复").Count);
 	}
 
 	[Fact]
@@ -112,6 +133,19 @@ public abstract class ContentPages(Site site)
 			Assert.Contains("window.location.href='../error.htm'", b.Page);
 		}
 		finally { site.Sql("delete from lockip where ip='127.0.0.1'"); }
+
+		site.Sql("delete from lockip; insert into lockip(ip) values('10.0.0.1'),('10.0.0.2'),('10.0.0.3'),('10.0.0.4'),('10.0.0.5'),('10.0.0.6'),('10.0.0.7'),('10.0.0.8'),('10.0.0.9'),('10.0.0.10'),('10.0.0.11')");
+		b.Get("down_admin/lockip.aspx");
+		b.Post(new(), b.Link("[2]"));
+		b.Post(new() { ["ipaddress"] = "10.0.1.1", ["add_ip"] = "锁定" });
+		Assert.Contains("10.0.0.11<", b.Page);
+		Assert.Contains("10.0.1.1<", b.Page);
+		Assert.DoesNotContain("10.0.0.1<", b.Page);
+		b.Post(new(), b.Link("删除", "10.0.1.1<"));
+		b.Post(new(), b.Link("删除", "10.0.0.11<"));
+		Assert.Contains("10.0.0.1<", b.Page);
+		Assert.Contains("第1页", b.Page);
+		site.Sql("delete from lockip");
 	}
 
 	[Fact]
@@ -130,17 +164,17 @@ public abstract class ContentPages(Site site)
 		Assert.False(File.Exists(Path.Combine(site.Root, "upimg/notes.txt")));
 
 		b.Get("down_admin/admin_basic.aspx");
-		var form = new Dictionary<string, string> { ["webname"] = "http://site.local/", ["email"] = "me@site.local", ["thisname"] = "新站名", ["LOGO"] = "logo2.png", ["BANNER"] = "b.gif",
-			["affiche"] = "新的公告", ["QQ"] = "123", ["tel"] = "456", ["wel_word"] = "你好", ["up_basic"] = "保存" };
+		var form = new Dictionary<string, string> { ["webname"] = "http://site.local/", ["email"] = "me@site.local", ["thisname"] = "Tom's 新站名", ["LOGO"] = "logo2.png", ["BANNER"] = "b.gif",
+			["affiche"] = "新的公告", ["QQ"] = "123", ["tel"] = "456", ["wel_word"] = "你好 <新朋友> & 老朋友", ["up_basic"] = "保存" };
 		b.Post(form);
 		Assert.Contains("编辑成功", b.Page);
-		Assert.Contains("<thisname>新站名</thisname>", Read("basic.xml"));
-		Assert.Contains("电话：456 E-mail：me@site.local QQ:123<br> 你好", Read("foot.ascx"));
+		Assert.Contains("<thisname>Tom's 新站名</thisname>", Read("basic.xml"));
+		Assert.Contains("电话：456 E-mail：me@site.local QQ:123<br> 你好 &lt;新朋友&gt; &amp; 老朋友", Read("foot.ascx"));
 		Assert.Contains("upimg/logo2.png", Read("top.ascx"));
 		Assert.Contains("../upimg/logo2.png", Read("down_admin/top.ascx"));
 		string home = site.Browser().GetUntil("index.aspx", "新站名");
 		Assert.Contains("新的公告", home);
-		Assert.Contains("AddFavorite('http://site.local/',%20'新站名')", home);
+		Assert.Contains("AddFavorite('http://site.local/',%20'Tom\\u0027s 新站名')", home);
 	}
 
 	[Fact]

@@ -16,6 +16,9 @@ public class Home001Tests(Site001 site)
 		Assert.Contains($"href='show.aspx?id={softId}' target=_blank>首页程序</A>", page);
 		Assert.Contains("首页文章区", page);
 		Assert.Contains("首页文章</A>", page);
+		int hot = site.Program("Tom''s 热门", int.Parse(site.Sql("select id from sorts where sort='首页软件区'")), 0, 999999);
+		page = site.Browser().Get("index.aspx");
+		Assert.Contains($"title='程序名:Tom&#39;s 热门<br>所属类别:[t]<br>下载次数:999999' href='show.aspx?id={hot}'>Tom&#39;s 热门</a>", page);
 		string softs = site.Sql("select count(*) from soft");
 		Assert.Contains($"共有软件：<FONT color=#ff0000><STRONG>{softs}</STRONG>", page);
 		Assert.Matches("当前在线人数：<FONT color=#ff0000><STRONG>[1-9][0-9]*</STRONG>", page);
@@ -28,6 +31,9 @@ public class Home001Tests(Site001 site)
 		b.Get("index.aspx");
 		b.Click("search", new() { ["key_word"] = "abc", ["search_type"] = "1" });
 		Assert.Equal("/search.aspx?keyword=abc&search_type=1", new Uri(new Uri(site.Url), b.Location).PathAndQuery);
+		b.Get("index.aspx");
+		b.Click("search", new() { ["key_word"] = "a&b", ["search_type"] = "1" });
+		Assert.Equal("/search.aspx?keyword=a%26b&search_type=1", new Uri(new Uri(site.Url), b.Location).PathAndQuery);
 
 		b.Get("index.aspx");
 		b.Click("search", new() { ["key_word"] = "a,b", ["search_type"] = "1" });

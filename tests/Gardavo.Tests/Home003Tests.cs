@@ -24,6 +24,8 @@ public class Home003Tests(Site003 site)
 		Assert.Contains("所属类别:[统计区]<br>下载次数:40' href='show.aspx?id=", page);
 		Assert.Contains($"href='show.aspx?id={old}'>推荐旧软件</a>", page.Split("推荐下载")[1]);
 		Assert.DoesNotContain("暂无推荐", page);
+		int hot = site.Program("Tom''s 热门", s, t, 999999);
+		Assert.Contains($"title='程序名:Tom&#39;s 热门<br>所属类别:[统计区]<br>下载次数:999999' href='show.aspx?id={hot}'>Tom&#39;s 热门</a>", site.Browser().Get("index.aspx"));
 	}
 
 	[Fact]
@@ -33,6 +35,9 @@ public class Home003Tests(Site003 site)
 		b.Get("index.aspx");
 		b.Click("search$search1", new() { ["search$key_word"] = "abc", ["search$search_type"] = "2" });
 		Assert.Equal("/search.aspx?keyword=abc&search_type=2", new Uri(new Uri(site.Url), b.Location).PathAndQuery);
+		b.Get("index.aspx");
+		b.Click("search$search1", new() { ["search$key_word"] = "a&b", ["search$search_type"] = "2" });
+		Assert.Equal("/search.aspx?keyword=a%26b&search_type=2", new Uri(new Uri(site.Url), b.Location).PathAndQuery);
 		b.Get("index.aspx");
 		b.Click("search$search1", new() { ["search$key_word"] = "a%b", ["search$search_type"] = "1" });
 		Assert.Null(b.Location);

@@ -32,11 +32,13 @@ public abstract class PublicPages(Site site)
 	[Fact]
 	public void TypePageShowsNamesSiblingsAndPrograms()
 	{
-		int s = site.Section("类型页区", 1), t = site.Type("类型页类", s), t2 = site.Type("类型页兄弟", s), other = site.Type("别的类", s);
-		int p = site.Program("类型页程序", s, t), q = site.Program("兄弟程序", s, t2);
+		int s = site.Section("类型页区", 1), t = site.Type("类型页类", s), t2 = site.Type("类型页兄弟", s), other = site.Type("R&D类", s);
+		int p = site.Program("类型页程序", s, t), q = site.Program("兄弟程序", s, t2), r = site.Program("Tom''s 程序", s, t, 999999);
 		string page = site.Browser().Get($"sort_list.aspx?sortid={t}");
 		Assert.Contains($"<a href='softlist.aspx?sortid={s}'>类型页区</a> &gt; 类型页类", page);
 		Assert.Contains($"sort_list.aspx?sortid={t2}", page);
+		Assert.Contains($"sort_list.aspx?sortid={other}'>R&amp;D类</a>", page);
+		Assert.Contains("title='软件名称:Tom&#39;s 程序<br>", page);
 		Assert.Contains($"href='show.aspx?id={p}'>类型页程序</a></td>", page);
 		Assert.DoesNotContain($"href='show.aspx?id={q}'>兄弟程序</a></td><td>", page);
 	}
@@ -72,7 +74,7 @@ public abstract class PublicPages(Site site)
 	public void BadIdsGoToTheErrorPage()
 	{
 		var b = site.Browser();
-		foreach (var u in new[] { "softlist.aspx?sortid=x", "sort_list.aspx", "show.aspx?id=1x" })
+		foreach (var u in new[] { "softlist.aspx?sortid=x", "sort_list.aspx", "show.aspx?id=1x", "show.aspx?id=999999" })
 		{
 			b.Get(u);
 			Assert.EndsWith("error.htm", b.Location);
@@ -98,12 +100,13 @@ public class Public001Tests(Site001 site) : PublicPages(site)
 		try
 		{
 			int s = site.Section("检测区", 1), t = site.Type("检测类", s), p = site.Program("检测程序", s, t);
-			site.Sql($"insert into down_addr(down_text,dwon_addr,from_softid) values('开着','http://127.0.0.1:{((IPEndPoint)open.LocalEndpoint).Port}/a.zip',{p}),('关着','http://127.0.0.1:{closedPort}/b.zip',{p})");
+			site.Sql($"insert into down_addr(down_text,dwon_addr,from_softid) values('开着','http://127.0.0.1:{((IPEndPoint)open.LocalEndpoint).Port}/a.zip',{p}),('关着','http://127.0.0.1:{closedPort}/b.zip',{p}),('加密','https://127.0.0.1:{closedPort}/c.zip',{p})");
 			var b = site.Browser();
 			b.Get($"show.aspx?id={p}");
 			b.Post(new(), "show_address");
 			Assert.Matches("开着</a></strong>(&nbsp;)+\\[主机正常\\]", b.Page);
 			Assert.Matches("关着</a></strong>(&nbsp;)+<font color=\"#FF0000\">\\[主机无法检测\\]", b.Page);
+			Assert.Matches("加密</a></strong>(&nbsp;)+<font color=\"#FF0000\">\\[主机无法检测\\]", b.Page);
 			int none = site.Program("无地址程序", s, t);
 			Assert.DoesNotContain("id=\"show_address\"", site.Browser().Get($"show.aspx?id={none}"));
 		}
@@ -188,6 +191,11 @@ public class Public001Tests(Site001 site) : PublicPages(site)
 		Assert.Contains("好文&amp;&quot;评论&quot;", b.Page);
 		b.Post(new() { ["body"] = "再来", ["Button1"] = "回复" });
 		Assert.Contains("系统怀疑你灌水", b.Page);
+		int old = site.Article("去年回复文章", s);
+		site.Sql($"insert into revert(fromid,retime,ip,rebody) values({old},strftime('%Y','now','localtime','-1 year')||'-12-31 23:59:00','127.0.0.1','去年')");
+		b.Get($"article_show.aspx?id={old}");
+		b.Post(new() { ["body"] = "今年", ["Button1"] = "回复" });
+		Assert.Equal("1", site.Sql($"select count(*) from revert where fromid={old} and rebody='今年'"));
 
 		int a2 = site.Article("锁定文章", s);
 		site.Sql("insert into lockip(ip) values('127.0.0.1')");

@@ -30,8 +30,8 @@ public class Public003Tests(Site003 site)
 		b.Click("search", new() { ["key_word"] = "目标", ["search_type"] = "0", ["sortvalue"] = "0" });
 		Assert.Contains("请选择搜索类型", b.Page);
 		Assert.Null(b.Location);
-		b.Click("search", new() { ["key_word"] = "abc", ["search_type"] = "1", ["d_sort"] = s2.ToString(), ["sortvalue"] = s2.ToString() });
-		Assert.Equal($"/search.aspx?keyword=abc&search_type=1&sortid={s2}", new Uri(new Uri(site.Url), b.Location).PathAndQuery);
+		b.Click("search", new() { ["key_word"] = "C#", ["search_type"] = "1", ["d_sort"] = s2.ToString(), ["sortvalue"] = s2.ToString() });
+		Assert.Equal($"/search.aspx?keyword=C%23&search_type=1&sortid={s2}", new Uri(new Uri(site.Url), b.Location).PathAndQuery);
 	}
 
 	[Fact]
@@ -54,6 +54,9 @@ public class Public003Tests(Site003 site)
 		Assert.Matches("<price>12.5</price>\\s*<change>-0.3</change>\\s*<volume>1000</volume>", File.ReadAllText(Path.Combine(site.Root, "stock.xml")));
 		b.Post(new() { ["xml_name"] = "stock.xml", ["look"] = "查看" });
 		Assert.Contains("以下是读到的信息<br>12.5<br>-0.3<br>1000<br>", b.Page);
+		b.Get("write_xml.aspx");
+		b.Post(new() { ["xml_name"] = "down_admin/foot_data.xml", ["look"] = "查看" });
+		Assert.DoesNotContain("以下是读到的信息", b.Page);
 		b.Post(new() { ["xml_name"] = "empty.xml", ["T_price"] = "", ["T_change"] = "1", ["T_volume"] = "1", ["Button1"] = "添加" });
 		Assert.Contains("价格不能为空", b.Page);
 		Assert.False(File.Exists(Path.Combine(site.Root, "empty.xml")));

@@ -37,7 +37,7 @@ namespace gardavo.down_admin
 			if(ubbid.check_ip(ubbid.getip()))
 			{
 				Response.Write("<script>alert(\"对不起,你的IP已被锁定\");window.location.href='../error.htm';</script>");
-				
+				Response.End();
 			}
 			else  if(!(ubbid.checkadmin(Session["username"],Session["ispass"])))
 			{
@@ -155,6 +155,8 @@ namespace gardavo.down_admin
 				catch
 				{
 					Response.Write("<script>alert(\"添加失败\")</script>");
+					Con.Close();
+					return;
 				}
 				Con.Close();
 				string ss="<script language=javascript> if(confirm(\"添加成功,是否继续添加文章\")){window.location.href='add_article.aspx';} else {window.location.href='admin_article.aspx';}";

@@ -44,21 +44,20 @@ namespace gardavo.down_admin
 			{
 				Response.Redirect("../error.htm");
 			}
+			if(ubbid.check_ip(ubbid.getip()))
+			{
+				Response.Write("<script>alert(\"对不起,你的IP已被锁定\");window.location.href='../error.htm';</script>");
+				Response.End();
+			}
+			else  if(!(ubbid.checkadmin(Session["username"],Session["ispass"])))
+			{
+			
+				Response.Write("<script>alert(\"请先登陆\");window.location.href='default.aspx';</script>");
+				Response.End();
+
+			}
 			if(!this.IsPostBack)
 			{
-				if(ubbid.check_ip(ubbid.getip()))
-				{
-					Response.Write("<script>alert(\"对不起,你的IP已被锁定\");window.location.href='../error.htm';</script>");
-				
-				}
-				else  if(!(ubbid.checkadmin(Session["username"],Session["ispass"])))
-				{
-				
-					Response.Write("<script>alert(\"请先登陆\");window.location.href='default.aspx';</script>");
-					Response.End();
-
-				}
-				
 				addrlistbind();
 			}
 

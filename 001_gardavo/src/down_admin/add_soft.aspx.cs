@@ -55,7 +55,7 @@ namespace gardavo.down_admin
 			if(ubbid.check_ip(ubbid.getip()))
 			{
 				Response.Write("<script>alert(\"对不起,你的IP已被锁定\");window.location.href='../error.htm';</script>");
-				
+				Response.End();
 			}
 			else  if(!(ubbid.checkadmin(Session["username"],Session["ispass"])))
 			{
@@ -215,7 +215,7 @@ namespace gardavo.down_admin
 					}
 				}
 				cmd.Parameters.Add(new OleDbParameter("@system_set",OleDbType.VarChar));
-				cmd.Parameters["@system_set"].Value=system_sets;
+				cmd.Parameters["@system_set"].Value=(object)system_sets??DBNull.Value;
 				
 				cmd.Parameters.Add(new OleDbParameter("@show_addr",OleDbType.VarChar));
 				cmd.Parameters["@show_addr"].Value="http://"+show_addr.Text.Trim();

@@ -88,6 +88,7 @@ namespace gardavo.down_admin {
 			adcmd.Fill(ds,pageIndex,allsoft.PageSize,"pagedata");
 			adcmd.Fill(ds,"tb1");
 			allsoft.VirtualItemCount= ds.Tables["tb1"].Rows.Count;
+			if(pageIndex>0 && pageIndex>=allsoft.VirtualItemCount) {allsoft.CurrentPageIndex--;pageIndex-=allsoft.PageSize;adcmd.Fill(ds,pageIndex,allsoft.PageSize,"pagedata");}
 			allsoft.DataSource=ds.Tables["pagedata"];
 			dt=ds.Tables["pagedata"];
 			dt.Columns.Add("iscmd",typeof(string));
@@ -129,6 +130,7 @@ namespace gardavo.down_admin {
 			adcmd.Fill(ds,pageIndex,allsoft.PageSize,"pagedata");
 			adcmd.Fill(ds,"tb1");
 			allsoft.VirtualItemCount= ds.Tables["tb1"].Rows.Count;
+			if(pageIndex>0 && pageIndex>=allsoft.VirtualItemCount) {allsoft.CurrentPageIndex--;pageIndex-=allsoft.PageSize;adcmd.Fill(ds,pageIndex,allsoft.PageSize,"pagedata");}
 			allsoft.DataSource=ds.Tables["pagedata"];
 			dt=ds.Tables["pagedata"];
 			dt.Columns.Add("iscmd",typeof(string));
@@ -190,7 +192,10 @@ namespace gardavo.down_admin {
 		}
 
 		private void add_article_Click(object sender, System.EventArgs e) {
-			if(Page.IsValid) searchbind ();
+			if(Page.IsValid) {
+				allsoft.CurrentPageIndex=0;
+				searchbind ();
+			}
 		}
 
 		private void Cv_id_ServerValidate(object source, System.Web.UI.WebControls.ServerValidateEventArgs args) {

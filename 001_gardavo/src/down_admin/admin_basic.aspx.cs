@@ -136,6 +136,8 @@ namespace gardavo.down_admin {
 				ds.AcceptChanges();
 				try {
 					ds.WriteXml(Server.MapPath("../basic.xml"));
+					System.Data.DataRow basic=ds.Tables[0].Rows[0];
+					ubb.basicencode(basic);
 					ds.Dispose();
 					
 					/********生成文件*********/
@@ -145,7 +147,7 @@ namespace gardavo.down_admin {
 					ware.Write(b+"%@ Control %");
 					ware.WriteLine(">");
 					ware.WriteLine("<table width=760 border=0 align=center cellpadding=0 cellspacing=0><tr><td height=2 background='images/toolbar_bghead.gif'></td></tr><tr><td align=center><a href='about.htm'>关于本站</a> - <a href='announce.htm'>下载声明</a>  - ");
-					ware.WriteLine("<a href='upload.htm'>发布软件</a> - <a href='AD_about.htm'>广告业务</a><br> Copyright (c) 2005-2008 melvotra. All Rights Reserved！<br>电话："+tel.Text.Trim()+" E-mail："+ email.Text.Trim()+" QQ:"+QQ.Text.Trim()+"<br> " + wel_word.Text.Trim() +"</td></tr></table>");
+					ware.WriteLine("<a href='upload.htm'>发布软件</a> - <a href='AD_about.htm'>广告业务</a><br> Copyright (c) 2005-2008 melvotra. All Rights Reserved！<br>电话："+basic[7]+" E-mail："+ basic[2]+" QQ:"+basic[5]+"<br> " + basic[6] +"</td></tr></table>");
 					ware.Close();
 					string bdat="<TR><TD bgcolor=\"#F5F5F5\">&nbsp;&nbsp;&nbsp;<A class='ToolBarLink' href='../index.aspx'>首 页</A>";
 					sql="select id,sort,typeid from sorts where state>0 order by typeid,listid";
@@ -156,16 +158,16 @@ namespace gardavo.down_admin {
 						if(System.Convert.ToInt32(dr[2])!=2) {
 							if(a%12==0 ) {
 								a=1;
-								bdat=bdat+"</td></tr><TR><TD background=\"../skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='../softlist.aspx?sortid="+((int)dr[0]).ToString ()+"'>"+dr[1].ToString()+"</A>";
+								bdat=bdat+"</td></tr><TR><TD background=\"../skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='../softlist.aspx?sortid="+((int)dr[0]).ToString ()+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";
 							} else {
-								bdat=bdat+"&nbsp;<IMG height=20 src='../images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='../softlist.aspx?sortid="+((int)dr[0]).ToString ()+"'>"+dr[1].ToString()+"</A>";
+								bdat=bdat+"&nbsp;<IMG height=20 src='../images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='../softlist.aspx?sortid="+((int)dr[0]).ToString ()+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";
 							}
 						} else {
 							if(a%12==0 ) {
 								a=1;
-								bdat=bdat+"</td></tr><TR><TD background=\"../skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='../article.aspx?typeid="+((int)dr[0]).ToString ()+"'>"+dr[1].ToString()+"</A>";
+								bdat=bdat+"</td></tr><TR><TD background=\"../skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='../article.aspx?typeid="+((int)dr[0]).ToString ()+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";
 							} else {
-								bdat=bdat+"&nbsp;<IMG height=20 src='../images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='../article.aspx?typeid="+((int)dr[0]).ToString ()+"'>"+dr[1].ToString()+"</A>";
+								bdat=bdat+"&nbsp;<IMG height=20 src='../images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='../article.aspx?typeid="+((int)dr[0]).ToString ()+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";
 							}
 						}
 					}
@@ -173,14 +175,14 @@ namespace gardavo.down_admin {
 
 					ware=new System.IO.StreamWriter(Server.MapPath("top.ascx"),false,System.Text.Encoding.Default);
 					ware.WriteLine("<%@ Control %>");
-					ware.WriteLine("<TABLE class='TableBorder' cellSpacing=0 cellPadding=0 width=760 align=center border=0><TR bgColor=#ffffff><TD align=left width=210 height=70 rowSpan=3> <IMG src='../upimg/"+LOGO.Text+"' width=210 height=64 border=0>");
+					ware.WriteLine("<TABLE class='TableBorder' cellSpacing=0 cellPadding=0 width=760 align=center border=0><TR bgColor=#ffffff><TD align=left width=210 height=70 rowSpan=3> <IMG src='../upimg/"+basic[4]+"' width=210 height=64 border=0>");
 					ware.WriteLine("</TD>"+
-					"<TD align=center width=463 rowSpan=3><img src='../upimg/"+BANNER.Text+"' border=0 height=70 width=463 align='middle'></TD>"+
-					"<TD align=left><A onclick=\"this.style.behavior='url(#default#homepage)';this.sethomepage('"+webname.Text.Trim()+"');return false;\" href=\"#\"><IMG src='../images/top1.gif' border=0></A>");
+					"<TD align=center width=463 rowSpan=3><img src='../upimg/"+basic[8]+"' border=0 height=70 width=463 align='middle'></TD>"+
+					"<TD align=left><A onclick=\"this.style.behavior='url(#default#homepage)';this.sethomepage('"+basic[1]+"');return false;\" href=\"#\"><IMG src='../images/top1.gif' border=0></A>");
 					ware.WriteLine("</TD></TR>"+
-					"<TR bgColor=#ffffff><TD align=left><A href=\"javascript:window.external.AddFavorite('"+webname.Text.Trim()+"',%20'"+thisname.Text.Trim()+"')\"><IMG src='../images/top2.gif' border=0></A>");
+					"<TR bgColor=#ffffff><TD align=left><A href=\"javascript:window.external.AddFavorite('"+basic[1]+"',%20'"+basic[3]+"')\"><IMG src='../images/top2.gif' border=0></A>");
 					ware.WriteLine("</TD></TR>"+
-					"<TR bgColor=#ffffff><TD align=left><A href=\"mailto:" + email.Text.Trim() +	"\"><IMG src=../images/top3.gif border=0></A></TD></TR></TABLE><BR style=\"OVERFLOW: hidden; LINE-HEIGHT: 1px\">");
+					"<TR bgColor=#ffffff><TD align=left><A href=\"mailto:" + basic[2] +	"\"><IMG src=../images/top3.gif border=0></A></TD></TR></TABLE><BR style=\"OVERFLOW: hidden; LINE-HEIGHT: 1px\">");
 					
 
 
@@ -192,14 +194,14 @@ namespace gardavo.down_admin {
 
 					ware=new System.IO.StreamWriter(Server.MapPath("../top.ascx"),false,System.Text.Encoding.Default);
 					ware.WriteLine("<%@ Control %>");
-					ware.WriteLine("<TABLE class='TableBorder' cellSpacing=0 cellPadding=0 width=760 align=center border=0><TR bgColor=#ffffff><TD align=left width=210 height=70 rowSpan=3> <IMG src='upimg/"+LOGO.Text+"' width=210 height=64 border=0>");
+					ware.WriteLine("<TABLE class='TableBorder' cellSpacing=0 cellPadding=0 width=760 align=center border=0><TR bgColor=#ffffff><TD align=left width=210 height=70 rowSpan=3> <IMG src='upimg/"+basic[4]+"' width=210 height=64 border=0>");
 					ware.WriteLine("</TD>"+
-					"<TD align=center width=463 rowSpan=3><img src='upimg/"+BANNER.Text+"' border=0 height=70 width=463 align='middle'></TD>"+
-					"<TD align=left><A onclick=\"this.style.behavior='url(#default#homepage)';this.sethomepage('"+webname.Text.Trim()+"');return false;\" href=\"#\"><IMG src='images/top1.gif' border=0></A>");
+					"<TD align=center width=463 rowSpan=3><img src='upimg/"+basic[8]+"' border=0 height=70 width=463 align='middle'></TD>"+
+					"<TD align=left><A onclick=\"this.style.behavior='url(#default#homepage)';this.sethomepage('"+basic[1]+"');return false;\" href=\"#\"><IMG src='images/top1.gif' border=0></A>");
 					ware.WriteLine("</TD></TR>"+
-					"<TR bgColor=#ffffff><TD align=left><A href=\"javascript:window.external.AddFavorite('"+webname.Text.Trim()+"',%20'"+thisname.Text.Trim()+"')\"><IMG src='images/top2.gif' border=0></A>");
+					"<TR bgColor=#ffffff><TD align=left><A href=\"javascript:window.external.AddFavorite('"+basic[1]+"',%20'"+basic[3]+"')\"><IMG src='images/top2.gif' border=0></A>");
 					ware.WriteLine("</TD></TR>"+
-					"<TR bgColor=#ffffff><TD align=left><A href=\"mailto:" + email.Text.Trim() +	"\"><IMG src=images/top3.gif border=0></A></TD></TR></TABLE><BR style=\"OVERFLOW: hidden; LINE-HEIGHT: 1px\">");
+					"<TR bgColor=#ffffff><TD align=left><A href=\"mailto:" + basic[2] +	"\"><IMG src=images/top3.gif border=0></A></TD></TR></TABLE><BR style=\"OVERFLOW: hidden; LINE-HEIGHT: 1px\">");
 					
 
 					ware.WriteLine("<TABLE width=760 border=0 align=center cellPadding=0 cellSpacing=1 class=\"search\">"+bdat+"</TD></TR></TABLE>");

@@ -70,6 +70,7 @@ namespace gardavo.down_admin
 				adcmd.Fill(ds,pageIndex,allrevert.PageSize,"thispage");
 				adcmd.Fill(ds,"tb1");
 				allrevert.VirtualItemCount=ds.Tables["tb1"].Rows.Count;
+				if(pageIndex>0 && pageIndex>=allrevert.VirtualItemCount) {allrevert.CurrentPageIndex--;pageIndex-=allrevert.PageSize;continue;}
 				allrevert.DataSource=ds.Tables["thispage"];
 				dt=ds.Tables["thispage"];
 				dt.Columns.Add("rebody",typeof(string));
@@ -164,7 +165,10 @@ namespace gardavo.down_admin
 		private void add_article_Click(object sender, System.EventArgs e)
 		{
 			if(this.Page.IsValid)
+			{
+				allrevert.CurrentPageIndex=0;
 				allrevertbind();
+			}
 		}
 
 		private void selectall_Click(object sender, System.EventArgs e)

@@ -88,6 +88,7 @@ namespace gardavo.down_admin
 			// from this table.
 			adcmd.Fill(ds,"tb1");
 			allsoft.VirtualItemCount=ds.Tables["tb1"].Rows.Count;
+			if(startIndex>0 && startIndex>=allsoft.VirtualItemCount) {allsoft.CurrentPageIndex--;startIndex-=allsoft.PageSize;adcmd.Fill(ds,startIndex,allsoft.PageSize,"curdata");}
 			allsoft.DataSource=ds.Tables["curdata"];
 
 			dt=ds.Tables["curdata"];
@@ -108,9 +109,9 @@ namespace gardavo.down_admin
 					drw["soft_name"]=drw["soft_name"].ToString().Remove(17,drw["soft_name"].ToString().Length-17);
 			}
 			dt.Columns.Remove("cmd1");
-			// If binding fails, for example when a delete has left the current page index past the
-			// last page, the page index steps back by one and the grid is bound again. startIndex
-			// is recomputed, but the data is not refilled.
+			// If binding fails, the page index steps back by one and the grid is bound again.
+			// startIndex is recomputed, but the data is not refilled. A page emptied by a delete
+			// is stepped back above, before binding, with its data refilled.
 			while(true)
 			{
 				try
@@ -153,6 +154,7 @@ namespace gardavo.down_admin
 			adcmd.Fill(ds,startIndex,allsoft.PageSize,"curdata");
 			adcmd.Fill(ds,"tb1");
 			allsoft.VirtualItemCount=ds.Tables["tb1"].Rows.Count;
+			if(startIndex>0 && startIndex>=allsoft.VirtualItemCount) {allsoft.CurrentPageIndex--;startIndex-=allsoft.PageSize;adcmd.Fill(ds,startIndex,allsoft.PageSize,"curdata");}
 			allsoft.DataSource=ds.Tables["curdata"];
 
 			dt=ds.Tables["curdata"];
@@ -299,6 +301,7 @@ namespace gardavo.down_admin
 
 		private void soft_list_Click(object sender, System.EventArgs e)
 		{
+			allsoft.CurrentPageIndex=0;
 			searchsoftbind();
 		}
 		public void change_page(object sender,System.Web.UI.WebControls.DataGridPageChangedEventArgs e)

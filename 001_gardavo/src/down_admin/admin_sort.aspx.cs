@@ -236,6 +236,7 @@ namespace gardavo.down_admin
 				Con.Open();cmd.ExecuteNonQuery();Con.Close();
 				sql="delete from sorts where id="+(int)sortlist.DataKeys[e.Item.ItemIndex];
 				Con.Open();cmd=new OleDbCommand(sql,Con);cmd.ExecuteNonQuery();Con.Close();
+				sortlistbind();
 			}
 		}
 
@@ -301,21 +302,22 @@ namespace gardavo.down_admin
 					if(i%12==0)
 					{
 						i=1;
-						sql1=sql1+"</td></tr><TR><TD background=\"../skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='../softlist.aspx?sortid="+(int)dr[0]+"'>"+dr[1].ToString()+"</A>";
+						sql1=sql1+"</td></tr><TR><TD background=\"../skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='../softlist.aspx?sortid="+(int)dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";
 					}
 					else
-						sql1=sql1+"&nbsp;<IMG height=20 src='../images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='../softlist.aspx?sortid="+(int)dr[0]+"'>"+dr[1].ToString()+"</A>";
+						sql1=sql1+"&nbsp;<IMG height=20 src='../images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='../softlist.aspx?sortid="+(int)dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";
 				else
 					if(i%12==0)
 					{
 						i=1;
-						sql1=sql1+"</td></tr><TR><TD background=\"../skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='../article.aspx?typeid="+(int)dr[0]+"'>"+dr[1].ToString()+"</A>";
+						sql1=sql1+"</td></tr><TR><TD background=\"../skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='../article.aspx?typeid="+(int)dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";
 					}
 					else
-						sql1=sql1+"&nbsp;<IMG height=20 src='../images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='../article.aspx?typeid="+(int)dr[0]+"'>"+dr[1].ToString()+"</A>";
+						sql1=sql1+"&nbsp;<IMG height=20 src='../images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='../article.aspx?typeid="+(int)dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";
 			Con.Close();
 			ds=new System.Data.DataSet();
 			ds.ReadXml(Server.MapPath("../basic.xml"));
+			ubbid.basicencode(ds.Tables[0].Rows[0]);
 			
 			System.IO.StreamWriter sw=new System.IO.StreamWriter(Server.MapPath("top.ascx"),false,System.Text.Encoding.Default);
 			sw.WriteLine("<%@ Control %>");

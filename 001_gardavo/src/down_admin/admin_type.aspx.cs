@@ -32,7 +32,10 @@ namespace gardavo.down_admin
 		private void Page_Load(object sender, System.EventArgs e)
 		{
 			if (idcheck.check_ip(idcheck.getip()))
+			{
 				Response.Write("<script>alert(\"对不起,你的IP已被锁定\");window.location.href='../error.htm';</script>");
+				Response.End();
+			}
 			else if(!idcheck.checkadmin(Session["username"],Session["ispass"]))
 			{
 				Response.Write("<script>alert(\"请先登陆\");window.location.href='default.aspx';</script>");
@@ -97,6 +100,7 @@ namespace gardavo.down_admin
 			dr=mycmd.ExecuteReader();
 			typelist.DataSource=dr;
 			typelist.DataBind();
+			Con.Close();
 		}
 
 		public void type_delete(object sender, System.Web.UI.WebControls.DataGridCommandEventArgs e)

@@ -24,7 +24,10 @@ namespace gardavo.down_admin
 		private void Page_Load(object sender, System.EventArgs e)
 		{
 			if (ubbid.check_ip(ubbid.getip()))
+			{
 				Response.Write("<script>alert(\"对不起,你的IP已被锁定\");window.close();</script>");
+				Response.End();
+			}
 			else if(!ubbid.checkadmin(Session["username"],Session["ispass"]))
 			{
 				Response.Write("<script>alert(\"请先登陆\");window.close();</script>");
@@ -46,6 +49,7 @@ namespace gardavo.down_admin
 					else RadioButtonList1.Items[1].Selected=true;
 
 				}
+				Con.Close();
 			}
 		}
 

@@ -26,7 +26,10 @@ namespace gardavo.down_admin
 		private void Page_Load(object sender, System.EventArgs e)
 		{
 			if (ubbid.check_ip(ubbid.getip()))
+			{
 				Response.Write("<script>alert(\"对不起,你的IP已被锁定\");window.location.href='../error.htm';</script>");
+				Response.End();
+			}
 			else if(!ubbid.checkadmin(Session["username"],Session["ispass"]))
 			{
 				Response.Write("<script>alert(\"请先登陆\");window.location.href='default.aspx';</script>");

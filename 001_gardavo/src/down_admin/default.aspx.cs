@@ -34,7 +34,10 @@ namespace gardavo.down_admin
 		private void Page_Load(object sender, System.EventArgs e)
 		{
 			if (isadmin.check_ip(isadmin.getip()))
+			{
 				Response.Write("<script>alert(\"对不起,你的IP已被锁定\");window.location.href='../error.htm';</script>");
+				Response.End();
+			}
 			else
 			{
 				if(isadmin.checkadmin(Session["username"],Session["ispass"]))

@@ -102,11 +102,11 @@ namespace gardavo.down_admin
 					if(i%12 == 0)
 					{
 						i=1;
-						temp = temp + "</td></tr><TR><TD background=\"skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='softlist.aspx?sortid="+(int)dr[0]+"'>"+dr[1].ToString()+"</A>"; 
+						temp = temp + "</td></tr><TR><TD background=\"skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='softlist.aspx?sortid="+(int)dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>"; 
 					}
 					else
 					{
-						temp = temp + "&nbsp;<IMG height=20 src='images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='softlist.aspx?sortid="+(int)dr[0]+"'>"+dr[1].ToString()+"</A>";
+						temp = temp + "&nbsp;<IMG height=20 src='images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='softlist.aspx?sortid="+(int)dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";
 					} 
 				}
 				else
@@ -114,11 +114,11 @@ namespace gardavo.down_admin
 					if(i%12 == 0)
 					{
 						i=1;
-						temp = temp + "</td></tr><TR><TD background=\"skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='article.aspx?typeid="+(int)dr[0]+"'>"+dr[1].ToString()+"</A>"; 
+						temp = temp + "</td></tr><TR><TD background=\"skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='article.aspx?typeid="+(int)dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>"; 
 					}
 					else
 					{
-						temp = temp + "&nbsp;<IMG height=20 src='images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='article.aspx?typeid="+(int)dr[0]+"'>"+dr[1].ToString()+"</A>";
+						temp = temp + "&nbsp;<IMG height=20 src='images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='article.aspx?typeid="+(int)dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";
 					} 
 				} 
 			}
@@ -141,6 +141,7 @@ namespace gardavo.down_admin
 			// beside those of foot_data.xml, and Tables[0] would not be basic.xml.
 			ds = new DataSet();
 			ds.ReadXml(Server.MapPath("../basic.xml"));
+			ubb.basicencode(ds.Tables[0].Rows[0]);
 			// Passing false overwrites the page. Encoding.Default is the server's ANSI code page
 			// while the page declares gb2312, so the two must agree for the Chinese text to
 			// display.

@@ -81,13 +81,13 @@ namespace gardavo.down_admin
 			// category links. For example, 25 categories give rows of 11, 11 and 3.
 			for(int i=1;dr.Read();i++)
 				if(System.Convert.ToInt32(dr[2])!=2)
-				   {if(i%12==0){i=1;strmenu=strmenu+"</td></tr><TR><TD background=\"skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='softlist.aspx?sortid="+dr[0]+"'>"+dr[1].ToString()+"</A>";}
-						 else strmenu=strmenu+"&nbsp;<IMG height=20 src='images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='softlist.aspx?sortid="+dr[0]+"'>"+dr[1].ToString()+"</A>";
+				   {if(i%12==0){i=1;strmenu=strmenu+"</td></tr><TR><TD background=\"skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='softlist.aspx?sortid="+dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";}
+						 else strmenu=strmenu+"&nbsp;<IMG height=20 src='images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='softlist.aspx?sortid="+dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";
 				}
 				else
 				{
-				if(i%12==0){i=1;strmenu=strmenu+"</td></tr><TR><TD background=\"skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='article.aspx?typeid="+dr[0]+"'>"+dr[1].ToString()+"</A>";}
-					else strmenu=strmenu+"&nbsp;<IMG height=20 src='images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='article.aspx?typeid="+dr[0]+"'>"+dr[1].ToString()+"</A>";}
+				if(i%12==0){i=1;strmenu=strmenu+"</td></tr><TR><TD background=\"skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='article.aspx?typeid="+dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";}
+					else strmenu=strmenu+"&nbsp;<IMG height=20 src='images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='article.aspx?typeid="+dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";}
 
 			Con.Close();
 
@@ -105,6 +105,7 @@ namespace gardavo.down_admin
 			// foot_data tables still held by the disposed set.
 			ds=new DataSet();
 			ds.ReadXml(Server.MapPath("../basic.xml"));
+			ubb.basicencode(ds.Tables[0].Rows[0]);
 
 			// The file is overwritten. Encoding.Default is the server's ANSI code page, and the
 			// page declares gb2312, so the two agree only on a server using that code page.

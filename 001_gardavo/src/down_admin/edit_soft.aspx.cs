@@ -274,7 +274,7 @@ namespace gardavo.down_admin {
             cmd.Parameters.Add(par);
             string get_system_set = null;
             // Joins the checked systems with "/", for example "A/B". If nothing is checked, the
-            // value stays null.
+            // value stays null and NULL is stored.
             for (i = 0; i < system_set.Items.Count; i++) {
                 if (this.system_set.Items[i].Selected == true) {
                     if (get_system_set != null)
@@ -284,7 +284,7 @@ namespace gardavo.down_admin {
                 }
             }
             par = new OleDbParameter("@system_set", OleDbType.VarChar);
-            par.Value = get_system_set;
+            par.Value = (object)get_system_set ?? DBNull.Value;
             cmd.Parameters.Add(par);
             par = new OleDbParameter("@show_addr", OleDbType.VarChar);
             par.Value = this.show_addr.Text.Trim();

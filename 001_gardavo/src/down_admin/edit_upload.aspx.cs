@@ -76,19 +76,19 @@ namespace gardavo.down_admin {
                     // fewer links than the first one.
                     if (k % 12 == 0) {
                         k = 1;
-                        First_navigator += "</td></tr><TR><TD background=\"skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='softlist.aspx?sortid=" + (int) dr[0] + "'>" + dr[1].ToString() + "</A>";
+                        First_navigator += "</td></tr><TR><TD background=\"skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='softlist.aspx?sortid=" + (int) dr[0] + "'>" + Server.HtmlEncode(dr[1].ToString()) + "</A>";
                     }
                     else {
-                        First_navigator += "&nbsp;<IMG height=20 src='images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='softlist.aspx?sortid=" + (int) dr[0] + "'>" + dr[1].ToString() + "</A>";
+                        First_navigator += "&nbsp;<IMG height=20 src='images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='softlist.aspx?sortid=" + (int) dr[0] + "'>" + Server.HtmlEncode(dr[1].ToString()) + "</A>";
                     }
                 }
                 else {
                     if (k % 12 == 0) {
                         k = 1;
-                        First_navigator += "</td></tr><TR><TD background=\"skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='article.aspx?typeid=" + (int) dr[0] + "'>" + dr[1].ToString() + "</A>";
+                        First_navigator += "</td></tr><TR><TD background=\"skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='article.aspx?typeid=" + (int) dr[0] + "'>" + Server.HtmlEncode(dr[1].ToString()) + "</A>";
                     }
                     else {
-                        First_navigator += "&nbsp;<IMG height=20 src='images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='article.aspx?typeid=" + (int) dr[0] + "'>" + dr[1].ToString() + "</A>";
+                        First_navigator += "&nbsp;<IMG height=20 src='images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='article.aspx?typeid=" + (int) dr[0] + "'>" + Server.HtmlEncode(dr[1].ToString()) + "</A>";
                     }
                 }
                 k++;
@@ -106,6 +106,7 @@ namespace gardavo.down_admin {
             // Columns are read from basic.xml by position (logo, site URL, e-mail, name and so
             // on). The order of its columns therefore matters.
             ds.ReadXml(Server.MapPath("../basic.xml"));
+            ubb.basicencode(ds.Tables[0].Rows[0]);
             // Writes with Encoding.Default, which must agree with the gb2312 charset declared in
             // the page head.
             StreamWriter myfile2 = new StreamWriter(Server.MapPath("../upload.htm"), false, Encoding.Default);

@@ -49,6 +49,7 @@ namespace gardavo.down_admin {
             adcmd.Fill(ds, "tb1");
             Con.Close();
             allsoft.VirtualItemCount = ds.Tables["tb1"].Rows.Count;
+            if (startIndex > 0 && startIndex >= allsoft.VirtualItemCount) { allsoft.CurrentPageIndex--; startIndex -= allsoft.PageSize; adcmd.Fill(ds, startIndex, allsoft.PageSize, "curdata"); }
             this.allsoft.DataSource = ds.Tables["curdata"];
             this.allsoft.DataBind();
         }

@@ -81,6 +81,7 @@ namespace gardavo.down_admin
 			dr=mycmd.ExecuteReader();
 			this.typelist.DataSource=dr;
 			this.typelist.DataBind();
+			Con.Close();
 		}
 
 		#region Web 窗体设计器生成的代码

@@ -49,11 +49,13 @@ namespace gardavo.down_admin {
         
         private void allipbind()
         {
+            startIndex=this.allip.PageSize*this.allip.CurrentPageIndex;
             sql = "select id,ip from lockip order by id";
             adcmd =new OleDbDataAdapter(sql,Con);
             adcmd.Fill(ds,startIndex,this.allip.PageSize,"curdata");
             adcmd.Fill(ds,"tb1");
             this.allip.VirtualItemCount=ds.Tables["tb1"].Rows.Count;
+            if(startIndex>0 && startIndex>=this.allip.VirtualItemCount) {this.allip.CurrentPageIndex--;startIndex-=this.allip.PageSize;adcmd.Fill(ds,startIndex,this.allip.PageSize,"curdata");}
             this.allip.DataSource=ds.Tables["curdata"];
             while (true) 
 		    {

@@ -11,8 +11,17 @@ namespace gardavo.down_admin {
     public class server_check : System.Web.UI.Page {
         
         protected System.Web.UI.WebControls.Label ouput;
+        protected other ubbid = new other();
         
         private void Page_Load(object sender, EventArgs e) {
+            if (ubbid.check_ip(ubbid.getip())) {
+                Response.Write("<script>alert(\"对不起,你的IP已被锁定\");window.location.href='../error.htm';</script>");
+                Response.End();
+            }
+            else if (!ubbid.checkadmin(Session["username"], Session["ispass"])) {
+                Response.Write("<script>alert(\"请先登陆\");window.location.href='default.aspx';</script>");
+                Response.End();
+            }
             // 在此处放置用户代码以初始化页面
             string output;
             output ="<table width='100%' border=0 align=center cellpadding=0 cellspacing=1 class='Tablebody'><tr align=center><td height=20 colspan=2 bgcolor=#ffffff>服务器环境检测</td></tr>";

@@ -57,6 +57,7 @@ protected System.Web.UI.WebControls.CompareValidator CompareValidator1;
         #endregion
 
         private void login_Click(object sender, System.EventArgs e) {
+            if (!Page.IsValid) return;
             string pwd=this.oldpwd.Text;
             string newpwd=this.pwd1.Text;
             string outstring,backpwd;

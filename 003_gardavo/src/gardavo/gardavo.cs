@@ -125,6 +125,8 @@ namespace gardavo.down_admin {
                     cmd.ExecuteNonQuery();
                 } catch {
                     Response.Write("<script>alert(\"添加失败\")</script>");
+                    Con.Close();
+                    return;
                 }
                 Con.Close();
                 string script="<script language=javascript> if(confirm(\"添加成功,是否继续添加文章\")){window.location.href='add_article.aspx';} else {window.location.href='admin_article.aspx';}";
@@ -392,6 +394,7 @@ namespace gardavo.down_admin {
         }
 
         private void addsoft_Click(object sender,System.EventArgs e) {
+            if(!Page.IsValid) return;
             bool ok=true;
             sql="select id from soft where soft_names=@softname";
             cmd=new SqlCommand(sql,Con);
@@ -431,7 +434,7 @@ namespace gardavo.down_admin {
                     }
                 }
                 cmd.Parameters.Add(new SqlParameter("@system_set",System.Data.SqlDbType.VarChar));
-                cmd.Parameters["@system_set"].Value=temp;
+                cmd.Parameters["@system_set"].Value=(object)temp??DBNull.Value;
                 cmd.Parameters.Add(new SqlParameter("@show_addr",System.Data.SqlDbType.VarChar));
                 cmd.Parameters["@show_addr"].Value="http://"+show_addr.Text.Trim();
                 cmd.Parameters.Add(new SqlParameter("@languages",System.Data.SqlDbType.VarChar));

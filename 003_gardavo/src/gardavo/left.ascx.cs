@@ -101,7 +101,7 @@ namespace gardavo{
 					// hotdown starts as null, and concatenating null with a string gives just the
 					// string. The tooltip carries the full name, category and count, and the link
 					// uses the row id.
-					hotdown=hotdown +"<tr><td height=20>&nbsp;&nbsp;<a title='程序名:"+ds.Tables[0].Rows[i][1]+"<br>所属类别:["+ds.Tables[0].Rows[i][3]+"]<br>下载次数:"+ds.Tables[0].Rows[i][2]+"' href='show.aspx?id="+ds.Tables[0].Rows[i][0]+"'>"+short_name+"</a></td></tr>" ;
+					hotdown=hotdown +"<tr><td height=20>&nbsp;&nbsp;<a title='程序名:"+Server.HtmlEncode(ds.Tables[0].Rows[i][1].ToString())+"<br>所属类别:["+Server.HtmlEncode(ds.Tables[0].Rows[i][3].ToString())+"]<br>下载次数:"+ds.Tables[0].Rows[i][2]+"' href='show.aspx?id="+ds.Tables[0].Rows[i][0]+"'>"+Server.HtmlEncode(short_name)+"</a></td></tr>" ;
 				}
 				//2--2：左边软件推荐
 
@@ -119,7 +119,7 @@ namespace gardavo{
 					{
 						short_name=short_name.Substring(0,12)+"..";
 						}
-					cmddown=cmddown +"<tr><td height=20>&nbsp;&nbsp;<a title='"+ds.Tables[1].Rows[i][1]+"<br>所属类别:["+ds.Tables[1].Rows[i][3]+"]<br>下载次数:"+ds.Tables[1].Rows[i][2]+"' href='show.aspx?id="+ds.Tables[1].Rows[i][0]+"'>"+short_name+"</a></td></tr>" ;
+					cmddown=cmddown +"<tr><td height=20>&nbsp;&nbsp;<a title='"+Server.HtmlEncode(ds.Tables[1].Rows[i][1].ToString())+"<br>所属类别:["+Server.HtmlEncode(ds.Tables[1].Rows[i][3].ToString())+"]<br>下载次数:"+ds.Tables[1].Rows[i][2]+"' href='show.aspx?id="+ds.Tables[1].Rows[i][0]+"'>"+Server.HtmlEncode(short_name)+"</a></td></tr>" ;
 				}
 			}
 				ds.Dispose();

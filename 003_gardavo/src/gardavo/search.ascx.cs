@@ -219,7 +219,7 @@ namespace gardavo{
 			if(Page.IsValid==true){
 				// An empty hidden sortid becomes 0 on the results page, so no category filter is
 				// applied.
-				string url="search.aspx?keyword="+key_word.Text.ToString().Trim()+"&search_type="+search_type.SelectedItem.Value+"&sortid="+sortvalue.Value.ToString();
+				string url="search.aspx?keyword="+Server.UrlEncode(key_word.Text.ToString().Trim())+"&search_type="+search_type.SelectedItem.Value+"&sortid="+sortvalue.Value.ToString();
 				Response.Redirect(url);
 			}
 		}

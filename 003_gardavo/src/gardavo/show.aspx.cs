@@ -43,9 +43,13 @@ namespace gardavo
 			Con.Open();
 			cmd=new SqlCommand(sql,Con);
 			dr=cmd.ExecuteReader();
-			dr.Read();
 			// id1 holds the program's category id and is reused by the top-downloads query below;
-			// no matching row makes Read return false and the access here throws.
+			// an id with no program goes to the error page.
+			if(!dr.Read())
+			{
+				Con.Close();
+				Response.Redirect("error.htm");
+			}
 			id1=Convert.ToInt16(dr[0]);
 			Con.Close();
 

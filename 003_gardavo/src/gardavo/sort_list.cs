@@ -62,7 +62,7 @@ namespace gardavo {
 										text2=mycmd.Parameters["@text2"].Value.ToString();
 			                            for(i=0;i< ds.Tables["tb1"].Rows.Count;i++)
 											{ 
-												output=output+"<td HEIGHT=20 ALIGN=CENTER><a href='sort_list.aspx?sortid="+ds.Tables["tb1"].Rows[i][0]+"'>"+ds.Tables["tb1"].Rows[i][1]+"</a></td>";
+												output=output+"<td HEIGHT=20 ALIGN=CENTER><a href='sort_list.aspx?sortid="+ds.Tables["tb1"].Rows[i][0]+"'>"+Server.HtmlEncode(ds.Tables["tb1"].Rows[i][1].ToString())+"</a></td>";
                                             if (i%2==1)
 									        {
                                               output=output+"</tr><tr><td height=1 background='images/line.gif' colspan=2></td></tr><tr>";
@@ -94,7 +94,7 @@ namespace gardavo {
 						   
 						 }
 
-					   hotdown=hotdown+"<tr><td height=20>&nbsp;&nbsp;<a title='软件名称:"+ds.Tables[0].Rows[i][1].ToString()+"<br>所属栏目:"+ds.Tables[0].Rows[i][4].ToString()+"<br>分类:"+ds.Tables[0].Rows[i][3].ToString()+"<br>下载次数:"+ds.Tables[0].Rows[i][2].ToString()+"' href='show.aspx?id="+ds.Tables[0].Rows[i][0].ToString()+"'>"+sqlcondition+"</a></td></tr>";
+					   hotdown=hotdown+"<tr><td height=20>&nbsp;&nbsp;<a title='软件名称:"+Server.HtmlEncode(ds.Tables[0].Rows[i][1].ToString())+"<br>所属栏目:"+Server.HtmlEncode(ds.Tables[0].Rows[i][4].ToString())+"<br>分类:"+Server.HtmlEncode(ds.Tables[0].Rows[i][3].ToString())+"<br>下载次数:"+ds.Tables[0].Rows[i][2].ToString()+"' href='show.aspx?id="+ds.Tables[0].Rows[i][0].ToString()+"'>"+Server.HtmlEncode(sqlcondition)+"</a></td></tr>";
 					   
 					   	   }
 				  ds.Dispose();

@@ -52,7 +52,7 @@ namespace lorravio{
 			// page reads keyword and search_type from this query string.
 			if(Page.IsValid==true){
 				// Response.Redirect ends the current response, so nothing after it runs.
-				Response.Redirect("search.aspx?keyword="+key_word.Text.Trim()+"&search_type="+search_type.SelectedItem.Value);
+				Response.Redirect("search.aspx?keyword="+Server.UrlEncode(key_word.Text.Trim())+"&search_type="+search_type.SelectedItem.Value);
 			}
 		}
 

@@ -117,6 +117,12 @@ namespace lorravio
 
 		private void look_Click(object sender, System.EventArgs e)
 		{
+			nameisnull.Validate();
+			nameisfull.Validate();
+			if(!nameisnull.IsValid || !nameisfull.IsValid)
+			{
+				return;
+			}
 			XmlDocument xmldoc=new XmlDocument();
 			string file=Server.MapPath(xml_name.Text);
 			xmldoc.Load(file);

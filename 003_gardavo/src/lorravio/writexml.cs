@@ -48,6 +48,8 @@ namespace lorravio {
 			Response.Write("<?xml version='1.0' encoding='GB2312' ?>");
 			xmlchar=rsdoc.transformNode(doc);
 			Response.Write(xmlchar);       
+			rs.Close();
+			conn.Close();
 			
 		}
 		

@@ -33,7 +33,7 @@ namespace gardavo.down_admin
             if (isadmin.check_ip(isadmin.getip()))
             {
                 Response.Write("<script>alert(\"对不起,你的IP已被锁定\");window.location.href='../error.htm';</script>");
-                return;
+                Response.End();
             }
             if (isadmin.checkadmin(Session["username"], Session["ispass"]))
             {

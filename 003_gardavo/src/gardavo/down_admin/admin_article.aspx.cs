@@ -31,6 +31,7 @@ namespace gardavo.down_admin
         {
             if (base.Page.IsValid)
             {
+                this.allsoft.CurrentPageIndex = 0;
                 this.searchbind();
             }
         }
@@ -44,6 +45,7 @@ namespace gardavo.down_admin
             this.Cmd.Fill(this.ds, pageIndex, this.allsoft.PageSize, "pagedata");
             this.Cmd.Fill(this.ds, "tb1");
             this.allsoft.VirtualItemCount = this.ds.Tables["tb1"].Rows.Count;
+            if ((pageIndex > 0) && (pageIndex >= this.allsoft.VirtualItemCount)) { this.allsoft.CurrentPageIndex--; pageIndex -= this.allsoft.PageSize; this.Cmd.Fill(this.ds, pageIndex, this.allsoft.PageSize, "pagedata"); }
             this.allsoft.DataSource = this.ds.Tables["pagedata"];
             this.dt = this.ds.Tables["pagedata"];
             this.dt.Columns.Add("iscmd", typeof(string));
@@ -205,6 +207,7 @@ namespace gardavo.down_admin
             this.Cmd.Fill(this.ds, pageIndex, this.allsoft.PageSize, "pagedata");
             this.Cmd.Fill(this.ds, "tb1");
             this.allsoft.VirtualItemCount = this.ds.Tables["tb1"].Rows.Count;
+            if ((pageIndex > 0) && (pageIndex >= this.allsoft.VirtualItemCount)) { this.allsoft.CurrentPageIndex--; pageIndex -= this.allsoft.PageSize; this.Cmd.Fill(this.ds, pageIndex, this.allsoft.PageSize, "pagedata"); }
             this.allsoft.DataSource = this.ds.Tables["pagedata"];
             this.dt = this.ds.Tables["pagedata"];
             this.dt.Columns.Add("iscmd", typeof(string));

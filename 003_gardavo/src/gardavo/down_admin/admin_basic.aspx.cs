@@ -104,13 +104,15 @@ namespace gardavo.down_admin
                 try
                 {
                     this.ds.WriteXml(base.Server.MapPath("../basic.xml"));
+                    System.Data.DataRow basic=this.ds.Tables[0].Rows[0];
+                    this.ubbid.basicencode(basic);
                     this.ds.Dispose();
                     StreamWriter writer = new StreamWriter(base.Server.MapPath("../foot.ascx"), false, Encoding.Default);
                     writer.Write("<");
                     writer.Write("%@ Control %");
                     writer.WriteLine(">");
                     writer.WriteLine("<table width=760 border=0 align=center cellpadding=0 cellspacing=0><tr><td height=2 background='images/toolbar_bghead.gif'></td></tr><tr><td align=center><a href='about.htm'>关于本站</a> - <a href='announce.htm'>下载声明</a>  - ");
-                    writer.WriteLine("<a href='upload.htm'>发布软件</a> - <a href='AD_about.htm'>广告业务</a><br> Copyright (c) 2005-2008 Sample Studio. All Rights Reserved！<br>电话：" + this.tel.Text.Trim() + " E-mail：" + this.email.Text.Trim() + " QQ:" + this.QQ.Text.Trim() + "<br> " + this.wel_word.Text.Trim() + "</td></tr></table>");
+                    writer.WriteLine("<a href='upload.htm'>发布软件</a> - <a href='AD_about.htm'>广告业务</a><br> Copyright (c) 2005-2008 Sample Studio. All Rights Reserved！<br>电话：" + basic[7] + " E-mail：" + basic[2] + " QQ:" + basic[5] + "<br> " + basic[6] + "</td></tr></table>");
                     writer.Close();
                     str2 = "<TR><TD bgcolor=\"#F5F5F5\">&nbsp;&nbsp;&nbsp;<A class='ToolBarLink' href='../index.aspx'>首 页</A>";
                     this.sql = "select id,sort,typeid from sorts where state>0 order by typeid,listid";
@@ -125,40 +127,40 @@ namespace gardavo.down_admin
                             if ((num % 12) == 0)
                             {
                                 num = 1;
-                                str2 = str2 + "</td></tr><TR><TD background=\"../skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='../softlist.aspx?sortid=" + ((int) this.dr[0]) + "'>" + this.dr[1].ToString() + "</A>";
+                                str2 = str2 + "</td></tr><TR><TD background=\"../skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='../softlist.aspx?sortid=" + ((int) this.dr[0]) + "'>" + base.Server.HtmlEncode(this.dr[1].ToString()) + "</A>";
                             }
                             else
                             {
-                                str2 = str2 + "&nbsp;<IMG height=20 src='../images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='../softlist.aspx?sortid=" + ((int) this.dr[0]) + "'>" + this.dr[1].ToString() + "</A>";
+                                str2 = str2 + "&nbsp;<IMG height=20 src='../images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='../softlist.aspx?sortid=" + ((int) this.dr[0]) + "'>" + base.Server.HtmlEncode(this.dr[1].ToString()) + "</A>";
                             }
                         }
                         else if ((num % 12) == 0)
                         {
                             num = 1;
-                            str2 = str2 + "</td></tr><TR><TD background=\"../skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='../article.aspx?typeid=" + ((int) this.dr[0]) + "'>" + this.dr[1].ToString() + "</A>";
+                            str2 = str2 + "</td></tr><TR><TD background=\"../skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='../article.aspx?typeid=" + ((int) this.dr[0]) + "'>" + base.Server.HtmlEncode(this.dr[1].ToString()) + "</A>";
                         }
                         else
                         {
-                            str2 = str2 + "&nbsp;<IMG height=20 src='../images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='../article.aspx?typeid=" + ((int) this.dr[0]) + "'>" + this.dr[1].ToString() + "</A>";
+                            str2 = str2 + "&nbsp;<IMG height=20 src='../images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='../article.aspx?typeid=" + ((int) this.dr[0]) + "'>" + base.Server.HtmlEncode(this.dr[1].ToString()) + "</A>";
                         }
                         num++;
                     }
                     this.Con.Close();
                     writer = new StreamWriter(base.Server.MapPath("top.ascx"), false, Encoding.Default);
                     writer.WriteLine("<%@ Control %>");
-                    writer.WriteLine("<TABLE class='TableBorder' cellSpacing=0 cellPadding=0 width=760 align=center border=0><TR bgColor=#ffffff><TD align=left width=210 height=70 rowSpan=3> <IMG src='../upimg/" + this.LOGO.Text + "' width=210 height=64 border=0>");
-                    writer.WriteLine("</TD><TD align=center width=463 rowSpan=3><img src='../upimg/" + this.BANNER.Text + "' border=0 height=70 width=463 align='middle'></TD><TD align=left><A onclick=\"this.style.behavior='url(#default#homepage)';this.sethomepage('" + this.webname.Text.Trim() + "');return false;\" href=\"#\"><IMG src='../images/top1.gif' border=0></A>");
-                    writer.WriteLine("</TD></TR><TR bgColor=#ffffff><TD align=left><A href=\"javascript:window.external.AddFavorite('" + this.webname.Text.Trim() + "',%20'" + this.thisname.Text.Trim() + "')\"><IMG src='../images/top2.gif' border=0></A>");
-                    writer.WriteLine("</TD></TR><TR bgColor=#ffffff><TD align=left><A href=\"mailto:" + this.email.Text.Trim() + "\"><IMG src=../images/top3.gif border=0></A></TD></TR></TABLE><BR style=\"OVERFLOW: hidden; LINE-HEIGHT: 1px\">");
+                    writer.WriteLine("<TABLE class='TableBorder' cellSpacing=0 cellPadding=0 width=760 align=center border=0><TR bgColor=#ffffff><TD align=left width=210 height=70 rowSpan=3> <IMG src='../upimg/" + basic[4] + "' width=210 height=64 border=0>");
+                    writer.WriteLine("</TD><TD align=center width=463 rowSpan=3><img src='../upimg/" + basic[8] + "' border=0 height=70 width=463 align='middle'></TD><TD align=left><A onclick=\"this.style.behavior='url(#default#homepage)';this.sethomepage('" + basic[1] + "');return false;\" href=\"#\"><IMG src='../images/top1.gif' border=0></A>");
+                    writer.WriteLine("</TD></TR><TR bgColor=#ffffff><TD align=left><A href=\"javascript:window.external.AddFavorite('" + basic[1] + "',%20'" + basic[3] + "')\"><IMG src='../images/top2.gif' border=0></A>");
+                    writer.WriteLine("</TD></TR><TR bgColor=#ffffff><TD align=left><A href=\"mailto:" + basic[2] + "\"><IMG src=../images/top3.gif border=0></A></TD></TR></TABLE><BR style=\"OVERFLOW: hidden; LINE-HEIGHT: 1px\">");
                     writer.WriteLine("<TABLE width=760 border=0 align=center cellPadding=0 cellSpacing=1 class=\"search\">" + str2 + "</TD></TR></TABLE>");
                     writer.Close();
                     str2 = str2.Replace("../", "");
                     writer = new StreamWriter(base.Server.MapPath("../top.ascx"), false, Encoding.Default);
                     writer.WriteLine("<%@ Control %>");
-                    writer.WriteLine("<TABLE class='TableBorder' cellSpacing=0 cellPadding=0 width=760 align=center border=0><TR bgColor=#ffffff><TD align=left width=210 height=70 rowSpan=3> <IMG src='upimg/" + this.LOGO.Text + "' width=210 height=64 border=0>");
-                    writer.WriteLine("</TD><TD align=center width=463 rowSpan=3><img src='upimg/" + this.BANNER.Text + "' border=0 height=70 width=463 align='middle'></TD><TD align=left><A onclick=\"this.style.behavior='url(#default#homepage)';this.sethomepage('" + this.webname.Text.Trim() + "');return false;\" href=\"#\"><IMG src='images/top1.gif' border=0></A>");
-                    writer.WriteLine("</TD></TR><TR bgColor=#ffffff><TD align=left><A href=\"javascript:window.external.AddFavorite('" + this.webname.Text.Trim() + "',%20'" + this.thisname.Text.Trim() + "')\"><IMG src='images/top2.gif' border=0></A>");
-                    writer.WriteLine("</TD></TR><TR bgColor=#ffffff><TD align=left><A href=\"mailto:" + this.email.Text.Trim() + "\"><IMG src=images/top3.gif border=0></A></TD></TR></TABLE><BR style=\"OVERFLOW: hidden; LINE-HEIGHT: 1px\">");
+                    writer.WriteLine("<TABLE class='TableBorder' cellSpacing=0 cellPadding=0 width=760 align=center border=0><TR bgColor=#ffffff><TD align=left width=210 height=70 rowSpan=3> <IMG src='upimg/" + basic[4] + "' width=210 height=64 border=0>");
+                    writer.WriteLine("</TD><TD align=center width=463 rowSpan=3><img src='upimg/" + basic[8] + "' border=0 height=70 width=463 align='middle'></TD><TD align=left><A onclick=\"this.style.behavior='url(#default#homepage)';this.sethomepage('" + basic[1] + "');return false;\" href=\"#\"><IMG src='images/top1.gif' border=0></A>");
+                    writer.WriteLine("</TD></TR><TR bgColor=#ffffff><TD align=left><A href=\"javascript:window.external.AddFavorite('" + basic[1] + "',%20'" + basic[3] + "')\"><IMG src='images/top2.gif' border=0></A>");
+                    writer.WriteLine("</TD></TR><TR bgColor=#ffffff><TD align=left><A href=\"mailto:" + basic[2] + "\"><IMG src=images/top3.gif border=0></A></TD></TR></TABLE><BR style=\"OVERFLOW: hidden; LINE-HEIGHT: 1px\">");
                     writer.WriteLine("<TABLE width=760 border=0 align=center cellPadding=0 cellSpacing=1 class=\"search\">" + str2 + "</TD></TR></TABLE>");
                     writer.WriteLine("<!--#include file=\"AdRotator.htm\"-->");
                     writer.Close();

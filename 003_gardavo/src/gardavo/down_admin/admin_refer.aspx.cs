@@ -30,6 +30,7 @@ namespace gardavo.down_admin
         {
             if (base.Page.IsValid)
             {
+                this.allrevert.CurrentPageIndex = 0;
                 this.allrevertbind();
             }
         }
@@ -54,6 +55,7 @@ namespace gardavo.down_admin
                 this.Cmd.Fill(this.ds, pageIndex, this.allrevert.PageSize, "thispage");
                 this.Cmd.Fill(this.ds, "tb1");
                 this.allrevert.VirtualItemCount = this.ds.Tables["tb1"].Rows.Count;
+                if ((pageIndex > 0) && (pageIndex >= this.allrevert.VirtualItemCount)) { this.allrevert.CurrentPageIndex--; pageIndex -= this.allrevert.PageSize; continue; }
                 this.allrevert.DataSource = this.ds.Tables["thispage"];
                 this.dt = this.ds.Tables["thispage"];
                 this.dt.Columns.Add("rebody", typeof(string));

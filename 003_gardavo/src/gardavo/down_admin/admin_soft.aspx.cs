@@ -20,6 +20,7 @@ namespace gardavo.down_admin
             if (ubbid.check_ip(ubbid.getip()))
             {
                 Response.Write("<script>alert(\"对不起,你的IP已被锁定\");window.location.href='../error.htm';</script>");
+                Response.End();
             }
             else if (!ubbid.checkadmin(Session["username"], Session["ispass"]))
             {
@@ -66,6 +67,7 @@ namespace gardavo.down_admin
             // needs that count as VirtualItemCount to render the pager.
             Cmd.Fill(ds, "tb1");
             allsoft.VirtualItemCount = ds.Tables["tb1"].Rows.Count;
+            if (startIndex > 0 && startIndex >= allsoft.VirtualItemCount) { allsoft.CurrentPageIndex--; startIndex -= allsoft.PageSize; Cmd.Fill(ds, startIndex, allsoft.PageSize, "curdata"); }
             allsoft.DataSource = ds.Tables["curdata"];
             dt = ds.Tables["curdata"];
             // "iscmd" holds the button text derived from the bit column "cmd1", and "cmd1" is
@@ -89,9 +91,9 @@ namespace gardavo.down_admin
                     drw["soft_name"] = drw["soft_name"].ToString().Remove(17, drw["soft_name"].ToString().Length - 17);
             }
             dt.Columns.Remove("cmd1");
-            // DataBind throws when CurrentPageIndex is past the last page, for example after
-            // deletions empty the last page. The loop steps back one page and retries until
-            // binding succeeds.
+            // A page emptied by deletions is stepped back above, with its data refilled. If
+            // DataBind still throws, the loop steps back one page and retries until binding
+            // succeeds.
             do
             {
                 try
@@ -128,6 +130,7 @@ namespace gardavo.down_admin
             Cmd.Fill(ds, startIndex, allsoft.PageSize, "curdata");
             Cmd.Fill(ds, "tb1");
             allsoft.VirtualItemCount = ds.Tables["tb1"].Rows.Count;
+            if (startIndex > 0 && startIndex >= allsoft.VirtualItemCount) { allsoft.CurrentPageIndex--; startIndex -= allsoft.PageSize; Cmd.Fill(ds, startIndex, allsoft.PageSize, "curdata"); }
             allsoft.DataSource = ds.Tables["curdata"];
             dt = ds.Tables["curdata"];
             dt.Columns.Add("iscmd", typeof(string));
@@ -192,7 +195,7 @@ namespace gardavo.down_admin
             startIndex = allsoft.PageSize * allsoft.CurrentPageIndex;
             // Any active filter reloads through the search query; otherwise the full listing is
             // shown.
-            if (keyword.Text.Trim() != "" || sort_list.SelectedItem.Value != "0" || type_list.SelectedItem.Value != "0")
+            if (keyword.Text.Trim() != "" || sort_list.SelectedItem.Value != "0" || sortvalue.Value.ToString() != "0")
                 searchsoftbind();
             else
                 allsoftbind();
@@ -261,6 +264,7 @@ namespace gardavo.down_admin
 
         private void soft_list_Click(object sender, System.EventArgs e)
         {
+            allsoft.CurrentPageIndex = 0;
             searchsoftbind();
         }
 
@@ -304,7 +308,7 @@ namespace gardavo.down_admin
                 cmd.ExecuteNonQuery();
                 Con.Close();
                 startIndex = allsoft.PageSize * allsoft.CurrentPageIndex;
-                if (keyword.Text.Trim() != "" || sort_list.SelectedItem.Value != "0" || type_list.SelectedItem.Value != "0")
+                if (keyword.Text.Trim() != "" || sort_list.SelectedItem.Value != "0" || sortvalue.Value.ToString() != "0")
                     searchsoftbind();
                 else
                     allsoftbind();

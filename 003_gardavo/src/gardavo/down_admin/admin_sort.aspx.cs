@@ -280,7 +280,7 @@ namespace gardavo.down_admin
 				cmd=new SqlCommand(sql,Con);
 				cmd.ExecuteNonQuery();
 				Con.Close();
-
+				sortlistbind();
 			}
 		}
 
@@ -355,11 +355,11 @@ namespace gardavo.down_admin
 					if(i%12==0)
 					{
 						i=1;
-						tmp=tmp+"</td></tr><TR><TD background=\"../skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='../article.aspx?typeid="+(int)dr[0]+"'>"+dr[1].ToString()+"</A>";
+						tmp=tmp+"</td></tr><TR><TD background=\"../skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='../article.aspx?typeid="+(int)dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";
 					}
 					else
 					{
-						tmp=tmp+"&nbsp;<IMG height=20 src='../images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='../article.aspx?typeid="+(int)dr[0]+"'>"+dr[1].ToString()+"</A>";
+						tmp=tmp+"&nbsp;<IMG height=20 src='../images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='../article.aspx?typeid="+(int)dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";
 					}
 				}
 				else
@@ -367,11 +367,11 @@ namespace gardavo.down_admin
 					if(i%12==0)
 					{
 						i=1;
-						tmp=tmp+"</td></tr><TR><TD background=\"../skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='../softlist.aspx?sortid="+(int)dr[0]+"'>"+dr[1].ToString()+"</A>";
+						tmp=tmp+"</td></tr><TR><TD background=\"../skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='../softlist.aspx?sortid="+(int)dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";
 					}
 					else
 					{
-						tmp=tmp+"&nbsp;<IMG height=20 src='../images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='../softlist.aspx?sortid="+(int)dr[0]+"'>"+dr[1].ToString()+"</A>";
+						tmp=tmp+"&nbsp;<IMG height=20 src='../images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='../softlist.aspx?sortid="+(int)dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";
 					}
 				}
 				i++;
@@ -379,6 +379,7 @@ namespace gardavo.down_admin
 			Con.Close();
 			ds=new DataSet();
 			ds.ReadXml(Server.MapPath("../basic.xml"));
+			ubbid.basicencode(ds.Tables[0].Rows[0]);
 			StreamWriter sw=new StreamWriter(Server.MapPath("top.ascx"),false,System.Text.Encoding.Default);
 			sw.WriteLine("<%@ Control %>");
 			sw.WriteLine("<TABLE class='TableBorder' cellSpacing=0 cellPadding=0 width=760 align=center border=0><TR bgColor=#ffffff><TD align=left width=210 height=70 rowSpan=3> <IMG src='../upimg/"+ds.Tables[0].Rows[0][4]+"' width=210 height=64 border=0>");

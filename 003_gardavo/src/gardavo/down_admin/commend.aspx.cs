@@ -17,6 +17,16 @@ namespace gardavo.down_admin
 		protected other ubbid=new other ();
 		private void Page_Load(object sender, System.EventArgs e)
 		{
+			if(ubbid.check_ip(ubbid.getip()))
+			{
+				Response.Write("<script>alert(\"对不起,你的IP已被锁定\");window.close();</script>");
+				Response.End();
+			}
+			else if(!ubbid.checkadmin(Session["username"],Session["ispass"]))
+			{
+				Response.Write("<script>alert(\"请先登陆\");window.close();</script>");
+				Response.End();
+			}
 			if ( ubbid.checkid(Request.Params["id"]))
 			{
 				id=Int32.Parse(Request.Params["id"].ToString());
@@ -43,6 +53,7 @@ namespace gardavo.down_admin
 						RadioButtonList1.Items[1].Selected =true ;
 					}
 				}
+				Con.Close();
 			}
 
 		}

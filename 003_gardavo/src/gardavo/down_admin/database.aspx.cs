@@ -26,6 +26,16 @@ namespace gardavo.down_admin
 
 		private void Page_Load(object sender, System.EventArgs e)
 		{
+			if(ubbid.check_ip(ubbid.getip()))
+			{
+				Response.Write("<script>alert(\"对不起,你的IP已被锁定\");window.location.href='../error.htm';</script>");
+				Response.End();
+			}
+			else if(!ubbid.checkadmin(Session["username"],Session["ispass"]))
+			{
+				Response.Write("<script>alert(\"请先登陆\");window.location.href='default.aspx';</script>");
+				Response.End();
+			}
 			path=Server.MapPath("backdata/backdata.bak");
             FileInfo fl = new FileInfo(path);
 			if(File.Exists(path))
@@ -121,7 +131,7 @@ namespace gardavo.down_admin
 			}
 			try
 			{
-				sql="use "+Con.Database+";";
+				sql="use master;";
 				sql += " restore database @dbname from disk=@path";
 				cmd=new System.Data.SqlClient.SqlCommand (sql,Con);
 				cmd.Parameters.Add (new System.Data.SqlClient.SqlParameter("@dbname",SqlDbType.Char ));

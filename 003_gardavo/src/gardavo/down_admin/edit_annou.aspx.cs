@@ -79,11 +79,11 @@ namespace gardavo.down_admin
 					if(i%12==0)
 					{
 						i=1;
-						data1+="</td></tr><TR><TD background=\"skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='softlist.aspx?sortid="+dr[0]+"'>"+dr[1].ToString()+"</A>";
+						data1+="</td></tr><TR><TD background=\"skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='softlist.aspx?sortid="+dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";
 					}
 					else
 					{
-						data1+="&nbsp;<IMG height=20 src='images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='softlist.aspx?sortid="+dr[0]+"'>"+dr[1].ToString()+"</A>";
+						data1+="&nbsp;<IMG height=20 src='images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='softlist.aspx?sortid="+dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";
 					}
 				}
 				else
@@ -91,11 +91,11 @@ namespace gardavo.down_admin
 					if(i%12==0)
 					{
 						i=1;
-						data1+="</td></tr><TR><TD background=\"skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='article.aspx?typeid="+dr[0]+"'>"+dr[1].ToString()+"</A>";
+						data1+="</td></tr><TR><TD background=\"skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='article.aspx?typeid="+dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";
 					}
 					else
 					{
-						data1+="&nbsp;<IMG height=20 src='images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='article.aspx?typeid="+dr[0]+"'>"+dr[1].ToString()+"</A>";
+						data1+="&nbsp;<IMG height=20 src='images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='article.aspx?typeid="+dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";
 					}
 				}
 				i++;
@@ -116,6 +116,7 @@ namespace gardavo.down_admin
 
 			ds=new System.Data.DataSet();
 			ds.ReadXml(Server.MapPath("../basic.xml"));
+			ubb.basicencode(ds.Tables[0].Rows[0]);
 
 			System.IO.StreamWriter myFile;
 			// This replaces the whole file. The meta tag says gb2312, so the server's default code

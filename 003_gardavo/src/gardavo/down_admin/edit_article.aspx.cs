@@ -193,6 +193,8 @@ namespace gardavo.down_admin
 			catch
 			{
 				Response.Write("<script>alert(\"文章编辑失败\")</script>");
+				Con.Close();
+				return;
 			}
 			Con.Close();
 			string l_strMsg="<script language=javascript>alert(\"文章编辑成功\");window.location.href='admin_article.aspx';</script>";

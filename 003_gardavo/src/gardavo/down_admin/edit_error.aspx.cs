@@ -89,11 +89,11 @@ namespace gardavo.down_admin
 					if (i%12==0)
 					{
 						i=1;
-						menu=menu+"</td></tr><TR><TD background=\"skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='softlist.aspx?sortid="+(int)dr[0]+"'>"+dr[1].ToString()+"</A>";
+						menu=menu+"</td></tr><TR><TD background=\"skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='softlist.aspx?sortid="+(int)dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";
 					}
 					else
 					{
-						menu=menu+"&nbsp;<IMG height=20 src='images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='softlist.aspx?sortid="+(int)dr[0]+"'>"+dr[1].ToString()+"</A>";
+						menu=menu+"&nbsp;<IMG height=20 src='images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='softlist.aspx?sortid="+(int)dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";
 					}
 
 				}
@@ -102,11 +102,11 @@ namespace gardavo.down_admin
 					if (i%12==0)
 					{
 						i=1;
-						menu=menu+"</td></tr><TR><TD background=\"skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='article.aspx?typeid="+(int)dr[0]+"'>"+dr[1].ToString()+"</A>";
+						menu=menu+"</td></tr><TR><TD background=\"skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='article.aspx?typeid="+(int)dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";
 					}
 					else
 					{
-						menu=menu+"&nbsp;<IMG height=20 src='images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='article.aspx?typeid="+(int)dr[0]+"'>"+dr[1].ToString()+"</A>";
+						menu=menu+"&nbsp;<IMG height=20 src='images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='article.aspx?typeid="+(int)dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";
 					}
 				}
 				i++;
@@ -126,6 +126,7 @@ namespace gardavo.down_admin
 			ds = new DataSet();
 			
 			ds.ReadXml(Server.MapPath("../basic.xml"));
+			ubb.basicencode(ds.Tables[0].Rows[0]);
 			// false overwrites the whole page. Encoding.Default writes in the server's ANSI code
 			// page, while the page header declares gb2312.
 			sw_error=new StreamWriter(Server.MapPath("../error.htm"),false,System.Text.Encoding.Default);

@@ -6,7 +6,8 @@
 软件名称: <asp:TextBox id="softname" runat="server" />
 <asp:RequiredFieldValidator id="checkname" runat="server" ControlToValidate="softname" ErrorMessage="软件名称不能为空" />
 <asp:CustomValidator id="Cv_id" runat="server" ErrorMessage="软件名称已存在或有非法字符" /><br>
-分类: <asp:DropDownList id="softtype" runat="server" /><br>
+分类: <asp:DropDownList id="softtype" runat="server" />
+<asp:RequiredFieldValidator id="checktype" runat="server" ControlToValidate="softtype" ErrorMessage="该栏目下还没有分类" /><br>
 大小: <asp:TextBox id="softsize" runat="server" />
 <asp:RequiredFieldValidator id="softsizes" runat="server" ControlToValidate="softsize" ErrorMessage="软件大小不能为空" />
 <asp:RegularExpressionValidator id="size1" runat="server" ControlToValidate="softsize" ValidationExpression="^\d+(\.\d+)?\s*([KkMmGg][Bb]?|[Bb])?$" ErrorMessage="软件大小格式不正确,如 2MB" /><br>

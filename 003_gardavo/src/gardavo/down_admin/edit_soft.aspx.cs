@@ -287,7 +287,7 @@ namespace gardavo.down_admin
 			cmd.Parameters.Add(new System.Data.SqlClient.SqlParameter("@soft_garde",System.Data.SqlDbType.VarChar));
 			cmd.Parameters["@soft_garde"].Value=sel_soft_garde;
 			// Checked platforms are joined by "/" in list order, e.g. the first and third checked
-			// give "A/C". With none checked the value stays null.
+			// give "A/C". With none checked the value stays null and NULL is stored.
 			string sel_system_set=null;
 			for (i=0;i<system_set.Items.Count;i++)
 			{
@@ -304,7 +304,7 @@ namespace gardavo.down_admin
 				}
 			}
 			cmd.Parameters.Add(new System.Data.SqlClient.SqlParameter("@system_set",System.Data.SqlDbType.VarChar));
-			cmd.Parameters["@system_set"].Value=sel_system_set;
+			cmd.Parameters["@system_set"].Value=(object)sel_system_set??DBNull.Value;
 			cmd.Parameters.Add(new System.Data.SqlClient.SqlParameter("@show_addr",System.Data.SqlDbType.VarChar));
 			cmd.Parameters["@show_addr"].Value=show_addr.Text.Trim();
 			cmd.Parameters.Add(new System.Data.SqlClient.SqlParameter("@languages",System.Data.SqlDbType.VarChar));

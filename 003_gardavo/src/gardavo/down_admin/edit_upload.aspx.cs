@@ -94,11 +94,11 @@ namespace gardavo.down_admin
 					if (ii%12==0)
 					{
 						ii=1;
-						banner=banner + "</td></tr>" + "<TR><TD background=\"skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='softlist.aspx?sortid="+ dr[0]+"'>"+dr[1].ToString()+"</A>";
+						banner=banner + "</td></tr>" + "<TR><TD background=\"skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='softlist.aspx?sortid="+ dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";
 					}	
 					else
 					{
-						banner= banner+"&nbsp;<IMG height=20 src='images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='softlist.aspx?sortid="+ dr[0]+"'>"+dr[1].ToString()+"</A>";
+						banner= banner+"&nbsp;<IMG height=20 src='images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='softlist.aspx?sortid="+ dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";
 					}	
 				}
 				else
@@ -106,11 +106,11 @@ namespace gardavo.down_admin
 					if (ii%12==0)
 					{
 						ii=1;
-						banner=banner + "</td></tr>" + "<TR><TD background=\"skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='article.aspx?typeid="+ dr[0]+"'>"+dr[1].ToString()+"</A>";
+						banner=banner + "</td></tr>" + "<TR><TD background=\"skin/default/toolbar_bg.gif\">&nbsp;&nbsp;&nbsp;<A class=ToolBarLink href='article.aspx?typeid="+ dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";
 					}	
 					else
 					{
-						banner= banner+"&nbsp;<IMG height=20 src='images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='article.aspx?typeid="+ dr[0]+"'>"+dr[1].ToString()+"</A>";
+						banner= banner+"&nbsp;<IMG height=20 src='images/toobar.gif' width=11 align='absMiddle'><A class=ToolBarLink href='article.aspx?typeid="+ dr[0]+"'>"+Server.HtmlEncode(dr[1].ToString())+"</A>";
 					}	
 				}				
 				ii=ii+1;
@@ -133,6 +133,7 @@ namespace gardavo.down_admin
 			// Row 0 of basic.xml supplies header and footer values by column index (1 to 8).
 			// Reordering its columns changes what lands in each spot.
 			ds.ReadXml(Server.MapPath("../basic.xml"));
+			ubb.basicencode(ds.Tables[0].Rows[0]);
 			
 			// This overwrites upload.htm in the server's default code page. The meta tag declares
 			// gb2312, so the two agree only when that is the default.

@@ -55,6 +55,7 @@ namespace gardavo.down_admin
 			this.Cmd.Fill(ds,this.startIndex,this.allsoft.PageSize,"curdata");	
 			this.Cmd.Fill(ds,"tb1");
 			this.allsoft.VirtualItemCount=ds.Tables["tb1"].Rows.Count;
+			if(this.startIndex>0 && this.startIndex>=this.allsoft.VirtualItemCount) {this.allsoft.CurrentPageIndex--;this.startIndex-=this.allsoft.PageSize;this.Cmd.Fill(ds,this.startIndex,this.allsoft.PageSize,"curdata");}
 			this.allsoft.DataSource=ds.Tables["curdata"];
 			this.allsoft.DataBind();
 			ds.Dispose();

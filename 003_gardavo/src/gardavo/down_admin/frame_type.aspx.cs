@@ -96,6 +96,7 @@ namespace gardavo.down_admin
 			dr=mycmd.ExecuteReader();
 			typelist.DataSource=dr;
 			typelist.DataBind();
+			Con.Close();
 		}
 
 		#region Web 窗体设计器生成的代码

@@ -59,12 +59,14 @@ namespace gardavo.down_admin
 		{
 			ds=new DataSet();
 			//锁定IP列表查询
+			startIndex=allip.PageSize * allip.CurrentPageIndex;
 			sql="select id,ip from lockip order by id";
 			//产生数据集
 			Cmd=new SqlDataAdapter(sql,Con);
 			Cmd.Fill(ds,startIndex,allip.PageSize,"curdata");
 			Cmd.Fill(ds,"tb1");
 			allip.VirtualItemCount=ds.Tables["tb1"].Rows.Count;
+			if(startIndex>0 && startIndex>=allip.VirtualItemCount) {allip.CurrentPageIndex--;startIndex-=allip.PageSize;Cmd.Fill(ds,startIndex,allip.PageSize,"curdata");}
 			allip.DataSource=ds.Tables["curdata"];
 			bool done=false;
 			while(!done)

@@ -13,10 +13,20 @@ namespace gardavo.down_admin
 	public class server_check : System.Web.UI.Page
 	{
 		protected System.Web.UI.WebControls.Label ouput;
-	
+		protected other ubbid=new other();
 
 		private void Page_Load(object sender, System.EventArgs e)
 		{
+			if(ubbid.check_ip(ubbid.getip()))
+			{
+				Response.Write("<script>alert(\"对不起,你的IP已被锁定\");window.location.href='../error.htm';</script>");
+				Response.End();
+			}
+			else if(!ubbid.checkadmin(Session["username"],Session["ispass"]))
+			{
+				Response.Write("<script>alert(\"请先登陆\");window.location.href='default.aspx';</script>");
+				Response.End();
+			}
 			string appset="<table width='100%' border=0 align=center cellpadding=0 cellspacing=1 class='Tablebody'><tr align=center><td height=20 colspan=2 bgcolor=#ffffff>服务器环境检测</td></tr>";
 			appset=appset+"<tr bgcolor=#ffffff><td width=\"50%\" align=right>服务器名:</td><td>"+Request.ServerVariables["SERVER_NAME"]+"</td></tr><tr bgcolor=#ffffff><td align=right>服务器IP:</td><td>"+Request.ServerVariables["LOCAL_ADDR"]+"</td></tr>";
 			appset=appset+"<tr bgcolor=#ffffff><td align=right>服务器端口:</td><td>"+Request.ServerVariables["SERVER_PORT"]+"</td></tr>";

@@ -34,7 +34,7 @@ namespace gardavo.down_admin
 			if (ubbid.check_ip(ubbid.getip())) 
 			{
 				Response.Write("<script>alert(\"对不起,你的IP已被锁定\");window.location.href='../error.htm';</script>");
-				return ;
+				Response.End();
 			}
 			if (ubbid.checkadmin(Session["username"],Session["ispass"])==false)
 			{
@@ -68,6 +68,7 @@ namespace gardavo.down_admin
 
 		private void login_Click(object sender, System.EventArgs e)
 		{
+			if(!Page.IsValid) return;
 			//变量声明
 			String      NewsAdminID;//旧密码
 			String      NewsAdminpwd;//新密码1

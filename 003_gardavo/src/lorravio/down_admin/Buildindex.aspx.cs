@@ -52,9 +52,9 @@ namespace lorravio.down_admin
 					}
 	
 
-					select = select+"<td valign='top' width='50%' bgcolor=#ffffff><!--"+ds.Tables[0].Rows[i][1]+"--><TABLE width='100%' border=0 align=center cellPadding=0 cellSpacing=1 class='tablebody3'>";
-					select = select+"<TBODY><TR><Th align=left width='75%'>&nbsp;&nbsp;&nbsp;"+ds.Tables[0].Rows[i][1].ToString()+"</Th><Th width='25%'><A " +
-					" href=softlist.aspx?sortid="+ds.Tables[0].Rows[i][0].ToString()+"><IMG alt=更多"+ds.Tables[0].Rows[i][1].ToString()+" src='images/new_more.gif' width=37 height=16 border=0></A></Th></TR></TBODY></TABLE>";
+					select = select+"<td valign='top' width='50%' bgcolor=#ffffff><!--"+Server.HtmlEncode(ds.Tables[0].Rows[i][1].ToString())+"--><TABLE width='100%' border=0 align=center cellPadding=0 cellSpacing=1 class='tablebody3'>";
+					select = select+"<TBODY><TR><Th align=left width='75%'>&nbsp;&nbsp;&nbsp;"+Server.HtmlEncode(ds.Tables[0].Rows[i][1].ToString())+"</Th><Th width='25%'><A " +
+					" href=softlist.aspx?sortid="+ds.Tables[0].Rows[i][0].ToString()+"><IMG alt='更多"+Server.HtmlEncode(ds.Tables[0].Rows[i][1].ToString())+"' src='images/new_more.gif' width=37 height=16 border=0></A></Th></TR></TBODY></TABLE>";
 
 					select += "<TABLE cellSpacing=0 cellPadding=3 width='100%' align=center border=0><TBODY>";
 
@@ -89,8 +89,8 @@ namespace lorravio.down_admin
 							{
 								titlename=titlename.Remove(15,titlename.Length-15);
 							}
-							select += "<TR><TD style='FONT-SIZE: 9pt; LINE-HEIGHT: 100%'>&nbsp;[<A href=sort_list.aspx?sortid="+dr[3].ToString()+">"+dr[2].ToString()+"</A>] "+
-							"<A class=TableLink title='程序名:"+dr[1].ToString()+"<br>源码等级:<img src=images/"+dr[5].ToString()+" height=12 border=0><br>下载次数:"+dr[6].ToString()+"次' href='show.aspx?id="+dr[0].ToString()+"' target=_blank>"+titlename+"</A>&nbsp;&nbsp;<FONT color="+color+">&nbsp;"+
+							select += "<TR><TD style='FONT-SIZE: 9pt; LINE-HEIGHT: 100%'>&nbsp;[<A href=sort_list.aspx?sortid="+dr[3].ToString()+">"+Server.HtmlEncode(dr[2].ToString())+"</A>] "+
+							"<A class=TableLink title='程序名:"+Server.HtmlEncode(dr[1].ToString())+"<br>源码等级:<img src=images/"+dr[5].ToString()+" height=12 border=0><br>下载次数:"+dr[6].ToString()+"次' href='show.aspx?id="+dr[0].ToString()+"' target=_blank>"+Server.HtmlEncode(titlename)+"</A>&nbsp;&nbsp;<FONT color="+color+">&nbsp;"+
 							"["+sorttime.Month+"-"+sorttime.Day+"]</FONT><BR></TD></TR>";
 						}
 						select += "<tr><td height=5></td></tr>";
@@ -103,6 +103,7 @@ namespace lorravio.down_admin
 			catch(System.Exception err)
 			{
 				Response.Write(err.ToString());
+				return;
 			}
 
 			try
@@ -125,9 +126,9 @@ namespace lorravio.down_admin
 					
 				
 
-					select = select+"<td valign='top' width='50%' bgcolor=#ffffff><!--"+ds.Tables[0].Rows[i][1].ToString()+"--><TABLE width='100%' border=0 align=center cellPadding=0 cellSpacing=1 class='tablebody3'>";
-					select = select+"<TBODY><TR><Th align=left width='75%'>&nbsp;&nbsp;&nbsp;"+ds.Tables[0].Rows[i][1].ToString()+"</Th><Th width='25%'><A" +
-						" href=article.aspx?typeid="+ds.Tables[0].Rows[i][0].ToString()+"><IMG alt=更多"+ds.Tables[0].Rows[i][1].ToString()+" src='images/new_more.gif' width=37 height=16 border=0></A></Th></TR></TBODY></TABLE>";
+					select = select+"<td valign='top' width='50%' bgcolor=#ffffff><!--"+Server.HtmlEncode(ds.Tables[0].Rows[i][1].ToString())+"--><TABLE width='100%' border=0 align=center cellPadding=0 cellSpacing=1 class='tablebody3'>";
+					select = select+"<TBODY><TR><Th align=left width='75%'>&nbsp;&nbsp;&nbsp;"+Server.HtmlEncode(ds.Tables[0].Rows[i][1].ToString())+"</Th><Th width='25%'><A" +
+						" href=article.aspx?typeid="+ds.Tables[0].Rows[i][0].ToString()+"><IMG alt='更多"+Server.HtmlEncode(ds.Tables[0].Rows[i][1].ToString())+"' src='images/new_more.gif' width=37 height=16 border=0></A></Th></TR></TBODY></TABLE>";
 					select += "<TABLE cellSpacing=1 cellPadding=3 width='100%' align=center border=0 class='Tablebody'><TBODY>";
 
 
@@ -162,7 +163,7 @@ namespace lorravio.down_admin
 							{
 								titlename=titlename.Remove(15,titlename.Length-15)+"...";
 							}
-							select += "<TR><TD style='FONT-SIZE: 9pt; LINE-HEIGHT: 100%' bgcolor=#FFFFFF>&nbsp;<img src='images/arrow.gif' width=8 height=7 border=0>&nbsp;<A class=TableLink title='文章名称:&nbsp;"+dr[1].ToString()+"<br>难度系数:<img src=images/"+dr[3].ToString()+" height=12 border=0><br>人气指数:"+dr[4].ToString()+"' href='article_show.aspx?id="+dr[0].ToString()+"' target=_blank>"+titlename+"</A>&nbsp;&nbsp;<FONT color="+color+">&nbsp;"+
+							select += "<TR><TD style='FONT-SIZE: 9pt; LINE-HEIGHT: 100%' bgcolor=#FFFFFF>&nbsp;<img src='images/arrow.gif' width=8 height=7 border=0>&nbsp;<A class=TableLink title='文章名称:&nbsp;"+Server.HtmlEncode(dr[1].ToString())+"<br>难度系数:<img src=images/"+dr[3].ToString()+" height=12 border=0><br>人气指数:"+dr[4].ToString()+"' href='article_show.aspx?id="+dr[0].ToString()+"' target=_blank>"+Server.HtmlEncode(titlename)+"</A>&nbsp;&nbsp;<FONT color="+color+">&nbsp;"+
 								"["+sorttime.Month+"-"+sorttime.Day+"]</FONT><BR></TD></TR>";
 						}
 						select += "<tr><td height=5></td></tr>";
@@ -175,6 +176,7 @@ namespace lorravio.down_admin
 			catch(System.Exception err)
 			{
 				Response.Write(err.ToString());
+				return;
 			}
 		
 
@@ -207,7 +209,7 @@ namespace lorravio.down_admin
 					{
 						article_name=article_name.Remove(15,article_name.Length-15)+"...";
 					}					
-					text2=text2+"&nbsp;&nbsp;<a title='文章名称:"+dr[1].ToString()+"<br>所属类别:"+dr[3].ToString()+"<br>查看次数:"+dr[2].ToString()+"' href='article_show.aspx?id="+dr[0].ToString()+"'>"+article_name+"</a><br>";
+					text2=text2+"&nbsp;&nbsp;<a title='文章名称:"+Server.HtmlEncode(dr[1].ToString())+"<br>所属类别:"+Server.HtmlEncode(dr[3].ToString())+"<br>查看次数:"+dr[2].ToString()+"' href='article_show.aspx?id="+dr[0].ToString()+"'>"+Server.HtmlEncode(article_name)+"</a><br>";
 				}
 				dr.Close();
 				sql="select top 10 a.id,a.article_name,a.look_count,b.sort from article a,sorts b where a.iscmd=1 and a.from_sortid=b.id order by a.look_count desc";
@@ -220,7 +222,7 @@ namespace lorravio.down_admin
 					{
 						article_name=article_name.Remove(15,article_name.Length-15)+"...";
 					}
-					text3=text3+"&nbsp;&nbsp;<a title='文章名称:"+dr[1].ToString()+"<br>所属栏目:"+dr[3].ToString()+"<br>查看次数:"+dr[2].ToString()+"' href='article_show.aspx?id="+dr[0].ToString()+"'>"+article_name+"</a><br>";
+					text3=text3+"&nbsp;&nbsp;<a title='文章名称:"+Server.HtmlEncode(dr[1].ToString())+"<br>所属栏目:"+Server.HtmlEncode(dr[3].ToString())+"<br>查看次数:"+dr[2].ToString()+"' href='article_show.aspx?id="+dr[0].ToString()+"'>"+Server.HtmlEncode(article_name)+"</a><br>";
 				}
 				dr.Close();
 				Con.Close ();

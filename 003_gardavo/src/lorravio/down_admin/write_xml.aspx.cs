@@ -55,6 +55,8 @@ namespace lorravio.down_admin
 
 			xmlchar=rsdoc.transformNode(doc);
 			Response.Write(xmlchar);
+			rs.Close();
+			conn.Close();
 
 
 		}
