@@ -56,6 +56,7 @@ namespace gardavo
 			}
 			catch(Exception ex)
 			{
+				Con.Close();
 				Response.Write(ex);
 			}
 		}

@@ -14,11 +14,12 @@ namespace checkpass
 			string toSend;
 			toSend = "GET / HTTP/1.1\r\nHost:"+server+" \r\nConnection:Close\r\n\r\n";
 			Byte[] sendBytes    = ec.GetBytes(toSend);
+			Socket clientSock=null;
 			try
 			{
 				IPAddress addr=Dns.Resolve(server).AddressList[0];
 				IPEndPoint rep    = new IPEndPoint(addr, port);
-				Socket clientSock = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+				clientSock = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 				clientSock.Blocking=true;
 				clientSock.Connect(rep);
 				if(!clientSock.Connected)
@@ -32,6 +33,7 @@ namespace checkpass
 			}
 			catch
 			{
+				if(clientSock!=null) clientSock.Close();
 				return false;
 			}
 

@@ -156,7 +156,7 @@ namespace gardavo.down_admin
 
 		private void Cv_id_ServerValidate(object source, System.Web.UI.WebControls.ServerValidateEventArgs args)
 		{
-			if(keyword.Text.IndexOf("and")>=0 || keyword.Text.IndexOf("or")>=0 || keyword.Text.IndexOf("%")>=0)
+			if(System.Text.RegularExpressions.Regex.IsMatch(keyword.Text,@"\b(and|or)\b") || keyword.Text.IndexOf("%")>=0)
 				args.IsValid=false;
 			else
 				args.IsValid=true;

@@ -207,7 +207,8 @@ namespace gardavo.down_admin
 		{
 			sql="select typeid from sorts where id="+(int)sortlist.DataKeys[e.Item.ItemIndex];
 			Con.Open();cmd=new OleDbCommand(sql,Con);dr=cmd.ExecuteReader();
-			dr.Read();int id=System.Convert.ToInt16(dr[0]);
+			if(!dr.Read()){Con.Close();sortlistbind();return;}
+			int id=System.Convert.ToInt16(dr[0]);
 			Con.Close();
 			if(id==1)
 			{

@@ -61,7 +61,11 @@ namespace gardavo.down_admin
 				Con.Open();
 				mycmd=new System.Data.OleDb.OleDbCommand(sql,Con);
 				dr=mycmd.ExecuteReader();
-				dr.Read();
+				if(!dr.Read())
+				{
+					Con.Close();
+					Response.Redirect("../error.htm");
+				}
 				out_text=dr[0].ToString();
 				Con.Close();
 				if(!IsPostBack)

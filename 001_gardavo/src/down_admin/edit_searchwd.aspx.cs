@@ -89,14 +89,14 @@ namespace gardavo.down_admin
 				ds.Dispose();
 				
 				StreamWriter SW=new StreamWriter(Server.MapPath("../search_word.htm"),false,Encoding.Default);
-				SW.WriteLine("<!DOCTYPE HTML PUBLIC \"-//W3C//DTD HTML 4.0 Transitional//EN\" ><HTML><HEAD><title>"+title_words.Text.Trim()+"</title>");
+				SW.WriteLine("<!DOCTYPE HTML PUBLIC \"-//W3C//DTD HTML 4.0 Transitional//EN\" ><HTML><HEAD><title>"+Server.HtmlEncode(title_words.Text.Trim())+"</title>");
 				// The keywords and description are written with a trailing semicolon.
-				SW.WriteLine("<meta name=\"GENERATOR\" Content=\"Microsoft Visual Studio .NET 7.1\"><meta name=\"CODE_LANGUAGE\" Content=\"C#\"><meta name=\"keywords\" content=\""+keywords.Text.Trim()+";\">");
-				SW.WriteLine("<meta name=\"description\" content=\""+description.Text.Trim()+";\"><meta name=\"vs_defaultClientScript\" content=\"JavaScript\"><meta name=\"vs_targetSchema\" content=\"http://schemas.microsoft.com/intellisense/ie5\">");
+				SW.WriteLine("<meta name=\"GENERATOR\" Content=\"Microsoft Visual Studio .NET 7.1\"><meta name=\"CODE_LANGUAGE\" Content=\"C#\"><meta name=\"keywords\" content=\""+Server.HtmlEncode(keywords.Text.Trim())+";\">");
+				SW.WriteLine("<meta name=\"description\" content=\""+Server.HtmlEncode(description.Text.Trim())+";\"><meta name=\"vs_defaultClientScript\" content=\"JavaScript\"><meta name=\"vs_targetSchema\" content=\"http://schemas.microsoft.com/intellisense/ie5\">");
 				SW.WriteLine("<LINK href=\"style.css\" type=\"text/css\" rel=\"stylesheet\"></HEAD><body>");
 				// Hidden words go inside an HTML comment, so they are in the file but not
 				// displayed.
-				SW.WriteLine("<!--"+hidewords.Text.Trim()+"-->");
+				SW.WriteLine("<!--"+Server.HtmlEncode(hidewords.Text.Trim())+"-->");
 				SW.Close();
 	
 				Response.Write("<script>alert(\"编辑成功!\");window.location.href='default.aspx';</script>");

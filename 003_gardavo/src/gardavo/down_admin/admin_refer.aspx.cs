@@ -99,7 +99,7 @@ namespace gardavo.down_admin
 
         private void Cv_id_ServerValidate(object source, ServerValidateEventArgs args)
         {
-            if (((this.keyword.Text.IndexOf("and") >= 0) || (this.keyword.Text.IndexOf("or") >= 0)) || (this.keyword.Text.IndexOf("%") >= 0))
+            if (System.Text.RegularExpressions.Regex.IsMatch(this.keyword.Text, @"\b(and|or)\b") || (this.keyword.Text.IndexOf("%") >= 0))
             {
                 args.IsValid = false;
             }

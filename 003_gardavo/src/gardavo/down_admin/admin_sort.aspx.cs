@@ -242,7 +242,12 @@ namespace gardavo.down_admin
 			Con.Open();
 			cmd=new SqlCommand(sql,Con);
 			dr=cmd.ExecuteReader();
-			dr.Read();
+			if(!dr.Read())
+			{
+				Con.Close();
+				sortlistbind();
+				return;
+			}
 			int typeId=System.Convert.ToInt16(dr[0]);
 			Con.Close();
 			if(typeId==1)

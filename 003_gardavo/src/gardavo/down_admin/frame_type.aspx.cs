@@ -78,7 +78,11 @@ namespace gardavo.down_admin
 			Con.Open();
 			mycmd=new System.Data.SqlClient.SqlCommand(sql,Con);
 			dr=mycmd.ExecuteReader();
-			dr.Read();
+			if(!dr.Read())
+			{
+				Con.Close();
+				Response.Redirect("../error.htm");
+			}
 			out_text=dr[0].ToString();
 			Con.Close();
 
