@@ -5,7 +5,7 @@
 栏目: <asp:DropDownList id="soft_sort" runat="server" onchange="loadtypes(this.value,'softtype',0)" />
 <asp:RequiredFieldValidator id="RequiredFieldValidator10" runat="server" ControlToValidate="soft_sort" ErrorMessage="请选择栏目" /><br>
 分类: <asp:DropDownList id="softtype" runat="server" onchange="settype(this)" />
-<asp:CustomValidator id="checktype" runat="server" ClientValidationFunction="checktype" ErrorMessage="请选择分类" />
+<asp:CustomValidator id="checktype" runat="server" ControlToValidate="softtype" ValidateEmptyText="true" ClientValidationFunction="hastype" ErrorMessage="请选择分类" />
 <input type="hidden" id="sortvalue" runat="server" value="0" /><input type="hidden" id="sorttext" runat="server" /><br>
 软件名称: <asp:TextBox id="softname" runat="server" />
 <asp:RequiredFieldValidator id="checkname" runat="server" ControlToValidate="softname" ErrorMessage="软件名称不能为空" /><br>
@@ -32,7 +32,7 @@
 <script>
 function loadtypes(sort,list,keep){ var x=new XMLHttpRequest(); x.open("GET","write_xml.aspx?id="+sort,false); x.send(); var d=document.getElementById(list); d.options.length=keep;
  var rows=x.responseXML?x.responseXML.getElementsByTagName("row"):[]; for(var i=0;i<rows.length;i++) d.options.add(new Option(rows[i].getElementsByTagName("type_name")[0].textContent,rows[i].getElementsByTagName("id")[0].textContent)); settype(d); }
-function checktype(s,a){ a.IsValid=document.getElementById("sortvalue").value!="0"; }
+function hastype(s,a){ a.IsValid=a.Value!=""; }
 function settype(d){ var o=d.options[d.selectedIndex]; document.getElementById("sortvalue").value=o?o.value:"0"; var t=document.getElementById("sorttext"); if(t) t.value=o?o.text:""; }
 </script>
 <script>loadtypes(document.getElementById("soft_sort").value,"softtype",0);</script>
