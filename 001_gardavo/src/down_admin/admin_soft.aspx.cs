@@ -217,8 +217,9 @@ namespace gardavo.down_admin
 			Con.Close();
 
 
-			// Rebinds the same page with the same filter that built it. A filter counts as active
-			// when any of the keyword, category or type is set.
+			// Rebinds the same page (the one before when it is left empty) with the same filter
+			// that built it. A filter counts as active when any of the keyword, category or type
+			// is set.
 			startIndex=allsoft.PageSize*allsoft.CurrentPageIndex;
 			if(keyword.Text.Trim()!="" || sort_list.SelectedItem.Value!="0" || type_list.SelectedItem.Value!="0")
 				searchsoftbind();

@@ -68,7 +68,7 @@ namespace gardavo.down_admin {
             cmd.ExecuteNonQuery();
             Con.Close();
             // Recomputes the offset so the grid stays on the current page after the row is
-            // removed.
+            // removed, or on the page before when it was the last row of its page.
             startIndex = allsoft.PageSize * allsoft.CurrentPageIndex;
             allsoftbind();
         }

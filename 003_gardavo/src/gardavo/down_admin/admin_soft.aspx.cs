@@ -191,7 +191,8 @@ namespace gardavo.down_admin
             cmd = new SqlCommand(sql, Con);
             cmd.ExecuteNonQuery();
             Con.Close();
-            // startIndex is recomputed from the current page so the rebind reads the same page.
+            // startIndex is recomputed from the current page so the rebind reads the same page,
+            // or the page before when the delete left it empty.
             startIndex = allsoft.PageSize * allsoft.CurrentPageIndex;
             // Any active filter reloads through the search query; otherwise the full listing is
             // shown.
