@@ -236,6 +236,14 @@ public abstract class AdminPages(Site site)
 		Assert.DoesNotContain("待修复软件", b.Page);
 		b.Post(new(), b.Link("删除", "待删除软件"));
 		Assert.Equal("0|0", site.Sql($"select (select count(*) from soft where id={gone}),(select count(*) from down_addr where from_softid={gone})"));
+
+		site.Sql("update soft set errormsg=''");
+		for (int i = 0; i < 11; i++) site.Program("报错翻页" + i, s, t);
+		site.Sql("update soft set errormsg='文件无法解压' where soft_names like '报错翻页%'");
+		b.Get("down_admin/error_soft.aspx");
+		b.Post(new(), b.Page.Contains(">[2]</a>") ? b.Link("[2]") : b.Link("2"));
+		b.Post(new(), b.Link("已修复", "报错翻页"));
+		Assert.Equal(10, System.Text.RegularExpressions.Regex.Matches(b.Page, ">报错翻页").Count);
 	}
 }
 
