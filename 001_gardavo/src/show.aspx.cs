@@ -219,7 +219,7 @@ namespace gardavo
 					int.TryParse(check_addr.Substring(check_addr.IndexOf(":")+1,portlength),out port);
 					check_addr=check_addr.Substring(0,check_addr.IndexOf(":"));
 				}
-				if(checkhost.checkadmin(check_addr,port)==true)
+				if(checkhost.checkserver(check_addr,port)==true)
 					check_addr="[主机正常]";
 				else
 					check_addr="<font color=\"#FF0000\">[主机无法检测]</font>";

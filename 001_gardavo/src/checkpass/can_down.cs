@@ -1,19 +1,13 @@
 using System;
 using System.Web;
 using System.Net;
-using System.Text;
 using System.Net.Sockets;
 namespace checkpass
 {
 	public class can_down
 	{
-		public bool checkadmin( string  server, int port  )
+		public bool checkserver( string  server, int port  )
 		{
-		
-			Encoding ec = Encoding.ASCII;
-			string toSend;
-			toSend = "GET / HTTP/1.1\r\nHost:"+server+" \r\nConnection:Close\r\n\r\n";
-			Byte[] sendBytes    = ec.GetBytes(toSend);
 			Socket clientSock=null;
 			try
 			{
