@@ -77,8 +77,8 @@ namespace gardavo.down_admin
 			string upwd=pwd.Text;
 			string strCloseScript;
 			bool isfind=false;
-			int errorip=0;
-			const int errorcount=5;
+			int errorcount=0;
+			const int errormax=5;
 			sql="select errorcount from userdata where admin_name=?";
 			cmd=new System.Data.OleDb.OleDbCommand(sql,Con);
 			cmd.Parameters.Add(new System.Data.OleDb.OleDbParameter("@admin_name",uname));
@@ -86,7 +86,7 @@ namespace gardavo.down_admin
 			dr=cmd.ExecuteReader();	
 			if(dr.Read())
 			{
-				errorip=(int)dr[0];
+				errorcount=(int)dr[0];
 				isfind=true;
 			}	
 			else
@@ -96,7 +96,7 @@ namespace gardavo.down_admin
 				sw.Close();
 			}
 			Con.Close();
-			if(errorip>=errorcount)
+			if(errorcount>=errormax)
 			{
 				strCloseScript="<script language=javascript> alert(\"该管理员账号已被锁定\")</script>";
 				Page.RegisterStartupScript("Setfirstfocus",strCloseScript);
@@ -141,7 +141,7 @@ namespace gardavo.down_admin
 						Con.Open();
 						cmd.ExecuteNonQuery();
 						Con.Close();
-						int ct=errorcount-errorip-1;
+						int ct=errormax-errorcount-1;
 						strCloseScript="<script language=javascript> alert(\"密码错误,你还有"+ct+"次机会\")</script>";
 						Page.RegisterStartupScript("Setfirstfocus",strCloseScript);
 						StreamWriter sw = new StreamWriter(Server.MapPath(log),true,System.Text.Encoding.Default);
