@@ -15,9 +15,6 @@ namespace gardavo
 	public class article_show : System.Web.UI.Page
 	{
 		protected System.Data.OleDb.OleDbConnection Con=new OleDbConnection(@"Provider=Microsoft.Jet.OLEDB.4.0;Data Source="+HttpContext.Current.Server.MapPath(ConfigurationSettings.AppSettings["SqlConn"]));
-		protected const int monthint=43200;
-		protected const int dayint=1440;
-		protected const int hourint=60;
 		protected System.Data.OleDb.OleDbCommand mycmd;
 		protected System.Data.OleDb.OleDbDataReader dr;
 		protected string sql;
@@ -211,9 +208,9 @@ namespace gardavo
 				if(dr.Read())
 				{
 					DateTime	retime=(DateTime)dr[1];
-					double DBasins=(double)retime.Ticks/TimeSpan.TicksPerMinute;
-					double Nowint	=(double)thetime.Ticks/TimeSpan.TicksPerMinute;
-					if((dr[0].ToString().Trim()==idcheck.getip())&&((Nowint-DBasins)<5))
+					double retimemin=(double)retime.Ticks/TimeSpan.TicksPerMinute;
+					double nowmin	=(double)thetime.Ticks/TimeSpan.TicksPerMinute;
+					if((dr[0].ToString().Trim()==idcheck.getip())&&((nowmin-retimemin)<5))
 						checks="系统怀疑你灌水,请稍后再回复!";
 				}
 				dr.Close();
