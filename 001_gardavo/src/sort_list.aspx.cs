@@ -139,13 +139,13 @@ namespace gardavo
 					Object pc=pager.Controls[i];
 					if(pc is LinkButton)
 					{
-						LinkButton sayMyName=(LinkButton)pc;
-						sayMyName.Text="["+sayMyName.Text+"]";
+						LinkButton link=(LinkButton)pc;
+						link.Text="["+link.Text+"]";
 					}
 					else
 					{
-						Label sayMyName=(Label)pager.Controls[i];
-						sayMyName.Text="<font color=\"#FF0000\">第"+sayMyName.Text+"页</font>";
+						Label label=(Label)pager.Controls[i];
+						label.Text="<font color=\"#FF0000\">第"+label.Text+"页</font>";
 					}
 				}
 			}
