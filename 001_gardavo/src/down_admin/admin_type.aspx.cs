@@ -91,7 +91,7 @@ namespace gardavo.down_admin
 		{    
 			this.add_type.Click += new System.EventHandler(this.add_type_Click);
 			this.Cv_id.ServerValidate += new System.Web.UI.WebControls.ServerValidateEventHandler(this.Cv_id_ServerValidate);
-			this.typelist.ItemCreated += new System.Web.UI.WebControls.DataGridItemEventHandler(this.sortlist_ItemCreated);
+			this.typelist.ItemCreated += new System.Web.UI.WebControls.DataGridItemEventHandler(this.typelist_ItemCreated);
 			this.Load += new System.EventHandler(this.Page_Load);
 
 		}
@@ -182,7 +182,7 @@ namespace gardavo.down_admin
 			}
 		}
 
-		private void sortlist_ItemCreated(object sender, System.Web.UI.WebControls.DataGridItemEventArgs e)
+		private void typelist_ItemCreated(object sender, System.Web.UI.WebControls.DataGridItemEventArgs e)
 		{
 			if(e.Item.ItemType==ListItemType.AlternatingItem || e.Item.ItemType==ListItemType.Item || e.Item.ItemType==ListItemType.SelectedItem)
 			{
@@ -194,8 +194,8 @@ namespace gardavo.down_admin
 
 		private void Cv_id_ServerValidate(object source, System.Web.UI.WebControls.ServerValidateEventArgs args)
 		{
-			string stuname=typename.Text.Trim();
-			if((stuname.IndexOf(" ")>=0)||(stuname.IndexOf(";")>=0))
+			string type_name=typename.Text.Trim();
+			if((type_name.IndexOf(" ")>=0)||(type_name.IndexOf(";")>=0))
 			{
 				Cv_id.ErrorMessage="有非法字符";
 				args.IsValid=false;
@@ -205,7 +205,7 @@ namespace gardavo.down_admin
 				sql="select id from type_sort where type_name=? and from_sortid="+id;
 				Con.Open();
 				mycmd=new System.Data.OleDb.OleDbCommand(sql,Con);
-				mycmd.Parameters.Add(new System.Data.OleDb.OleDbParameter("@type_name",stuname));
+				mycmd.Parameters.Add(new System.Data.OleDb.OleDbParameter("@type_name",type_name));
 				dr=mycmd.ExecuteReader();
 				if(dr.Read())
 				{
