@@ -140,9 +140,9 @@ namespace gardavo.down_admin
 		private void Cv_id_ServerValidate(object source, System.Web.UI.WebControls.ServerValidateEventArgs args)
 		{
 			//检测软件名是否存在
-			string te=softname.Text.Trim();
+			string name=softname.Text.Trim();
 			
-			if(te.IndexOf("%")>=0 ||(te.Length<1)||te.IndexOf(";")>=0)
+			if(name.IndexOf("%")>=0 ||(name.Length<1)||name.IndexOf(";")>=0)
 			{
 				Cv_id.ErrorMessage="软件名非法字符";
 				args.IsValid=false;
@@ -153,7 +153,7 @@ namespace gardavo.down_admin
 				Con.Open();
 				cmd=new OleDbCommand(sql,Con);
 				cmd.Parameters.Add(new OleDbParameter("@soft_names",OleDbType.VarChar));
-				cmd.Parameters["@soft_names"].Value=te;
+				cmd.Parameters["@soft_names"].Value=name;
 				dr=cmd.ExecuteReader();
 				if(dr.Read())
 				{
@@ -265,9 +265,9 @@ namespace gardavo.down_admin
 					dr=cmd.ExecuteReader();
 					if(dr.Read())
 					{
-						string ttt=dr[0].ToString();
+						string softid=dr[0].ToString();
 						Con.Close();
-						string ss="<script language=javascript> if(confirm(\"是否现在就为该软件添加下载地址？\")){window.location.href='add_downaddr.aspx?id="+ttt+"';}";
+						string ss="<script language=javascript> if(confirm(\"是否现在就为该软件添加下载地址？\")){window.location.href='add_downaddr.aspx?id="+softid+"';}";
 						ss+="</script>";
 						this.RegisterStartupScript("Setfirstfocus",ss);
 

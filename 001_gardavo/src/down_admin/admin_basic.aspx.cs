@@ -143,12 +143,12 @@ namespace gardavo.down_admin {
 					/********生成文件*********/
 					int a;
 					string b="<";
-					System.IO.StreamWriter ware=new System.IO.StreamWriter(Server.MapPath("../foot.ascx"),false,System.Text.Encoding.Default);
-					ware.Write(b+"%@ Control %");
-					ware.WriteLine(">");
-					ware.WriteLine("<table width=760 border=0 align=center cellpadding=0 cellspacing=0><tr><td height=2 background='images/toolbar_bghead.gif'></td></tr><tr><td align=center><a href='about.htm'>关于本站</a> - <a href='announce.htm'>下载声明</a>  - ");
-					ware.WriteLine("<a href='upload.htm'>发布软件</a> - <a href='AD_about.htm'>广告业务</a><br> Copyright (c) 2005-2008 melvotra. All Rights Reserved！<br>电话："+basic[7]+" E-mail："+ basic[2]+" QQ:"+basic[5]+"<br> " + basic[6] +"</td></tr></table>");
-					ware.Close();
+					System.IO.StreamWriter writer=new System.IO.StreamWriter(Server.MapPath("../foot.ascx"),false,System.Text.Encoding.Default);
+					writer.Write(b+"%@ Control %");
+					writer.WriteLine(">");
+					writer.WriteLine("<table width=760 border=0 align=center cellpadding=0 cellspacing=0><tr><td height=2 background='images/toolbar_bghead.gif'></td></tr><tr><td align=center><a href='about.htm'>关于本站</a> - <a href='announce.htm'>下载声明</a>  - ");
+					writer.WriteLine("<a href='upload.htm'>发布软件</a> - <a href='AD_about.htm'>广告业务</a><br> Copyright (c) 2005-2008 melvotra. All Rights Reserved！<br>电话："+basic[7]+" E-mail："+ basic[2]+" QQ:"+basic[5]+"<br> " + basic[6] +"</td></tr></table>");
+					writer.Close();
 					string bdat="<TR><TD bgcolor=\"#F5F5F5\">&nbsp;&nbsp;&nbsp;<A class='ToolBarLink' href='../index.aspx'>首 页</A>";
 					sql="select id,sort,typeid from sorts where state>0 order by typeid,listid";
 					Con.Open ();
@@ -173,40 +173,40 @@ namespace gardavo.down_admin {
 					}
 					Con.Close ();
 
-					ware=new System.IO.StreamWriter(Server.MapPath("top.ascx"),false,System.Text.Encoding.Default);
-					ware.WriteLine("<%@ Control %>");
-					ware.WriteLine("<TABLE class='TableBorder' cellSpacing=0 cellPadding=0 width=760 align=center border=0><TR bgColor=#ffffff><TD align=left width=210 height=70 rowSpan=3> <IMG src='../upimg/"+basic[4]+"' width=210 height=64 border=0>");
-					ware.WriteLine("</TD>"+
+					writer=new System.IO.StreamWriter(Server.MapPath("top.ascx"),false,System.Text.Encoding.Default);
+					writer.WriteLine("<%@ Control %>");
+					writer.WriteLine("<TABLE class='TableBorder' cellSpacing=0 cellPadding=0 width=760 align=center border=0><TR bgColor=#ffffff><TD align=left width=210 height=70 rowSpan=3> <IMG src='../upimg/"+basic[4]+"' width=210 height=64 border=0>");
+					writer.WriteLine("</TD>"+
 					"<TD align=center width=463 rowSpan=3><img src='../upimg/"+basic[8]+"' border=0 height=70 width=463 align='middle'></TD>"+
 					"<TD align=left><A onclick=\"this.style.behavior='url(#default#homepage)';this.sethomepage('"+basic[1]+"');return false;\" href=\"#\"><IMG src='../images/top1.gif' border=0></A>");
-					ware.WriteLine("</TD></TR>"+
+					writer.WriteLine("</TD></TR>"+
 					"<TR bgColor=#ffffff><TD align=left><A href=\"javascript:window.external.AddFavorite('"+basic[1]+"',%20'"+basic[3]+"')\"><IMG src='../images/top2.gif' border=0></A>");
-					ware.WriteLine("</TD></TR>"+
+					writer.WriteLine("</TD></TR>"+
 					"<TR bgColor=#ffffff><TD align=left><A href=\"mailto:" + basic[2] +	"\"><IMG src=../images/top3.gif border=0></A></TD></TR></TABLE><BR style=\"OVERFLOW: hidden; LINE-HEIGHT: 1px\">");
 					
 
 
-					ware.WriteLine("<TABLE width=760 border=0 align=center cellPadding=0 cellSpacing=1 class=\"search\">"+bdat+"</TD></TR></TABLE>");
+					writer.WriteLine("<TABLE width=760 border=0 align=center cellPadding=0 cellSpacing=1 class=\"search\">"+bdat+"</TD></TR></TABLE>");
 
-					ware.Close();
+					writer.Close();
 
 					bdat=bdat.Replace("../","");
 
-					ware=new System.IO.StreamWriter(Server.MapPath("../top.ascx"),false,System.Text.Encoding.Default);
-					ware.WriteLine("<%@ Control %>");
-					ware.WriteLine("<TABLE class='TableBorder' cellSpacing=0 cellPadding=0 width=760 align=center border=0><TR bgColor=#ffffff><TD align=left width=210 height=70 rowSpan=3> <IMG src='upimg/"+basic[4]+"' width=210 height=64 border=0>");
-					ware.WriteLine("</TD>"+
+					writer=new System.IO.StreamWriter(Server.MapPath("../top.ascx"),false,System.Text.Encoding.Default);
+					writer.WriteLine("<%@ Control %>");
+					writer.WriteLine("<TABLE class='TableBorder' cellSpacing=0 cellPadding=0 width=760 align=center border=0><TR bgColor=#ffffff><TD align=left width=210 height=70 rowSpan=3> <IMG src='upimg/"+basic[4]+"' width=210 height=64 border=0>");
+					writer.WriteLine("</TD>"+
 					"<TD align=center width=463 rowSpan=3><img src='upimg/"+basic[8]+"' border=0 height=70 width=463 align='middle'></TD>"+
 					"<TD align=left><A onclick=\"this.style.behavior='url(#default#homepage)';this.sethomepage('"+basic[1]+"');return false;\" href=\"#\"><IMG src='images/top1.gif' border=0></A>");
-					ware.WriteLine("</TD></TR>"+
+					writer.WriteLine("</TD></TR>"+
 					"<TR bgColor=#ffffff><TD align=left><A href=\"javascript:window.external.AddFavorite('"+basic[1]+"',%20'"+basic[3]+"')\"><IMG src='images/top2.gif' border=0></A>");
-					ware.WriteLine("</TD></TR>"+
+					writer.WriteLine("</TD></TR>"+
 					"<TR bgColor=#ffffff><TD align=left><A href=\"mailto:" + basic[2] +	"\"><IMG src=images/top3.gif border=0></A></TD></TR></TABLE><BR style=\"OVERFLOW: hidden; LINE-HEIGHT: 1px\">");
 					
 
-					ware.WriteLine("<TABLE width=760 border=0 align=center cellPadding=0 cellSpacing=1 class=\"search\">"+bdat+"</TD></TR></TABLE>");
-					ware.WriteLine("<!--#include file=\"AdRotator.htm\"-->");
-					ware.Close();
+					writer.WriteLine("<TABLE width=760 border=0 align=center cellPadding=0 cellSpacing=1 class=\"search\">"+bdat+"</TD></TR></TABLE>");
+					writer.WriteLine("<!--#include file=\"AdRotator.htm\"-->");
+					writer.Close();
 					Response.Write ("<script>alert(\"编辑成功\");window.location.href='default.aspx';</script>"); 
 				}
 				catch{
