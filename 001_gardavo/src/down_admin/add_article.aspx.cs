@@ -106,8 +106,8 @@ namespace gardavo.down_admin
 			else
 			{
 				Con.Close();
-				string tt=article_name.Text.Trim();
-				if(tt.IndexOf("%")>=0||tt.IndexOf(",")>=0)
+				string name=article_name.Text.Trim();
+				if(name.IndexOf("%")>=0||name.IndexOf(",")>=0)
 				{
 					Cv_id.ErrorMessage="标题中含有非法字符";
 					args.IsValid=false;
@@ -128,14 +128,12 @@ namespace gardavo.down_admin
 			//添加文章
 			if(this.Page.IsValid)
 			{
-								
-				string aa=ubbid.HTMLEncode(body.Text);
 				sql="insert into article(article_name,article_body,from_sortid,addtime,difficulty) values(@article_name,@article_body,@from_sortid,@addtime,@difficulty)";
 				cmd=new OleDbCommand(sql,Con);
 				cmd.Parameters.Add(new OleDbParameter("@article_name",OleDbType.VarChar));
 				cmd.Parameters["@article_name"].Value=article_name.Text.Trim();
 				cmd.Parameters.Add(new OleDbParameter("@article_body",OleDbType.VarChar));
-				cmd.Parameters["@article_body"].Value=aa;
+				cmd.Parameters["@article_body"].Value=ubbid.HTMLEncode(body.Text);
 				
 				cmd.Parameters.Add(new OleDbParameter("@from_sortid",OleDbType.Integer));
 				cmd.Parameters["@from_sortid"].Value=int.Parse(article_sort.SelectedItem.Value);;

@@ -67,7 +67,7 @@ namespace gardavo.down_admin {
             }
             // id must pass checkid before int.Parse. It is then joined directly into several SQL
             // strings, so this check is the only thing that limits it to a number.
-            if (ubbid.checkid((string) Request.Params["id"]) == true) {
+            if (ubbid.checkid(Request.Params["id"]) == true) {
                 id = int.Parse(Request.Params["id"]);
             }
             else {
