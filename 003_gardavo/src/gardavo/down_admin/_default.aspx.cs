@@ -75,9 +75,9 @@ namespace gardavo.down_admin
             admin_name = name.Text;
             admin_pwd = pwd.Text;
             string scriptString;
-            Boolean XX = false;
-            int Eer = 0;
-            int MaxEerorCount = 5;
+            Boolean isfind = false;
+            int errorcount = 0;
+            int errormax = 5;
             sql = "select errorcount from userdata where admin_name=@admin_name";
             cmd = new System.Data.SqlClient.SqlCommand(sql, Con);
             cmd.Parameters.Add("@admin_name", System.Data.SqlDbType.NVarChar, 100);
@@ -86,17 +86,17 @@ namespace gardavo.down_admin
             dr = cmd.ExecuteReader();
             if (dr.Read())
             {
-                Eer = (int)dr[0];
-                XX = true;
+                errorcount = (int)dr[0];
+                isfind = true;
             }
             else
             {
-                StreamWriter fes = new StreamWriter(Server.MapPath(log), true, System.Text.Encoding.Default);
-                fes.WriteLine("ip:" + isadmin.getip() + "在时间:" + System.DateTime.Now.ToString() + "使用非法用户名:" + admin_name + "登陆失败");
-                fes.Close();
+                StreamWriter sw = new StreamWriter(Server.MapPath(log), true, System.Text.Encoding.Default);
+                sw.WriteLine("ip:" + isadmin.getip() + "在时间:" + System.DateTime.Now.ToString() + "使用非法用户名:" + admin_name + "登陆失败");
+                sw.Close();
             }
             Con.Close();
-            if (Eer >= MaxEerorCount)
+            if (errorcount >= errormax)
             {
                 scriptString = "<script language=javascript> alert(\"该管理员账号已被锁定\")</script>";
                 this.Page.RegisterStartupScript("Setfirstfocus", scriptString);
@@ -126,14 +126,14 @@ namespace gardavo.down_admin
                 Panel1.Visible = true;
                 leftshow.Visible = true;
                 showlogin.Visible = false;
-                StreamWriter fes = new StreamWriter(Server.MapPath(log), true, System.Text.Encoding.Default);
-                fes.WriteLine("ip:" + isadmin.getip() + "在时间:" + System.DateTime.Now.ToString() + "使用合法用户名:" + admin_name + "登陆成功");
-                fes.Close();
+                StreamWriter sw = new StreamWriter(Server.MapPath(log), true, System.Text.Encoding.Default);
+                sw.WriteLine("ip:" + isadmin.getip() + "在时间:" + System.DateTime.Now.ToString() + "使用合法用户名:" + admin_name + "登陆成功");
+                sw.Close();
             }
             else
             {
                 Con.Close();
-                if (XX)
+                if (isfind)
                 {
                     sql = "update userdata set errorcount=errorcount+1 where admin_name=@admin_name";
                     cmd = new System.Data.SqlClient.SqlCommand(sql, Con);
@@ -142,12 +142,12 @@ namespace gardavo.down_admin
                     Con.Open();
                     cmd.ExecuteNonQuery();
                     Con.Close();
-                    int ff = MaxEerorCount - Eer - 1;
-                    scriptString = "<script language=javascript> alert(\"密码错误,你还有" + ff + "次机会\")</script>";
+                    int ct = errormax - errorcount - 1;
+                    scriptString = "<script language=javascript> alert(\"密码错误,你还有" + ct + "次机会\")</script>";
                     this.Page.RegisterStartupScript("Setfirstfocus", scriptString);
-                    StreamWriter fes = new StreamWriter(Server.MapPath(log), true, System.Text.Encoding.Default);
-                    fes.WriteLine("ip:" + isadmin.getip() + "在时间:" + System.DateTime.Now.ToString() + "使用合法用户名:" + admin_name + "和错误密码登陆失败");
-                    fes.Close();
+                    StreamWriter sw = new StreamWriter(Server.MapPath(log), true, System.Text.Encoding.Default);
+                    sw.WriteLine("ip:" + isadmin.getip() + "在时间:" + System.DateTime.Now.ToString() + "使用合法用户名:" + admin_name + "和错误密码登陆失败");
+                    sw.Close();
                 }
             }
         }
