@@ -70,8 +70,8 @@ namespace gardavo.down_admin
 		{
 			if(!Page.IsValid) return;
 			//变量声明
-			String      NewsAdminID;//旧密码
-			String      NewsAdminpwd;//新密码1
+			String      pwd;//旧密码
+			String      newpwd;//新密码1
 			String		JS;
 			int         Loginerrorcount;//错误次数
 			int			ok_count;//可以登陆的次数
@@ -79,15 +79,15 @@ namespace gardavo.down_admin
 			bool		found;//是否读到账号记录
 			
 			//旧密码判断
-			NewsAdminID=oldpwd.Text;
+			pwd=oldpwd.Text;
 			//新密码判断
-			NewsAdminpwd = pwd1.Text;
+			newpwd = pwd1.Text;
 			
 			//允许登陆的最大次数
 			ok_count=5;
 		
 			//MD5加密,用于比较
-			NewsAdminID=FormsAuthentication.HashPasswordForStoringInConfigFile(NewsAdminID,"MD5"); 
+			pwd=FormsAuthentication.HashPasswordForStoringInConfigFile(pwd,"MD5"); 
 			
 			sql="select id,errorcount,admin_pwd from userdata where admin_name=@name";
 			//读出数据中的账号和错误次数进行比较
@@ -121,7 +121,7 @@ namespace gardavo.down_admin
 				{
 					Response.Write("<script>alert(\"发生错误,密码修改失败\")</script>");
 				}//要判断错误次数
-				else if (oldpass_true!=NewsAdminID)		
+				else if (oldpass_true!=pwd)		
 				{
 			
 					//账号错误则错误次数加1
@@ -139,13 +139,13 @@ namespace gardavo.down_admin
 				{
 					//如果旧密码正确则修改
 					//新密码改为加密形式
-					NewsAdminpwd=FormsAuthentication.HashPasswordForStoringInConfigFile(NewsAdminpwd,"MD5"); 
+					newpwd=FormsAuthentication.HashPasswordForStoringInConfigFile(newpwd,"MD5"); 
 		
 					//修改密码
 					sql="update userdata set admin_pwd=@pwd where id="+id;
 
 					cmd=new SqlCommand(sql,Con);
-					cmd.Parameters.Add(new SqlParameter("@pwd",NewsAdminpwd));
+					cmd.Parameters.Add(new SqlParameter("@pwd",newpwd));
 					Con.Open();
 					cmd.ExecuteNonQuery();
 					Con.Close();
