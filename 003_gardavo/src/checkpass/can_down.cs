@@ -1,16 +1,12 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
 namespace checkpass
 {
 	public class can_down
 	{
-		public bool checkadmin(string server,int port)
+		public bool checkserver(string server,int port)
 		{
-			Encoding   ASCII=Encoding.ASCII;   
-			string   Get="GET / HTTP/1.1\r\nHost:"+server+" \r\nConnection:Close\r\n\r\n";  
-			Byte[]   ByteGet   =   ASCII.GetBytes(Get);   
 			Socket   Socket=null;
 			try
 			{
