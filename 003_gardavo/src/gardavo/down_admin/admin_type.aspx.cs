@@ -108,7 +108,7 @@ namespace gardavo.down_admin
 		{    
 			this.add_type.Click += new System.EventHandler(this.add_type_Click);
 			this.Cv_id.ServerValidate += new System.Web.UI.WebControls.ServerValidateEventHandler(this.Cv_id_ServerValidate);
-			this.typelist.ItemCreated += new System.Web.UI.WebControls.DataGridItemEventHandler(this.sortlist_ItemCreated);
+			this.typelist.ItemCreated += new System.Web.UI.WebControls.DataGridItemEventHandler(this.typelist_ItemCreated);
 			this.Load += new System.EventHandler(this.Page_Load);
 			}
 		#endregion
@@ -189,7 +189,7 @@ namespace gardavo.down_admin
 		}
 		}
 
-		private void sortlist_ItemCreated(object sender, DataGridItemEventArgs e)
+		private void typelist_ItemCreated(object sender, DataGridItemEventArgs e)
 		{
 			if(e.Item.ItemType == ListItemType.Item || e.Item.ItemType == ListItemType.AlternatingItem|| e.Item.ItemType == ListItemType.EditItem)
 			{

@@ -121,7 +121,7 @@ namespace gardavo.down_admin
 		{    
 			this.add_type.Click += new System.EventHandler(this.add_type_Click);
 			this.Cv_id.ServerValidate += new System.Web.UI.WebControls.ServerValidateEventHandler(this.Cv_id_ServerValidate);
-			this.typelist.ItemCreated += new System.Web.UI.WebControls.DataGridItemEventHandler(this.sortlist_ItemCreated);
+			this.typelist.ItemCreated += new System.Web.UI.WebControls.DataGridItemEventHandler(this.typelist_ItemCreated);
 			this.Load += new System.EventHandler(this.Page_Load);
 
 		}
@@ -210,7 +210,7 @@ namespace gardavo.down_admin
 			checkname.Enabled=true;
 		}
 
-		private void sortlist_ItemCreated(object sender, System.Web.UI.WebControls.DataGridItemEventArgs e)
+		private void typelist_ItemCreated(object sender, System.Web.UI.WebControls.DataGridItemEventArgs e)
 		{
 			if (e.Item.ItemType == System.Web.UI.WebControls.ListItemType.AlternatingItem || e.Item.ItemType == System.Web.UI.WebControls.ListItemType.Item || e.Item.ItemType ==ListItemType.EditItem)
 			{
