@@ -188,10 +188,10 @@ namespace gardavo.down_admin
 
 		public void sort_update(object sender, DataGridCommandEventArgs e)
 		{
-			TextBox SortOrder=(TextBox)(((TableRow)e.Item).Cells[0].Controls[1]);
-			TextBox SortName=(TextBox)(((TableRow)e.Item).Cells[1].Controls[1]);
-			DropDownList TypeName=(DropDownList)(((TableRow)e.Item).Cells[2].Controls[1]);
-			DropDownList State=(DropDownList)(((TableRow)e.Item).Cells[3].Controls[1]);
+			TextBox SortOrder=(TextBox)e.Item.Cells[0].Controls[1];
+			TextBox SortName=(TextBox)e.Item.Cells[1].Controls[1];
+			DropDownList TypeName=(DropDownList)e.Item.Cells[2].Controls[1];
+			DropDownList State=(DropDownList)e.Item.Cells[3].Controls[1];
 
 			string SortName2=SortName.Text.Trim();
 			if((SortName2.Length<1)||(SortName2.IndexOf(" ")>=0)||(SortName2.IndexOf(";")>=0))
@@ -323,7 +323,7 @@ namespace gardavo.down_admin
 				RequiredFieldValidator1.ControlToValidate = "Textbox2";
 				RequiredFieldValidator1.Display = ValidatorDisplay.None;
 				RequiredFieldValidator1.ErrorMessage = "序号不能为空";
-				((TableRow)e.Item).Cells[0].Controls.Add(RequiredFieldValidator1);
+				e.Item.Cells[0].Controls.Add(RequiredFieldValidator1);
 				
 				RegularExpressionValidator RegularExpressionValidator1 = new RegularExpressionValidator();
 				RegularExpressionValidator1.ControlToValidate = "Textbox2";
@@ -331,13 +331,13 @@ namespace gardavo.down_admin
 				RegularExpressionValidator1.Display = ValidatorDisplay.None;
 				RegularExpressionValidator1.ValidationExpression="[0-9]{1,3}";			
 				RegularExpressionValidator1.ErrorMessage = "序号只能是1到3位整数";
-				((TableRow)e.Item).Cells[0].Controls.Add(RegularExpressionValidator1);
+				e.Item.Cells[0].Controls.Add(RegularExpressionValidator1);
 				
 				RequiredFieldValidator RequiredFieldValidator2 = new RequiredFieldValidator();
 				RequiredFieldValidator2.ControlToValidate = "sortname";
 				RequiredFieldValidator2.Display = ValidatorDisplay.None;
 				RequiredFieldValidator2.ErrorMessage = "栏目名称不能为空";
-				((TableRow)e.Item).Cells[1].Controls.Add(RequiredFieldValidator2);	
+				e.Item.Cells[1].Controls.Add(RequiredFieldValidator2);	
 		
 
 		

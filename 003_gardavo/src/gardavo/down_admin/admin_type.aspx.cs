@@ -141,7 +141,7 @@ namespace gardavo.down_admin
 		}
 		public void type_update(object sender, DataGridCommandEventArgs e)
 		{
-			TextBox TypeName=(TextBox)(((TableRow)e.Item).Cells[0].Controls[0]);
+			TextBox TypeName=(TextBox)e.Item.Cells[0].Controls[0];
 			
 			string TypeName2=TypeName.Text.Trim();
 			if(TypeName2.Length<1)
@@ -193,7 +193,7 @@ namespace gardavo.down_admin
 		{
 			if(e.Item.ItemType == ListItemType.Item || e.Item.ItemType == ListItemType.AlternatingItem|| e.Item.ItemType == ListItemType.EditItem)
 			{
-				LinkButton del = (LinkButton)((TableRow)e.Item).Cells[3].Controls[0];
+				LinkButton del = (LinkButton)e.Item.Cells[3].Controls[0];
 				del.Attributes.Add("onclick","return confirm('该分类的删除将导至其所属的软件也会被删除,你确认删除吗?');");
 			}
 				
