@@ -186,16 +186,15 @@ namespace gardavo.down_admin
             string fileName = Path.GetFileName(this.upfile.Value);
             if ((contentType.IndexOf("image") >= 0) && MimeMapping.GetMimeMapping(fileName).ToLower().StartsWith("image/"))
             {
-                contentType = fileName;
-                path = base.Server.MapPath("../upimg") + "\\" + contentType;
+                path = base.Server.MapPath("../upimg") + "\\" + fileName;
                 this.upfile.PostedFile.SaveAs(path);
                 if (this.upload.Text == "上传LOGO")
                 {
-                    this.LOGO.Text = contentType;
+                    this.LOGO.Text = fileName;
                 }
                 else
                 {
-                    this.BANNER.Text = contentType;
+                    this.BANNER.Text = fileName;
                 }
                 this.up_file.Visible = false;
             }
