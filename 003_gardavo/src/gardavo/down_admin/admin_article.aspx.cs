@@ -60,9 +60,9 @@ namespace gardavo.down_admin
                 {
                     this.drw["iscmd"] = "推荐";
                 }
-                if (this.drw["article_name"].ToString().Length > 0x15)
+                if (this.drw["article_name"].ToString().Length > 21)
                 {
-                    this.drw["article_name"] = this.drw["article_name"].ToString().Remove(0x15, this.drw["article_name"].ToString().Length - 0x15) + "...";
+                    this.drw["article_name"] = this.drw["article_name"].ToString().Remove(21, this.drw["article_name"].ToString().Length - 21) + "...";
                 }
             }
             this.dt.Columns.Remove("iscmd1");
@@ -222,9 +222,9 @@ namespace gardavo.down_admin
                 {
                     this.drw["iscmd"] = "推荐";
                 }
-                if (this.drw["article_name"].ToString().Length > 0x15)
+                if (this.drw["article_name"].ToString().Length > 21)
                 {
-                    this.drw["article_name"] = this.drw["article_name"].ToString().Remove(0x15, this.drw["article_name"].ToString().Length - 0x15) + "...";
+                    this.drw["article_name"] = this.drw["article_name"].ToString().Remove(21, this.drw["article_name"].ToString().Length - 21) + "...";
                 }
                 if (this.keyword.Text.Trim() != "")
                 {

@@ -63,17 +63,17 @@ namespace gardavo.down_admin
                 while (this.i < this.dt.Rows.Count)
                 {
                     this.drw = this.dt.Rows[this.i];
-                    if (this.drw["allbody"].ToString().Length > 0x12)
+                    if (this.drw["allbody"].ToString().Length > 18)
                     {
-                        this.drw["rebody"] = this.drw["allbody"].ToString().Remove(0x12, this.drw["allbody"].ToString().Length - 0x12);
+                        this.drw["rebody"] = this.drw["allbody"].ToString().Remove(18, this.drw["allbody"].ToString().Length - 18);
                     }
                     else
                     {
                         this.drw["rebody"] = this.drw["allbody"].ToString();
                     }
-                    if (this.drw["article_name"].ToString().Length > 0x12)
+                    if (this.drw["article_name"].ToString().Length > 18)
                     {
-                        this.drw["article_name"] = this.drw["article_name"].ToString().Remove(0x12, this.drw["article_name"].ToString().Length - 0x12);
+                        this.drw["article_name"] = this.drw["article_name"].ToString().Remove(18, this.drw["article_name"].ToString().Length - 18);
                     }
                     this.i++;
                 }
