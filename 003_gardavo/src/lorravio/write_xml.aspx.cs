@@ -91,7 +91,7 @@ namespace lorravio
               }
         }
 
-		private void Write_Xml(XmlWriter writer,string mybol,double price,double change,long volume) 
+		private void Write_Xml(XmlWriter writer,string symbol,double price,double change,long volume) 
 		{
 			// Write: <stock> </stock>
 			writer.WriteStartElement("stock");
