@@ -129,22 +129,22 @@ namespace gardavo{
 		/// </summary>
 		private string sql_char(string keywd,int id,int sortid)
 		{
-			string get_id;
+			string sql;
 			if(id==1)
 			{
 			switch(keywd)
 			{
 
 				case null:
-					get_id=null;
+					sql=null;
 					break;
 				default:
-					get_id="select id,soft_names,addtime,softsize,soft_garde from soft where soft_names like @keywd";
+					sql="select id,soft_names,addtime,softsize,soft_garde from soft where soft_names like @keywd";
 					if(sortid!=0)
 					{
-						get_id=get_id+" and from_sortid="+sortid;
+						sql=sql+" and from_sortid="+sortid;
 					}
-					get_id=get_id + " order by addtime desc";
+					sql=sql + " order by addtime desc";
 					break;
 			}
 			}
@@ -153,19 +153,19 @@ namespace gardavo{
 					{
 
 						case null:
-							get_id=null;
+							sql=null;
 							break;
 						default:
-							get_id="select id,article_name,addtime,look_count,difficulty from article where article_name like @keywd";
+							sql="select id,article_name,addtime,look_count,difficulty from article where article_name like @keywd";
 							if(sortid!=0)
 							{
-								get_id=get_id+" and from_sortid="+sortid;
+								sql=sql+" and from_sortid="+sortid;
 							}
-							get_id=get_id + " order by addtime desc";
+							sql=sql + " order by addtime desc";
 							break;
 					}
 			}
-			return get_id;
+			return sql;
 		}
 		#region Web 窗体设计器生成的代码
 		override protected void OnInit(EventArgs e){
